@@ -1,0 +1,28 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using Obvodor.Models.Groups;
+using XampFire.Localization;
+
+namespace Obvodor.Views.Chats
+{
+    public partial class ChatBannerView : StackLayout
+    {
+        public ChatBannerView()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            // Any other context type leaves IsVisible unchanged.
+            if (this.BindingContext is JourneyStub x)
+            {
+                // Evaluated only when the binding context changes, not when IsFinished later
+                // changes.
+                this.IsVisible = !x.IsFinished;
+            }
+        }
+    }
+}

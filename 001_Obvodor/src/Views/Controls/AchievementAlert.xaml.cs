@@ -1,0 +1,24 @@
+using Xamarin.Forms;
+using SQLite;
+using Lottie.Forms;
+using Obvodor.Controller;
+using Obvodor.Character;
+using Obvodor.Utils;
+using Obvodor.Controller.DataConverters;
+using FFImageLoading.Transformations;
+using Obvodor.Resources;
+
+namespace Obvodor.Views.Controls
+{
+    /// <summary>
+    /// Holds a Lottie view field; the constructor takes a title, badge icon and badge color.
+    /// </summary>
+    public class AchievementAlert : ContentView
+    {
+        AnimationView Lottie;
+        public AchievementAlert(string title, string badgeIcon, Color badgeColor)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using Xamarin.Forms;
+
+namespace Obvodor.Views.ValueConverters
+{
+    /// <summary>
+    /// The type parameters are not used by the conversion.
+    /// </summary>
+    public class PrayerTextFormattingConverter<InputT, OutputT> : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // The value must be a non-empty string. Null throws, and an empty string fails on
+            // index 0.
+            var formcat = value.ToString();
+
+            var capLetter = formcat[0].ToString();
+            var rmdStr = formcat.Substring(1);
+            var fs = new FormattedString();
+            var sp1 = new Span { Text = rmdStr, FontSize = Device.GetNamedSize(NamedSize.Title, typeof(Label)) };
+            var sp2 = new Span { Text = capLetter, FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)) };
+            fs.Spans.Add(sp1);
+            fs.Spans.Add(sp2);
+
+            // The bound value is returned unchanged as a string.
+            return (string)value;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
