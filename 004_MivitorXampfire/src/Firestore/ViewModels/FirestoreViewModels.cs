@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using Mivitor.Xampfire.Firestore.Models;
-using Mivitor.Xampfire.Firestore.Models.LocalData;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using Newtonsoft.Json;
 using Xamarin.Forms;
@@ -534,7 +533,7 @@ namespace Mivitor.Xampfire.Firestore.ViewModels
 			ListenerUnsubscribe?.Invoke();
 			ListenerUnsubscribe = null;
 
-			var query = FirestoreInstance.GetCollection<T>(ExplicitPath);
+			IQuery<T> query = FirestoreInstance.GetCollection<T>(ExplicitPath);
 			foreach (var where in Wheres)
 			{
 				query = query.Where(where);

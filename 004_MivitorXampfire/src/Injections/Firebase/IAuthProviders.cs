@@ -4,6 +4,13 @@ using System.Threading.Tasks;
 namespace Mivitor.Xampfire.Injections.Firebase
 {
 	/// <summary>
+	/// A way of signing in (email, Google, Facebook, Apple) that a profile can be linked to.
+	/// </summary>
+	public interface IAuthProvider
+	{
+	}
+
+	/// <summary>
 	/// Object representing a shared state between providers.
 	/// </summary>
 	public abstract class BaseUserProfile : EventArgs
