@@ -154,11 +154,11 @@ namespace Obvodor
         private void InitPushTopics()
         {
             // Every install gets announcements. Only iOS and Android also get a platform topic.
-            Google.Firebase.Messaging.SetFcmTopicSubscription(Constants.PushTopics.ObvodorAnnouncements, true);
+            Framework.Google.Firebase.Messaging.SetFcmTopicSubscription(Constants.PushTopics.ObvodorAnnouncements, true);
             if(Device.RuntimePlatform == "iOS")
-                Google.Firebase.Messaging.SetFcmTopicSubscription(Constants.PushTopics.ObvodorIos, true);
+                Framework.Google.Firebase.Messaging.SetFcmTopicSubscription(Constants.PushTopics.ObvodorIos, true);
             if (Device.RuntimePlatform == "Android")
-                Google.Firebase.Messaging.SetFcmTopicSubscription(Constants.PushTopics.ObvodorAndroid, true);
+                Framework.Google.Firebase.Messaging.SetFcmTopicSubscription(Constants.PushTopics.ObvodorAndroid, true);
         }
 
         protected override async void OnStart()
@@ -172,7 +172,7 @@ namespace Obvodor
             );
             // The listener's events drive onboarding and the home page through OnUserInit and
             // OnUserLogout.
-            AuthManager.StartAuthListener(dynamicLinkLogin: true);
+            AuthManager.StartAuthListener(listenToRelevantUserData: true);
             RefreshTheme();
             await UpdateManager.CheckNewVersionAsync();
         }
@@ -257,7 +257,7 @@ namespace Obvodor
             // URL is parsed as is.
             if (url.Contains(Environment.DynamicLinkDomain))
             {
-                var unshortenedUrl = await Google.Firebase.DynamicLinkResolve(url);
+                var unshortenedUrl = await Framework.Google.Firebase.DynamicLinkResolve(url);
                 if (!string.IsNullOrWhiteSpace(unshortenedUrl))
                 {
                     url = unshortenedUrl;
@@ -268,7 +268,7 @@ namespace Obvodor
             {
                 // Popup pages go on the popup stack. All other pages are pushed onto the visible
                 // page's navigation.
-                if (result.Page is PopupPage popup)
+                if (result.Page is Rg.Plugins.Popup.Pages.PopupPage popup)
                     await PopupNavigation.Instance.PushAsync(popup);
                 else
                     await CurrentPage.Navigation.PushAsync(result.Page);

@@ -42,8 +42,8 @@ namespace Obvodor.Database
 
         protected string Path {
             get {
-                return System.IO.Path.Combine(Environment.GetFolderPath
-                    (Environment.SpecialFolder.LocalApplicationData), Name);
+                return System.IO.Path.Combine(System.Environment.GetFolderPath
+                    (System.Environment.SpecialFolder.LocalApplicationData), Name);
             }
         }
     }

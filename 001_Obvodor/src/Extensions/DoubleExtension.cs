@@ -12,5 +12,8 @@ namespace Obvodor.Extensions
 
         public static bool IsApproximatelyEqualTo(this double initialValue, double value, double maximumDifferenceAllowed) =>
             Math.Abs(initialValue - value) < maximumDifferenceAllowed;
+
+        public static bool IsNotApproximatelyEqualTo(this double initialValue, double value) =>
+            !initialValue.IsApproximatelyEqualTo(value);
     }
 }

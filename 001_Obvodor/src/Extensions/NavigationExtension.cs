@@ -1,4 +1,3 @@
-using Obvodor.Application.Shared.Objects.Navigation;
 using Xamarin.Forms;
 using System;
 using System.Linq;

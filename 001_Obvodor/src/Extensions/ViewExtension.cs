@@ -54,5 +54,33 @@ namespace Obvodor.Extensions
             }
             return new Point(x, y);
         }
+
+        /// <summary>
+        /// Fluent forms of SetBinding, SetDynamicResource and assignment, each returning the view so
+        /// calls can be chained in an initializer.
+        /// </summary>
+        public static T Bind<T>(this T self, BindableProperty property, string path, IValueConverter converter = null) where T : BindableObject
+        {
+            self.SetBinding(property, path, converter: converter);
+            return self;
+        }
+
+        public static T DynamicResource<T>(this T self, BindableProperty property, string key) where T : Element
+        {
+            self.SetDynamicResource(property, key);
+            return self;
+        }
+
+        public static T Invoke<T>(this T self, Action<T> action) where T : BindableObject
+        {
+            action(self);
+            return self;
+        }
+
+        public static T Reference<T>(this T self, out T reference) where T : BindableObject
+        {
+            reference = self;
+            return self;
+        }
     }
 }

@@ -290,7 +290,7 @@ namespace Obvodor.Framework
                             case 4:
                                 result.Page = "/" + comps[1] == "/journeys"
                                     ? new GroupProfilePage<Journey>(comps[2])
-                                    : new GroupProfilePage<Group>(comps[2]);
+                                    : new GroupProfilePage<Models.Groups.Group>(comps[2]);
 
                                 break;
                             case 5:

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Obvodor.Pages;
 using Xamarin.Essentials;
 
 namespace Obvodor.Framework

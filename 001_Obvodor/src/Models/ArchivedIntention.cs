@@ -18,7 +18,8 @@ namespace Obvodor.Models
 
         public override async Task UpsertAsync(bool overwrite = false)
         {
-            await GetCollectionRef<ArchivedIntention>().AddAsync(this, overwrite);
+            var model = this;
+            await GetCollectionRef<ArchivedIntention>().AddAsync(ref model, overwrite);
         }
 
         public async Task DeleteAsync()

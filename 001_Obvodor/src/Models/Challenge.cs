@@ -1,7 +1,6 @@
 using Mivitor.Xampfire;
 using Mivitor.Xampfire.Firestore.Models;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
-using Mivitor.Xampfire.Models;
 using Obvodor.Models.Groups;
 using Obvodor.Resources;
 using Newtonsoft.Json;
@@ -138,11 +137,11 @@ namespace Obvodor.Models
         }
 
         [JsonProperty("startsAt")]
-        [JsonConverter(typeof(DateTimeConverter))]
+        [JsonConverter(typeof(Mivitor.Xampfire.Firestore.Models.DateTimeConverter))]
         public DateTime StartsAt { get; set; }
 
         [JsonProperty("endsAt")]
-        [JsonConverter(typeof(DateTimeConverter))]
+        [JsonConverter(typeof(Mivitor.Xampfire.Firestore.Models.DateTimeConverter))]
         public DateTime EndsAt { get; set; }
 
         // Constructors

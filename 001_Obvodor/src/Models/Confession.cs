@@ -116,5 +116,11 @@ namespace Obvodor.Models
             
             public event PropertyChangedEventHandler PropertyChanged;
         }
+
+        public override async Task UpsertAsync(bool overwrite = false)
+        {
+            var model = this;
+            await GetCollectionRef<Confession>().AddAsync(ref model, overwrite);
+        }
     }
 }

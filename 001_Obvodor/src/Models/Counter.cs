@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Mivitor.Xampfire.Firestore.Models;
 using Firestore = Mivitor.Xampfire.Injections.Firebase.Firestore;
@@ -12,6 +13,12 @@ namespace Obvodor.Models
     {
         [JsonProperty("count")]
         public int Count { get; set; }
+
+        public override async Task UpsertAsync(bool overwrite = false)
+        {
+            var model = this;
+            await GetCollectionRef<Counter>().AddAsync(ref model, overwrite);
+        }
     }
 
     /// <summary>
@@ -20,5 +27,10 @@ namespace Obvodor.Models
     [Firestore.Collection("users")]
     public class CounterUsers : BaseModel
     {
+        public override async Task UpsertAsync(bool overwrite = false)
+        {
+            var model = this;
+            await GetCollectionRef<CounterUsers>().AddAsync(ref model, overwrite);
+        }
     }
 }

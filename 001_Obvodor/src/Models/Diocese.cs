@@ -45,5 +45,11 @@ namespace Obvodor.Models
         /// </summary>
         public async Task<Group> GetPrimaryGroupAsync()
             => await GetModelAsync<Group>(PrimaryGroupId);
+
+        public override async Task UpsertAsync(bool overwrite = false)
+        {
+            var model = this;
+            await GetCollectionRef<Diocese>().AddAsync(ref model, overwrite);
+        }
     }
 }

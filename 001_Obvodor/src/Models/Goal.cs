@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using Mivitor.Xampfire.Firestore.Models;
-using Mivitor.Xampfire.Utilities;
 using Obvodor.Framework;
 using Obvodor.Injections;
 using Newtonsoft.Json;
@@ -180,8 +179,9 @@ namespace Obvodor.Models
                     RecurDesc = $"{i18n.MonthlyOnDay} {RecurData}";
                     break;
                 case "MonthlyByWeek":
-                    RecurDesc = i18n.Every + " " + OrdinalWeeks()[RecurData] + " " + Constants.DayNames()[RecurData];
-                    // Incremented only after both lookups, so the lookups use the 0-based value
+                    // RecurData is the week and RecurSubdata the weekday (0 for Sunday).
+                    RecurDesc = i18n.Every + " " + OrdinalWeeks()[RecurData] + " " + Constants.DayNames()[RecurSubdata];
+                    // Incremented only after the week lookup, so the lookup uses the 0-based value
                     // and the stored value is 1-based.
                     RecurData++;
                     break;
@@ -199,7 +199,8 @@ namespace Obvodor.Models
         public override async Task UpsertAsync(bool overwrite = false)
         {
             var colRef = App.State.AuthUser.GetDocumentRef<User>().GetCollection<Goal>();
-            await colRef.AddAsync<Goal>(this, overwrite);
+            var model = this;
+            await colRef.AddAsync(ref model, overwrite);
         }
 
         public  async Task DeactivateAsync()

@@ -46,7 +46,8 @@ namespace Obvodor.Models
 
         public override async Task UpsertAsync(bool overwrite = false)
         {
-            await GetCollectionRef<MassReading>().AddAsync(this, overwrite);
+            var model = this;
+            await GetCollectionRef<MassReading>().AddAsync(ref model, overwrite);
         }
 
         /// <summary>

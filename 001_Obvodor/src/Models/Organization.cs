@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Mivitor.Xampfire.Firestore.Models;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using Newtonsoft.Json;
@@ -21,6 +22,12 @@ namespace Obvodor.Models
 
         [JsonProperty("location")]
         public OrganizationLocation Location { get; set; }
+
+        public override async Task UpsertAsync(bool overwrite = false)
+        {
+            var model = this;
+            await GetCollectionRef<Organization>().AddAsync(ref model, overwrite);
+        }
     }
 
     #region Profile

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Mivitor.Xampfire.Firestore.Models;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
 
@@ -9,5 +10,10 @@ namespace Obvodor.Models
     [Collection("permissions")]
     public class Permission : BaseModel
     {
+        public override async Task UpsertAsync(bool overwrite = false)
+        {
+            var model = this;
+            await GetCollectionRef<Permission>().AddAsync(ref model, overwrite);
+        }
     }
 }

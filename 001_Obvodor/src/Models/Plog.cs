@@ -56,7 +56,8 @@ namespace Obvodor.Models
         /// </summary>
         public override async Task UpsertAsync(bool overwrite = false)
         {
-            await GetCollectionRef<Plog>().AddAsync(this, overwrite);
+            var model = this;
+            await GetCollectionRef<Plog>().AddAsync(ref model, overwrite);
         }
 
         public Plog() { }

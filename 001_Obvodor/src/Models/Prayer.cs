@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Mivitor.Xampfire.Firestore.Models;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using Newtonsoft.Json;
@@ -88,6 +89,12 @@ namespace Obvodor.Models
                 Image = ThumbUrl ?? "https://assets.example/resources/pray.png",
                 IsPrayer = true
             };
+        }
+
+        public override async Task UpsertAsync(bool overwrite = false)
+        {
+            var model = this;
+            await GetCollectionRef<Prayer>().AddAsync(ref model, overwrite);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Mivitor.Xampfire.Firestore.Models;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using Newtonsoft.Json;
@@ -15,5 +16,11 @@ namespace Obvodor.Models
 
         [JsonProperty("body")]
         public string Body { get; set; }
+
+        public override async Task UpsertAsync(bool overwrite = false)
+        {
+            var model = this;
+            await GetCollectionRef<PrayerEvent>().AddAsync(ref model, overwrite);
+        }
     }
 }

@@ -38,5 +38,11 @@ namespace Obvodor.Models
                 .QueryAsync();
             return saintData.Count > 0 ? saintData.ModelsFromData()[0] : null;
         }
+
+        public override async Task UpsertAsync(bool overwrite = false)
+        {
+            var model = this;
+            await GetCollectionRef<Saint>().AddAsync(ref model, overwrite);
+        }
     }
 }

@@ -131,5 +131,11 @@ namespace Obvodor.Models
             [JsonIgnore]
             public string PreviewImageUrl => string.Format(ImagePathFormat, Id, "preview");
         }
+
+        public override async Task UpsertAsync(bool overwrite = false)
+        {
+            var model = this;
+            await GetCollectionRef<Stations>().AddAsync(ref model, overwrite);
+        }
     }
 }

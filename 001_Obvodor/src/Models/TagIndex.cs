@@ -178,14 +178,14 @@ namespace Obvodor.Models
 
                 // Bible verses
                 var verseMatches = MakeRegex(
-                    @"(?<book>" + Bible.BookAbbreviationsRegexPattern + @")[ ]{1,3}(?<chapter>\d+):?(?<verse_start>\d+)?-?(?<verse_end>\d+)?")
+                    @"(?<book>" + Bible.Bible.BookAbbreviationsRegexPattern + @")[ ]{1,3}(?<chapter>\d+):?(?<verse_start>\d+)?-?(?<verse_end>\d+)?")
                     .Matches(input);
                 foreach (Match v in verseMatches)
                 {
                     // The book group is upper-cased to look up BookAbbreviations, so the
                     // dictionary keys must be upper case. Example: "jn 3:16" gives /bible/<mapped
                     // book>/3/16.
-                    var verseTag = $"{"/bible"}/{Bible.BookAbbreviations[v.Groups["book"].Value.ToUpper()]}/{v.Groups["chapter"].Value}";
+                    var verseTag = $"{"/bible"}/{Bible.Bible.BookAbbreviations[v.Groups["book"].Value.ToUpper()]}/{v.Groups["chapter"].Value}";
                     if (v.Groups["verse_start"].Value.Length > 0)
                     {
                         verseTag += $"/{v.Groups["verse_start"].Value}";

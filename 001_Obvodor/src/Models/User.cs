@@ -427,7 +427,7 @@ namespace Obvodor.Models
             await UpsertAsync();
         }
 
-        public async Task UpdateInitialProfile(HomeSelectedEventArgs selectedArgs)
+        public async Task UpdateInitialProfile(Views.Components.HomeSelectedEventArgs selectedArgs)
         {
             // The location is set before the parish update so the overwriting save includes it.
             Profile.HomeLocation = selectedArgs.Location;

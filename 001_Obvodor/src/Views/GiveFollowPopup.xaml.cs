@@ -18,7 +18,7 @@ namespace Obvodor.Views
 
 		void Rate_Tapped(object sender, EventArgs e)
         {
-			Obvodor.Essentials.Environment.LaunchStoreRatingDialog();
+			Obvodor.Environment.LaunchStoreRatingDialog();
         }
 
 		void YouTube_Tapped(object sender, EventArgs e)

@@ -110,7 +110,7 @@ namespace Obvodor.Views
                 RightButton = new NavBarItem(FontAwesome.UserCircle, () => Navigation.PushAsync(new ProfilePage())),
                 LeftButton = new NavBarItem(FontAwesome.Inbox, InboxClicked)
             };
-            navBar.LeftButton.SetBadge(App.State, new Binding(nameof(App.State.AuthUser) + "." + nameof(AuthUser.InboxHasUnread)));
+            navBar.LeftButton.SetBadge(App.State, new Binding(nameof(App.State.AuthUser) + "." + nameof(Models.User.InboxHasUnread)));
             navBarView = navBar;
 
             // Title
@@ -443,7 +443,7 @@ namespace Obvodor.Views
             // inbox for this user.
             if ((App.Instance.AuthManager.ChatsViewModel?.Items?.Count ?? 0) <= 0)
             {
-                await API.MakeRequest($"{Environment.CloudFunctionDomain}initInboxForExistingUser", null, parameters: new Dictionary<string, string>
+                await API.MakeRequest($"{Environment.CloudFunctionDomain}initInboxForExistingUser", null, reqParams: new Dictionary<string, string>
                 {
                     { "id", App.State.AuthUser.Id }
                 });

@@ -3,13 +3,12 @@ using System.ComponentModel;
 using System.Linq;
 using Obvodor.Framework;
 using Obvodor.Models;
-using Obvodor.Models.Globals;
+using static Obvodor.Models.Globals;
 using Obvodor.Resources;
 using Obvodor.ViewModels;
 using Obvodor.Views.Controls;
 using Obvodor.Views.Goals;
 using Obvodor.Views.ValueConverters;
-using Mivitor.Xampfire.Collections.Extensions;
 using Mivitor.Xampfire.Firestore;
 using Mivitor.Xampfire.Firestore.Models;
 using Mivitor.Xampfire.Firestore.ViewModels;
@@ -62,7 +61,7 @@ namespace Obvodor.Views
             // Only goals with isActive == true under the signed-in user's own subcollection,
             // newest first. The query needs App.State.AuthUser to be set before this page is
             // built.
-            GoalsViewModel = new CollectionViewModel<Goal>(Google.Firebase.Firestore,
+            GoalsViewModel = new CollectionViewModel<Goal>(Framework.Google.Firebase.Firestore,
                                                            new WhereClause("isActive", "==", true))
             {
                 ExplicitPath = App.State.AuthUser.GetSubcollectionRef<Goal>().GetPath(),

@@ -4,7 +4,6 @@ using Obvodor.Views.Controls;
 using System.Linq;
 using Xamarin.Forms;
 
-using Button = Obvodor.Framework.Generic.UI.Button;
 
 namespace Obvodor.Views
 {
@@ -40,7 +39,7 @@ namespace Obvodor.Views
 
 		private void AllPrayersButton_Clicked(object sender, System.EventArgs e)
 		{
-			Navigation.PushAsync(new Prayers.PrayersPage(user: false));
+			Navigation.PushAsync(new Prayers.PrayersPage(forPrayerReaction: false));
 		}
 
 		protected override void OnAppearing()

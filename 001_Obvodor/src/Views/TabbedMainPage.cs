@@ -1,6 +1,5 @@
 using Obvodor.Database;
 using Obvodor.Framework;
-using Obvodor.Framework.Generic;
 using Obvodor.Resources;
 using Obvodor.Views.Components;
 using Obvodor.Views.Users;
@@ -76,7 +75,7 @@ namespace Obvodor.Views
 			{
 				if (!string.IsNullOrWhiteSpace(UserPrefs.StickyDeepLink))
 				{
-					await App.OnDeepLinkRequestReceived(UserPrefs.StickyDeepLink);
+					App.OnDeepLinkRequestReceived(UserPrefs.StickyDeepLink);
 				}
 			}
 		}
@@ -143,7 +142,7 @@ namespace Obvodor.Views
 			// updated.
 			Device.BeginInvokeOnMainThread(new Action(async () =>
 			{
-				var storage = Google.Firebase.Storage;
+				var storage = Framework.Google.Firebase.Storage;
 				for (var i = 0; i < DatabasesToBeValidated.Count; i++)
 				{
 					var db = DatabasesToBeValidated[i];

@@ -1,6 +1,5 @@
 using Obvodor.Framework.Elasticsearch.Query;
-using Obvodor.Framework.Google.Firebase;
-using Obvodor.Framework.Google.Firebase.Auth;
+using static Obvodor.Framework.Google.Firebase;
 using Mivitor.Xampfire.Firestore.Models;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using System.Threading.Tasks;
@@ -33,7 +32,7 @@ namespace Obvodor.Framework.Elasticsearch
                 var model = new Search<BaseQuery, U>
                 {
                     Id = id,
-                    UserId = CurrentUser.Uid,
+                    UserId = Auth.CurrentUser.Uid,
                     Request = new Search<BaseQuery, U>.SearchRequest
                     {
                         Index = index,
@@ -44,7 +43,7 @@ namespace Obvodor.Framework.Elasticsearch
                 };
                 // The document id is generated before the background task starts, so the request
                 // is written under that id.
-                var docRef = await handle.AddAsync(model);
+                var docRef = await handle.AddAsync(ref model);
                 // Declared before assignment so the callback can call it to detach the listener it
                 // belongs to.
                 System.Action listener = null;
@@ -85,7 +84,7 @@ namespace Obvodor.Framework.Elasticsearch
                 var model = new Search<T, U>
                 {
                     Id = id,
-                    UserId = CurrentUser.Uid,
+                    UserId = Auth.CurrentUser.Uid,
                     Request = new Search<T, U>.SearchRequest
                     {
                         Index = index,
@@ -93,7 +92,7 @@ namespace Obvodor.Framework.Elasticsearch
                         Body = body
                     }
                 };
-                var docRef = await handle.AddAsync(model);
+                var docRef = await handle.AddAsync(ref model);
                 System.Action listener = null;
                 listener = docRef.AddSnapshotListener(snap =>
                 {

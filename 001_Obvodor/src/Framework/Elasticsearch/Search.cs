@@ -26,7 +26,8 @@ namespace Obvodor.Framework.Elasticsearch
         /// </summary>
         public override async Task UpsertAsync(bool overwrite = false)
         {
-            await GetCollectionRef<Search<TQuery, TResponseModel>>().AddAsync(this, overwrite);
+            var model = this;
+            await GetCollectionRef<Search<TQuery, TResponseModel>>().AddAsync(ref model, overwrite);
         }
         
         /// <summary>

@@ -1,7 +1,6 @@
 using Obvodor.Resources;
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using XampFire.Shared.Models;
 
 namespace Obvodor.Models.Bible
 {

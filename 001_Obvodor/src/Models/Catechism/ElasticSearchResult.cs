@@ -2,7 +2,6 @@ using Obvodor.Framework.Elasticsearch;
 using Obvodor.Framework.Elasticsearch.Query;
 using Obvodor.Framework.Google;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
-using Mivitor.Xampfire.Models;
 using System;
 
 namespace Obvodor.Models.Catechism

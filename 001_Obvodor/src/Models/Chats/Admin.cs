@@ -17,7 +17,8 @@ namespace Obvodor.Models.Chats
 
         public override async Task UpsertAsync(bool overwrite = false)
         {
-            var docRef = await GetCollectionRef<Admin>().AddAsync(this, overwrite);
+            var model = this;
+            var docRef = await GetCollectionRef<Admin>().AddAsync(ref model, overwrite);
         }
 
         /// <summary>

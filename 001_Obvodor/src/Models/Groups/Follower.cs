@@ -35,7 +35,7 @@ namespace Obvodor.Models.Groups
         [JsonProperty("isAdmin"), JsonConverter(typeof(BoolConverter))]
         public bool IsAdmin { get; set; }
 
-        [JsonProperty("donorAskedAt"), JsonConverter(typeof(DateTimeConverter))]
+        [JsonProperty("donorAskedAt"), JsonConverter(typeof(Mivitor.Xampfire.Firestore.Models.DateTimeConverter))]
         public DateTime DonorAskedAt { get; set; }
 
         private Dictionary<string, bool> participatedPosts;
@@ -130,7 +130,7 @@ namespace Obvodor.Models.Groups
 
         public Follower(User user, string groupId) : this()
         {
-            SetId(user.Id, Firebase.Firestore.GetCollection<Group>()
+            SetId<Follower>(user.Id, Firebase.Firestore.GetCollection<Group>()
                 .GetDocument(groupId)
                 .GetCollection<Follower>().GetPath());
             Username = user.FullName;
@@ -141,7 +141,7 @@ namespace Obvodor.Models.Groups
         {
             // The user's id becomes the document id under this group, so each user has at most one
             // follower record per group.
-            SetId(user.Id, group.GetSubcollectionRef<Follower>().GetPath());
+            SetId<Follower>(user.Id, group.GetSubcollectionRef<Follower>().GetPath());
             Username = user.FullName;
             Thumbnail = user.Thumbnail;
         }

@@ -6,8 +6,6 @@ using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using Mivitor.Xampfire.Firestore.Models;
 using Newtonsoft.Json;
 using Xamarin.Forms.Internals;
-using Mivitor.Xampfire.Helpers;
-using Mivitor.Xampfire.Extensions;
 using Obvodor.ViewModels;
 using Obvodor.Framework.Google;
 
@@ -30,7 +28,8 @@ namespace Obvodor.Models.Groups
             // the parameterless constructor.
             if (Id != null && DocRefPath != null)
             {
-                var docRef = await GetCollectionRef<Participant>().AddAsync(this, overwrite);
+                var model = this;
+                var docRef = await GetCollectionRef<Participant>().AddAsync(ref model, overwrite);
             }
         }
 

@@ -189,7 +189,8 @@ namespace Obvodor.Models.Groups
 
         public override async Task UpsertAsync(bool overwrite = false)
         {
-            var docRef = await GetCollectionRef<Post>().AddAsync(this, overwrite);
+            var model = this;
+            var docRef = await GetCollectionRef<Post>().AddAsync(ref model, overwrite);
         }
 
         public async Task DeleteAsync()

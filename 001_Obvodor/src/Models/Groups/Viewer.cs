@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Obvodor.ViewModels;
-using Mivitor.Xampfire.Extensions;
 using Mivitor.Xampfire.Firestore.Models;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using Newtonsoft.Json;
@@ -42,7 +41,8 @@ namespace Obvodor.Models.Groups
 
         public override async Task UpsertAsync(bool overwrite = false)
         {
-            var docRef = await GetCollectionRef<Viewer>().AddAsync(this, overwrite);
+            var model = this;
+            var docRef = await GetCollectionRef<Viewer>().AddAsync(ref model, overwrite);
         }
 
         string IUserStub.Id => Id;

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
 using Obvodor.Framework;
@@ -77,5 +78,11 @@ namespace Obvodor.Models.Lentfit
         /// </summary>
         [JsonProperty("sections")]
         public Dictionary<string, Section> Sections {get; set; }
+
+        public override async Task UpsertAsync(bool overwrite = false)
+        {
+            var model = this;
+            await GetCollectionRef<LentfitDay>().AddAsync(ref model, overwrite);
+        }
     }
 }

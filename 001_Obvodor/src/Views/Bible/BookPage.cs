@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using Obvodor.Common;
 using Obvodor.Views.Components;
 using Obvodor.Models;
 using Xamarin.Forms;
@@ -14,10 +13,6 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Obvodor.Injections;
 using Obvodor.Framework;
 using Obvodor.Framework.Google;
-using Rg.Plugins.Popup.Extensions;
-using Obvodor.Views.Popups;
-using Obvodor.Models.Parishes;
-using Obvodor.Framework.Parsers;
 
 namespace Obvodor.Views.Bible
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Obvodor.Common;
 using Obvodor.Extensions;
 using Obvodor.Framework;
 using Obvodor.Injections;

@@ -1,5 +1,4 @@
 using System;
-using Mivitor.Xampfire.Firestore.Interfaces;
 using System.Text.RegularExpressions;
 using System.Web;
 
@@ -53,7 +52,7 @@ namespace Obvodor.Views.Catechism
                 Placeholder = Framework.i18n.CatechismSearchPlaceholder
             };
 
-            SearchViewModel = new Mivitor.Xampfire.Firestore.ViewModels.DocumentViewModel<ElasticSearchResult>(Framework.Google.Firebase.Firestore);
+            SearchViewModel = new Mivitor.Xampfire.Firestore.ViewModels.DocumentViewModel<ElasticSearchResult>(Framework.Google.Firebase.Firestore, documentId: null);
             // Fires whenever the watched search document changes; results are shown only once they
             // are present, then listening stops so later updates do not replace them.
             SearchViewModel.Updated += (_, e) => 

@@ -14,7 +14,6 @@ using Obvodor.Models.Catechism;
 using Obvodor.Views.Components;
 using Obvodor.Views.CustomRenderers;
 using Obvodor.Views.ValueConverters;
-using Obvodor.Framework.UI;
 
 namespace Obvodor.Views.Catechism
 {
@@ -23,8 +22,8 @@ namespace Obvodor.Views.Catechism
         private const string SearchDomain = "http://ccc.scborromeo.org.master.com";
         private const string EnSearchPath = "http://ccc.scborromeo.org.master.com/texis/master/search/?s=SS&q=";
 
-        public SearchBar SearchBar;
-        public ListView ResultsList;
+        public Xamarin.Forms.SearchBar SearchBar;
+        public Xamarin.Forms.ListView ResultsList;
         public ObservableCollection<SearchResult> Results;
         private int EnteredParagraph;
 
@@ -87,14 +86,14 @@ namespace Obvodor.Views.Catechism
 
             Results = new ObservableCollection<SearchResult>();
 
-            ResultsList = new ListView
+            ResultsList = new Xamarin.Forms.ListView
             {
                 ItemsSource = Results,
                 ItemTemplate = new DataTemplate(typeof(SearchResultCell)),
                 HasUnevenRows = true
             };
 
-            SearchBar = new SearchBar
+            SearchBar = new Xamarin.Forms.SearchBar
             {
                 Placeholder = Framework.i18n.CatechismSearchPlaceholder
             };

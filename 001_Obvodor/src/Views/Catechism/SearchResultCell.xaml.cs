@@ -39,7 +39,7 @@ namespace Obvodor.Views.Catechism
             // The paragraph subtitle is hidden for custom-title rows, which already name the
             // paragraph in their title.
             SubtitleLabel.SetBinding(Label.TextProperty, "Paragraph", stringFormat: "Paragraph #{0}");
-            SubtitleLabel.SetBinding(IsVisibleProperty, "CustomTitle", converter: new MutateConverter<string, bool>(s => s == null));
+            SubtitleLabel.SetBinding(VisualElement.IsVisibleProperty, "CustomTitle", converter: new MutateConverter<string, bool>(s => s == null));
 
             View = new StackLayout
             {

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
-using Mivitor.Xampfire.Firestore.Interfaces;
 using Mivitor.Xampfire.Firestore.ViewModels;
 
 using Obvodor.Framework;
@@ -21,7 +20,7 @@ namespace Obvodor.Views.Catechism
     public class TableOfContentsPage : Views.CustomRenderers.SearchablePage
     {
         public ObservableCollection<SearchResult> Results;
-        private ListView TocList { get; set; }
+        private Xamarin.Forms.ListView TocList { get; set; }
         protected override string AppActivity => "catechism";
         protected override Models.PrayResource CurrentResource => new Models.PrayResource.Catechism();
 
@@ -35,9 +34,9 @@ namespace Obvodor.Views.Catechism
 
             Title = Framework.i18n.Catechism;
             Analytics.TrackEvent("catechism_opened");
-            NavigationPage.SetBackButtonTitle(this, Framework.i18n.Back);
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Framework.i18n.Back);
 
-            TocList = new ListView
+            TocList = new Xamarin.Forms.ListView
             {
                 HasUnevenRows = true,
                 ItemsSource = Models.Catechism.Catechism.Entries,
@@ -79,7 +78,7 @@ namespace Obvodor.Views.Catechism
                 }
             };
 
-            SearchViewModel = new Mivitor.Xampfire.Firestore.ViewModels.DocumentViewModel<ElasticSearchResult>(Framework.Google.Firebase.Firestore);
+            SearchViewModel = new Mivitor.Xampfire.Firestore.ViewModels.DocumentViewModel<ElasticSearchResult>(Framework.Google.Firebase.Firestore, documentId: null);
             SearchViewModel.Updated += (_, e) => 
             {
                 // A null result set means the query is still pending; an empty one means no hits.
@@ -112,7 +111,7 @@ namespace Obvodor.Views.Catechism
         private void OpenPage(string path, string query = null)
         {
             // The Spanish edition uses the intratext web page, which takes no highlight query.
-            Page pg = App.CurrentLanguage == "es" ? (Page)new EsWebContentPage(path) : (Page)new WebContentPage(path, query);
+            Xamarin.Forms.Page pg = App.CurrentLanguage == "es" ? (Xamarin.Forms.Page)new EsWebContentPage(path) : (Xamarin.Forms.Page)new WebContentPage(path, query);
             Navigation.PushAsync(pg);
         }
 

@@ -1,4 +1,3 @@
-using Obvodor.Framework.UI;
 using Obvodor.Views.ValueConverters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -228,7 +228,7 @@ namespace Obvodor.Views.Catechism
                     var middle = match.Groups[2].Value;
                     var after = match.Groups[3].Value;
 
-                    var tags = TagIndex.ParseTags(middle, bibleReferencesOnly: true);
+                    var tags = TagIndex.ParseTags(middle, allowUrls: false);
 
                     tags.Reverse(); 
 

@@ -12,7 +12,6 @@ using System;
 using Xamarin.Forms;
 using Maths = System.Math;
 using Xamarin.Forms.Xaml;
-using Rg.Plugins.Popup.Animations.Base;
 
 namespace Obvodor.Views.Chats
 {
@@ -35,9 +34,9 @@ namespace Obvodor.Views.Chats
                 HeightRequest = 150
             };
 
-            prayRequestButton.TitleLabel.SetDynamicResource(Label.TextColorProperty, nameof(App.Styles.SecondaryTextColor));
-            prayRequestButton.Button.SetDynamicResource(BackgroundColorProperty, nameof(App.Styles.SecondaryBackgroundColor));
-            prayRequestButton.Button.SetDynamicResource(Button.TextColorProperty, nameof(App.Styles.SecondaryTextColor));
+            prayRequestButton.TitleLabel.SetDynamicResource(Label.TextColorProperty, nameof(Constants.Colors.SecondaryTextColor));
+            prayRequestButton.Button.SetDynamicResource(BackgroundColorProperty, nameof(Constants.Colors.SecondaryBackgroundColor));
+            prayRequestButton.Button.SetDynamicResource(Button.TextColorProperty, nameof(Constants.Colors.SecondaryTextColor));
 
             Animation = new MoveAnimation(MoveAnimationOptions.Bottom, MoveAnimationOptions.Bottom)
             {
@@ -57,7 +56,7 @@ namespace Obvodor.Views.Chats
             await PopupNavigation.Instance.PopAllAsync();
 
             var picker = new PrayerRequestPicker(ParentModel);
-            picker.BorderFrame.SetDynamicResource(BackgroundColorProperty, nameof(App.Styles.SecondaryBackgroundColor));
+            picker.BorderFrame.SetDynamicResource(BackgroundColorProperty, nameof(Constants.Colors.SecondaryBackgroundColor));
             picker.BorderFrame.Padding = 0;
             picker.BorderFrame.VerticalOptions = LayoutOptions.End;
 

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Obvodor.Models.Groups;
-using XampFire.Localization;
 
 namespace Obvodor.Views.Chats
 {

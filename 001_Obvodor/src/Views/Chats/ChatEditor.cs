@@ -146,7 +146,7 @@ namespace Obvodor.Views.Chats
                 TextColor = Constants.Colors.Red,
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
-            LeaveButton.SetDynamicResource(BackgroundColorProperty, nameof(App.Styles.InboundChatBubbleColor));
+            LeaveButton.SetDynamicResource(BackgroundColorProperty, nameof(Constants.Colors.InboundChatBubbleColor));
 
             MainLayout.Children.Add(LeaveButton);
             LeaveButton.Clicked += LeaveButton_Clicked;

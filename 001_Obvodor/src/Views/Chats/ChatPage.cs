@@ -53,7 +53,7 @@ namespace Obvodor.Views.Chats
           // listeners point at an existing document.
           if (ThisChat.IsNew)
           {
-            ThisChat.SetId(Google.Firebase.Firestore.GenerateUid());
+            ThisChat.SetId<Chat>(Framework.Google.Firebase.Firestore.GenerateUid());
             await ThisChat.UpsertAsync();
             Prepare(ThisChat.Id);
           }
@@ -66,7 +66,7 @@ namespace Obvodor.Views.Chats
           };
           // The id is generated on the device so the message can be shown and scrolled to before
           // the save finishes.
-          msg.SetId(Google.Firebase.Firestore.GenerateUid(), ThisChat.GetSubcollectionRef<Message>().GetPath());
+          msg.SetId<Message>(Framework.Google.Firebase.Firestore.GenerateUid(), ThisChat.GetSubcollectionRef<Message>().GetPath());
 
           // Added locally at once; the listener may later report the same document as Added.
           ViewModel.Items.Add(msg);
@@ -126,13 +126,13 @@ namespace Obvodor.Views.Chats
 
       // Listens to the chat document itself so title, menu visibility, banner and write access
       // follow remote changes.
-      ParentViewModel = new DocumentViewModel<Chat>(Google.Firebase.Firestore, chatId);
+      ParentViewModel = new DocumentViewModel<Chat>(Framework.Google.Firebase.Firestore, chatId);
       ParentViewModel.Updated += ParentViewModel_Updated;
       ParentViewModel.StartListening();
 
-      Init(new CollectionViewModel<Message>(Google.Firebase.Firestore)
+      Init(new CollectionViewModel<Message>(Framework.Google.Firebase.Firestore)
       {
-        ExplicitPath = Google.Firebase.Firestore.GetCollection<Chat>().GetDocument(chatId).GetCollection<Message>().GetPath(),
+        ExplicitPath = Framework.Google.Firebase.Firestore.GetCollection<Chat>().GetDocument(chatId).GetCollection<Message>().GetPath(),
         OrderBy = nameof(Message.CreatedAt),
         OrderByDescending = true,
         ReverseListOrder = true

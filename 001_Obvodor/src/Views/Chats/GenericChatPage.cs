@@ -172,7 +172,7 @@ namespace Obvodor.Views.Chats
 
       ViewModel.Updated += ViewModel_ItemsInit;
       BindingContext = ViewModel;
-      SetBinding(IsLoadingProperty, nameof(ViewModel.IsFetchingPage));
+      this.SetBinding(IsLoadingProperty, nameof(ViewModel.IsFetchingPage));
     }
 
     #endregion

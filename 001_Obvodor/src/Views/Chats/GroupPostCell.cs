@@ -148,15 +148,15 @@ namespace Obvodor.Views.Chats
         }
 
         /// <summary>
-        /// Any behavior other than NoLinks gives a LinkableLabel, which allows plain URLs only
-        /// under DeepLinksAndUrls. NoLinks gives a plain label that truncates to one tail-clipped
+        /// Any behavior other than None gives a LinkableLabel, which allows plain URLs only
+        /// under DeepLinksAndUrls. None gives a plain label that truncates to one tail-clipped
         /// line.
         /// </summary>
         View MakeContentLabel()
         {
             var fontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
 
-            if (LinkBehavior != GroupPostCellLinkBehavior.NoLinks)
+            if (LinkBehavior != GroupPostCellLinkBehavior.None)
             {
                 return new LinkableLabel
                 {
@@ -214,8 +214,8 @@ namespace Obvodor.Views.Chats
             // included, shows them.
             var contentConverter = new MutateConverter<string, bool>(t => t != "Link");
 
-            ContentContainer.SetBinding(IsVisibleProperty, "Type", converter: contentConverter);
-            CommentsInfoLayout.SetBinding(IsVisibleProperty, "Type", converter: contentConverter);
+            ContentContainer.SetBinding(VisualElement.IsVisibleProperty, "Type", converter: contentConverter);
+            CommentsInfoLayout.SetBinding(VisualElement.IsVisibleProperty, "Type", converter: contentConverter);
 
             // Timestamp and comment bindings are optional. A null or empty path leaves that label
             // unbound.

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Obvodor.Models.Types;
 using Obvodor.Views.CustomRenderers;
-using Rg.Plugins.Popup.Extensions;
 
 namespace Obvodor.Views.Chats
 {

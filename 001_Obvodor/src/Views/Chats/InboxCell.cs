@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using Constants;
+using static Obvodor.Constants;
 using Xamarin.Forms;
 using Obvodor.Models.Chats;
-using Obvodor.Models.Users;
-using Obvodor.Views.CustomRenderers.Canvas;
 using Obvodor.Views.Controls;
 using Obvodor.Views.ValueConverters;
 
@@ -41,7 +39,7 @@ namespace Obvodor.Views.Chats
             UnreadFrame.SetDynamicResource(VisualElement.BackgroundColorProperty, "HighlightColor");
             // The badge is shown only when UnreadCount is above zero, so a zero count never shows
             // an empty pill.
-            UnreadFrame.SetBinding(IsVisibleProperty, "UnreadCount", converter: new MutateConverter<int, bool>(c => c > 0));
+            UnreadFrame.SetBinding(VisualElement.IsVisibleProperty, "UnreadCount", converter: new MutateConverter<int, bool>(c => c > 0));
 
             // Long chat names are truncated instead of wrapping, so the row fits the list's fixed
             // 65 row height.
@@ -83,7 +81,7 @@ namespace Obvodor.Views.Chats
             av.Children.Add(Icon, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
             av.Children.Add(ThumbnailImage, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
 
-            ThumbnailImage.SetBinding(IsVisibleProperty, "ThumbUrl", converter: new MutateConverter<string, bool>(s => !string.IsNullOrWhiteSpace(s)));
+            ThumbnailImage.SetBinding(VisualElement.IsVisibleProperty, "ThumbUrl", converter: new MutateConverter<string, bool>(s => !string.IsNullOrWhiteSpace(s)));
 
             CellGrid.Children.Add(av, 0, 0);
         }

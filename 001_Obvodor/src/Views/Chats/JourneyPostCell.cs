@@ -12,7 +12,7 @@ using Obvodor.Views.Controls;
 using Obvodor.Views.Groups;
 using Obvodor.Extensions;
 using Obvodor.Framework;
-using Obvodor.Framework.Google.Firebase;
+using static Obvodor.Framework.Google.Firebase;
 using Obvodor.Resources;
 using Obvodor.Views.ValueConverters;
 
@@ -55,7 +55,7 @@ namespace Obvodor.Views.Chats
 				HorizontalOptions = LayoutOptions.End,
 				HorizontalTextAlignment = TextAlignment.End
 			};
-			CommentsLabel.SetDynamicResource(Label.TextColorProperty, nameof(LightTheme.FadedTextColor));
+			CommentsLabel.SetDynamicResource(Label.TextColorProperty, nameof(Constants.Colors.FadedTextColor));
 
 			Thumbnail = new ImageCircle
 			{
@@ -110,7 +110,7 @@ namespace Obvodor.Views.Chats
 			PostGrid.Children.Add(commentCountLayout, 1, 1);
 
 			var borderLine = new BoxView{ HeightRequest = 1 };
-			borderLine.SetDynamicResource(VisualElement.BackgroundColorProperty, nameof(App.LightTheme.InboundChatBubbleColor));
+			borderLine.SetDynamicResource(VisualElement.BackgroundColorProperty, nameof(Constants.Colors.InboundChatBubbleColor));
 
 			ContentLayout = new StackLayout
 			{
@@ -155,7 +155,7 @@ namespace Obvodor.Views.Chats
 				return ThisPost?.CanParticipate == true && participatedPosts.ContainsKey(ThisPost.Id);
 			});
 
-			CompletionBadge.SetBinding(IsVisibleProperty, $"{nameof(App.State.CurrentGroupFollower)}.{nameof(GroupFollower.ParticipatedPosts)}", converter: completionBadgeConverter);
+			CompletionBadge.SetBinding(VisualElement.IsVisibleProperty, $"{nameof(App.State.CurrentGroupFollower)}.{nameof(Follower.ParticipatedPosts)}", converter: completionBadgeConverter);
 			ContentLabel.SetBinding(Label.TextProperty, nameof(Post.JourneySubtitle));
 
 			// Singular only for exactly one: 1 gives "1 Comment", while 0 and 2 give "0 Comments"

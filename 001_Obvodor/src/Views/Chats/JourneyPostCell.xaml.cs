@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 using Obvodor.Views.CustomRenderers;
 using Obvodor.Models.Types;
 using Xamarin.Essentials;
-using Rg.Plugins.Popup.Extensions;
 
 namespace Obvodor.Views.Chats
 {

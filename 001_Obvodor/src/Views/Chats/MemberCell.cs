@@ -31,7 +31,7 @@ namespace Obvodor.Views.Chats
 
 			// Bindings are set once here and resolve against whatever Follower the list assigns as
 			// binding context.
-			AdminIcon.SetBinding(IsVisibleProperty, nameof(Follower.IsAdmin));
+			AdminIcon.SetBinding(VisualElement.IsVisibleProperty, nameof(Follower.IsAdmin));
 
 			CellGrid = new Grid { Padding = new Thickness(5, 10) };
 			CellGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;
-using Rg.Plugins.Popup.Interfaces.Animations;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 
@@ -14,7 +13,7 @@ using Obvodor.Models.Groups;
 using Obvodor.Extensions;
 using Obvodor.Models;
 using Obvodor.Framework;
-using Obvodor.Framework.Google.Firebase;
+using static Obvodor.Framework.Google.Firebase;
 
 namespace Obvodor.Views.Chats
 {

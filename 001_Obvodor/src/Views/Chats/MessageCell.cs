@@ -395,11 +395,11 @@ namespace Obvodor.Views.Chats
             {
                 if (type == "Intention")
                 {
-                    await App.CurrentPage.Navigation.PushAsync(new PrayerActivityPage(this.ThisMessage, filtered: false));
+                    await App.CurrentPage.Navigation.PushAsync(new PrayerActivityPage(this.ThisMessage, fetchMessage: false));
                 }
                 else
                 {
-                    await App.CurrentPage.Navigation.PushAsync(new ReactionActivityPage(this.ThisMessage, filtered: false));
+                    await App.CurrentPage.Navigation.PushAsync(new ReactionActivityPage(this.ThisMessage, refresh: false));
                 }
             }
             else if (action == i18n.Delete)

@@ -1,11 +1,9 @@
 using System;
 using Xamarin.Forms;
 using Obvodor.Views.Controls;
-using Obvodor.BusinessLogic;
 using Obvodor.Models;
 using Lottie.Forms;
 using Obvodor.Framework;
-using Obvodor.Views.AuthPages;
 using Obvodor.Resources;
 using Rg.Plugins.Popup.Services;
 using Mivitor.Xampfire.Firestore.Models;

@@ -5,7 +5,6 @@ using Obvodor.Models.Chats;
 using Obvodor.Resources;
 using Obvodor.Views.Components;
 using Obvodor.Views.Controls;
-using Obvodor.Views.AuthPages;
 using Mivitor.Xampfire.Firestore.Models;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -92,10 +91,10 @@ namespace Obvodor.Views.Chats
                     new ColumnDefinition{ Width = new GridLength(1, GridUnitType.Star)}
                 }
             };
-            grid.Children.Add(ourFatherTile, columnIndex: 0, rowIndex: 0);
-            grid.Children.Add(hailMaryTile,  columnIndex: 1, rowIndex: 0);
-            grid.Children.Add(gloryBeTile,  columnIndex: 0, rowIndex: 1);
-            grid.Children.Add(otherTile,     columnIndex: 1, rowIndex: 1);
+            grid.Children.Add(ourFatherTile, left: 0, top: 0);
+            grid.Children.Add(hailMaryTile,  left: 1, top: 0);
+            grid.Children.Add(gloryBeTile,  left: 0, top: 1);
+            grid.Children.Add(otherTile,     left: 1, top: 1);
 
             var label = new Label
             {

@@ -118,7 +118,7 @@ namespace Obvodor.Views.Chats
                 Request = message.Content,
                 CreatedAt = message.CreatedAt,
             };
-            ThisIntention.SetId(message.Id);
+            ThisIntention.SetId<Intention>(message.Id);
 
             PinIntention();
         }

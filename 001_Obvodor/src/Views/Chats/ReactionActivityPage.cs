@@ -23,7 +23,7 @@ namespace Obvodor.Views.Chats
         {
             Title = i18n.Reactions;
             ThisMessage = message;
-            ViewModel = new CollectionViewModel<Reaction>(Google.Firebase.Firestore)
+            ViewModel = new CollectionViewModel<Reaction>(Framework.Google.Firebase.Firestore)
             {
                 ExplicitPath = message.GetSubcollectionRef<Reaction>().GetPath(),
                 OrderBy = nameof(Reaction.CreatedAt),
@@ -61,7 +61,7 @@ namespace Obvodor.Views.Chats
         /// </summary>
         async void Refresh()
         {
-            var view = await Google.Firebase.Firestore.GetDocument<Message>(ThisMessage.DocRefPath).GetAsync();
+            var view = await Framework.Google.Firebase.Firestore.GetDocument<Message>(ThisMessage.DocRefPath).GetAsync();
             ThisMessage = view.ModelFromData();
             PinMessage();
         }

@@ -27,8 +27,8 @@ namespace Obvodor.Views.Components
                 Padding = 8,
                 Margin = 0
             };
-            AutocompleteTitle.SetDynamicResource(VisualElement.BackgroundColorProperty, nameof(GenericResourceDictionary.HighlightColor));
-            AutocompleteTitle.SetDynamicResource(Label.TextColorProperty, nameof(GenericResourceDictionary.HighlightTextColor));
+            AutocompleteTitle.SetDynamicResource(VisualElement.BackgroundColorProperty, nameof(Constants.Colors.HighlightColor));
+            AutocompleteTitle.SetDynamicResource(Label.TextColorProperty, nameof(Constants.Colors.HighlightTextColor));
 
             // AutocompleteListView
             var AutocompleteListView = new ListView
@@ -57,7 +57,7 @@ namespace Obvodor.Views.Components
                 CornerRadius = 8,
             };
 
-            AutocompleteFrame.SetDynamicResource(Frame.BorderColorProperty, nameof(GenericResourceDictionary.SecondaryTextColor));
+            AutocompleteFrame.SetDynamicResource(Frame.BorderColorProperty, nameof(Constants.Colors.SecondaryTextColor));
         }
 
         /// <summary>

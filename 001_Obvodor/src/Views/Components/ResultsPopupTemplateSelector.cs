@@ -43,9 +43,9 @@ namespace Obvodor.Views.Components
         {
             public AutocompleteCell()
             {
-                SetDynamicResource(VisualElement.BackgroundColorProperty, nameof(GenericResourceDictionary.SecondaryBackgroundColor));
-                SetDynamicResource(TextColorProperty, nameof(GenericResourceDictionary.SecondaryTextColor));
-                SetDynamicResource(DetailColorProperty, nameof(GenericResourceDictionary.FadedTextColor));
+                SetDynamicResource(VisualElement.BackgroundColorProperty, nameof(Constants.Colors.SecondaryBackgroundColor));
+                SetDynamicResource(TextColorProperty, nameof(Constants.Colors.SecondaryTextColor));
+                SetDynamicResource(DetailColorProperty, nameof(Constants.Colors.FadedTextColor));
             }
         }
     }

@@ -75,7 +75,7 @@ namespace Obvodor.Views.Components
                     Padding = 0,
                     Content = label,
                 };
-                circle.SetDynamicResource(Frame.BorderColorProperty, nameof(App.Styles.TertiaryColor));
+                circle.SetDynamicResource(Frame.BorderColorProperty, nameof(Constants.Colors.TertiaryColor));
 
                 if (i == middleIndex)
                 {

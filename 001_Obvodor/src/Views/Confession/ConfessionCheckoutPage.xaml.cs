@@ -33,7 +33,7 @@ namespace Obvodor.Views.Confession
             InitializeComponent();
 
             Title = i18n.InTheConfessional;
-            var navBar = new ModalNavBar(i18n.Cancel, Title);
+            var navBar = new ModalNavBar(i18n.Cancel, Title, null);
             navBar.LeftButton.Clicked += (sender, e) =>
             {
                 Navigation.PopModalAsync();

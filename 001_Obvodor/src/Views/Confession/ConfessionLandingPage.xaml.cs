@@ -97,8 +97,8 @@ namespace Obvodor.Views.Confession
                 Margin = new Thickness(70, 0),
             };
 
-            introButtonLayout.SetDynamicResource(BackgroundColorProperty, nameof(GenericResourceDictionary.SecondaryButtonColor));
-            introButtonLayout.TextLabel.SetDynamicResource(Label.TextColorProperty, nameof(GenericResourceDictionary.SecondaryTextColor));
+            introButtonLayout.SetDynamicResource(BackgroundColorProperty, nameof(Constants.Colors.SecondaryButtonColor));
+            introButtonLayout.TextLabel.SetDynamicResource(Label.TextColorProperty, nameof(Constants.Colors.SecondaryTextColor));
 
             InnerIntroLayout.Children.Add(introButtonLayout);
 
@@ -111,10 +111,10 @@ namespace Obvodor.Views.Confession
                 HorizontalOptions = LayoutOptions.FillAndExpand,
             };
 
-            notesButton.SetDynamicResource(BackgroundColorProperty, nameof(GenericResourceDictionary.PrimaryBackgroundColor));
-            notesButton.TextLabel.SetDynamicResource(Label.TextColorProperty, nameof(GenericResourceDictionary.SecondaryTextColor));
-            notesButton.IconLabel.SetDynamicResource(Label.TextColorProperty, nameof(GenericResourceDictionary.SecondaryTextColor));
-            notesButton.SetDynamicResource(Frame.BorderColorProperty, nameof(GenericResourceDictionary.FadedTextColor));
+            notesButton.SetDynamicResource(BackgroundColorProperty, nameof(Constants.Colors.PrimaryBackgroundColor));
+            notesButton.TextLabel.SetDynamicResource(Label.TextColorProperty, nameof(Constants.Colors.SecondaryTextColor));
+            notesButton.IconLabel.SetDynamicResource(Label.TextColorProperty, nameof(Constants.Colors.SecondaryTextColor));
+            notesButton.SetDynamicResource(Frame.BorderColorProperty, nameof(Constants.Colors.FadedTextColor));
 
             ButtonsLayout.Children.Add(notesButton);
 
@@ -130,7 +130,7 @@ namespace Obvodor.Views.Confession
             };
 
             confessBtn.SetDynamicResource(BackgroundColorProperty, "TertiaryButtonColor");
-            confessBtn.TextLabel.SetDynamicResource(Label.TextColorProperty, nameof(GenericResourceDictionary.PrimaryBackgroundColor));
+            confessBtn.TextLabel.SetDynamicResource(Label.TextColorProperty, nameof(Constants.Colors.PrimaryBackgroundColor));
 
             confessBtn.BindingContext = UserPrefs.Confession;
             // Android shows the label in upper case, so the format string is upper-cased there to
@@ -165,7 +165,7 @@ namespace Obvodor.Views.Confession
             ExaminationListView.BindingContext = UserPrefs.Confession;
             // The list and the intro are bound to the same flag, with the list inverted, so
             // exactly one of them is visible.
-            ExaminationListView.SetBinding(IsVisibleProperty, nameof(UserPrefs.Confession.IsIntroVisible), BindingMode.Default, new InverseConverter());
+            ExaminationListView.SetBinding(IsVisibleProperty, nameof(UserPrefs.Confession.IsIntroVisible), BindingMode.Default, new MutateConverter<bool, bool>(b => !b));
 
             // Falls back to the "select an examination" text when the id matches no examination.
             var examinationIdConverter = new MutateConverter<string, string>(id =>

@@ -210,7 +210,7 @@ namespace Obvodor.Views.CustomRenderers
 
 		public void UpdateTags()
 		{
-			Tags = TagIndex.ParseTags(this.Text, AllowUrls, detectClosedTags: true, customLinks: this.CustomLinks, language: Language);
+			Tags = TagIndex.ParseTags(this.Text, AllowUrls, allowGlobalDeeplinks: true, customLinks: this.CustomLinks, lang: Language);
         }
 
 		/// <summary>

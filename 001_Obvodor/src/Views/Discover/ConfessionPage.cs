@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mivitor.Xampfire.Firestore.Models.Wrappers;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using Obvodor.Framework;
 using Obvodor.Models;
@@ -9,9 +8,6 @@ using Obvodor.Models.Groups;
 using Obvodor.Views.Components;
 using Xamarin.Forms;
 using Mivitor.Xampfire.Firestore.Models;
-using Mivitor.Xampfire.Injections.Firebase.Firestore.Exceptions;
-using Obvodor.Models.Firestore;
-using Obvodor.Views.Chat;
 using Obvodor.Framework.Google;
 using Obvodor.Framework.Google.Response;
 using Obvodor.Views.Controls;

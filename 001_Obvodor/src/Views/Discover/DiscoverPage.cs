@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Essentials;
 
 using Obvodor.Views.Components;
-using Obvodor.Models.Firestore;
 using Obvodor.Views.Controls;
 using Obvodor.Framework;
 using Obvodor.Resources;

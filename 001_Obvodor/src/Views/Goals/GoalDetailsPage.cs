@@ -18,12 +18,12 @@ namespace Obvodor.Views.Goals
 
 		private Goal ThisGoal { get; set; }
 
-		private Entry TitleEntry { get; set; }
+		private Xamarin.Forms.Entry TitleEntry { get; set; }
 		private Picker TypePicker { get; set; }
 		private Picker DataPicker { get; set; }
 		private Picker SubdataPicker { get; set; }
 		private TimePicker TimePicker { get; set; }
-		private Button RemoveButton { get; set; }
+		private Xamarin.Forms.Button RemoveButton { get; set; }
 		private HintEditor RichEditor { get; set; }
 
 		public GoalDetailsPage(string goalId) : base(false)
@@ -68,7 +68,7 @@ namespace Obvodor.Views.Goals
 			NavigationPage.SetTitleView(this, navbar);
 
 			// title
-			TitleEntry = new Entry { Text = goal.Title, Keyboard = Keyboard.Create(KeyboardFlags.All) };
+			TitleEntry = new Xamarin.Forms.Entry { Text = goal.Title, Keyboard = Keyboard.Create(KeyboardFlags.All) };
 
 			// type
 			SubdataPicker = new Picker();
@@ -197,7 +197,7 @@ namespace Obvodor.Views.Goals
 				CornerRadius = 10,
 				BorderColor = Color.FromHex("cccccc"),
 			};
-			frame.SetDynamicResource(BackgroundColorProperty, nameof(Colors.PrimaryBackgroundColor));
+			frame.SetDynamicResource(BackgroundColorProperty, nameof(Constants.Colors.PrimaryBackgroundColor));
 
 
 			// new goal form

@@ -8,7 +8,6 @@ using Obvodor.Framework;
 using Obvodor.Models;
 using Obvodor.Resources;
 using Mivitor.Xampfire.Firestore.Models;
-using Mivitor.Xampfire.Firestore.Models.Wrappers;
 using Obvodor.Views.CustomRenderers;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using Obvodor.Views.Components;

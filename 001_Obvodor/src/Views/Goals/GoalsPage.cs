@@ -22,7 +22,7 @@ namespace Obvodor.Views.Goals
 
         public GoalsPage()
         {
-            var RightButton = new NavBarItem(Resources.FontAwesome.Plus, async () =>
+            var RightButton = new NavBarItem(Obvodor.Resources.FontAwesome.Plus, async () =>
             {
                 // A fresh Goal is opened modally, and the details page shows it with the "new
                 // goal" title.
@@ -36,7 +36,7 @@ namespace Obvodor.Views.Goals
 
             // This lists only active goals from the signed-in user's own subcollection, newest
             // CreatedAt first. Deactivated goals therefore vanish from the list.
-            ViewModel = new CollectionViewModel<Goal>(Google.Firebase.Firestore, new WhereClause("isActive", "==", true))
+            ViewModel = new CollectionViewModel<Goal>(Framework.Google.Firebase.Firestore, new WhereClause("isActive", "==", true))
             {
                 ExplicitPath = App.State.AuthUser.GetSubcollectionRef<Goal>().GetPath(),
                 OrderBy = "CreatedAt",

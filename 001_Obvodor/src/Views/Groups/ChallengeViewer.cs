@@ -73,7 +73,7 @@ namespace Obvodor.Views.Groups
 		public async void FetchGroup(string collectionName, string groupId, string challengeId)
 		{
 			var doc = await Framework.Google.Firebase.Firestore.GetCollection<Group>(collectionName).GetDocument(groupId).GetAsync();
-			Init(doc.ModelFromData<Group>(), challengeId);
+			Init(doc.ModelFromData(), challengeId);
 		}
 
 		void InitViewModels(ICollectionReference<Challenge> challengeColRef, string challengeId)
@@ -188,7 +188,7 @@ namespace Obvodor.Views.Groups
 		{
 			// Deleted documents are skipped; only added or modified messages get the group's
 			// custom links.
-			if (e.ChangeType != DocumentChangeType.Deleted)
+			if (e.ChangeType != DocumentChangeType.Removed)
 			{
 				// make sure that when a message is created or modified, custom tags are included
 				e.Model.CustomLinks = ThisGroup.CustomLinks;
@@ -306,7 +306,7 @@ namespace Obvodor.Views.Groups
 				};
 				// The id is set on the client so the message can be shown in the list before the
 				// write finishes.
-				msg.SetId(Framework.Google.Firebase.Firestore.GenerateUid(), ThisChallenge.GetSubcollectionRef<Message>().GetPath());
+				msg.SetId<Message>(Framework.Google.Firebase.Firestore.GenerateUid(), ThisChallenge.GetSubcollectionRef<Message>().GetPath());
 				MessagesViewModel.Items.Add(msg);
 
 				Framework.Analytics.TrackEvent("challenge_message_sent");

@@ -85,7 +85,7 @@ namespace Obvodor.Views.Groups
 					Type = "Text",
 					Tags = PostEditor.Editor.AllTags
 				};
-				msg.SetId(Framework.Google.Firebase.Firestore.GenerateUid(), ThisGroup.GetSubcollectionRef<Message>().GetPath());
+				msg.SetId<Message>(Framework.Google.Firebase.Firestore.GenerateUid(), ThisGroup.GetSubcollectionRef<Message>().GetPath());
 				ViewModel.Items.Add(msg);
 
 				// Runs on the main thread so the list scrolls after the new item is added.

@@ -31,7 +31,7 @@ namespace Obvodor.Views.Groups
         StackLayout SmallLayout { get; set; }
         string NewImagePath { get; set; }
 
-        public FollowerProfilePage(Group group, string userId, bool showCancel = false) : base(ignoreInternetConnection: false)
+        public FollowerProfilePage(Group group, string userId, bool showCancel = false) : base(false)
         {
             OurGroup = group;
             UserId = userId;
@@ -201,8 +201,8 @@ namespace Obvodor.Views.Groups
 
                 IsLoading = true;
                 // Only the follower record is written here; the account was updated above when the
-                // display changed, hence upsertUser: false.
-                await OurFollower.UpsertAsync(upsertUser: false);
+                // display changed.
+                await OurFollower.UpsertAsync(overwrite: false);
                 // The page is popped only after the upsert completes, so a failed upsert leaves
                 // the user on the page.
                 await Navigation.PopAsync();

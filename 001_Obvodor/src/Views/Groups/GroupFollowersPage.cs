@@ -2,7 +2,6 @@ using Obvodor.Framework;
 using Obvodor.Framework.Google;
 using Obvodor.Models.Groups;
 using Obvodor.Resources;
-using Obvodor.Resources.Styles;
 using Obvodor.Views.Components;
 using Obvodor.Views.Controls;
 using Mivitor.Xampfire.Firestore;
@@ -42,7 +41,7 @@ namespace Obvodor.Views.Groups
         private IconButton ClearButton { get; set; }
 
         // Constructors
-        public GroupFollowersPage(Group group) : base(useActivity: false)
+        public GroupFollowersPage(Group group) : base(false)
         {
             ThisGroup = group;
             Title = i18n.Members;

@@ -2,7 +2,6 @@ using System;
 using Obvodor.Framework;
 using Obvodor.Framework.Google;
 using Obvodor.Models.Groups;
-using Obvodor.Resources.Styles;
 using Obvodor.Views.Components;
 using Obvodor.Views.Controls;
 using Xamarin.Forms;
@@ -21,7 +20,7 @@ namespace Obvodor.Views.Groups
         string NewImagePath;
 
         // Constructors
-        public GroupProfileEditorPage(Group group) : base(useActivity: false)
+        public GroupProfileEditorPage(Group group) : base(false)
         {
             Group = group;
             BindingContext = Group;

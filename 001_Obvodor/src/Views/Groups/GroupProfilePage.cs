@@ -9,7 +9,6 @@ using Obvodor.Resources;
 using Obvodor.Models;
 using Obvodor.Models.Chats;
 using Obvodor.Models.Groups;
-using Obvodor.Models.Users;
 using Obvodor.Views.Controls;
 using Obvodor.Views.Components;
 using Obvodor.Views.Invites;
@@ -60,7 +59,7 @@ namespace Obvodor.Views.Groups
             NavigationPage.SetBackButtonTitle(this, i18n.Back);
 
             GroupId = groupId;
-            ViewModel = new DocumentViewModel<T>(Google.Firebase.Firestore, groupId);
+            ViewModel = new DocumentViewModel<T>(Framework.Google.Firebase.Firestore, groupId);
 
             Init();
             // Runs after Init so the page's view models exist before the group listeners are
@@ -101,9 +100,9 @@ namespace Obvodor.Views.Groups
             BindingContext = ViewModel;
 
             //Create Posts Model
-            PostsCollectionRef = Google.Firebase.Firestore.GetCollection<T>().GetDocument(GroupId).GetCollection<Post>();
+            PostsCollectionRef = Framework.Google.Firebase.Firestore.GetCollection<T>().GetDocument(GroupId).GetCollection<Post>();
             // Only posts whose tabId is "Announcements" are shown, newest first, ten per page.
-            PostsViewModel = new CollectionViewModel<Post>(Google.Firebase.Firestore, new WhereClause("tabId", "==", "Announcements"))
+            PostsViewModel = new CollectionViewModel<Post>(Framework.Google.Firebase.Firestore, new WhereClause("tabId", "==", "Announcements"))
             {
                 ExplicitPath = PostsCollectionRef.GetPath(),
                 OrderBy = "CreatedAt",
@@ -262,7 +261,7 @@ namespace Obvodor.Views.Groups
             else if (chatId != GroupChatModel?.Model?.Id)
             {
                 GroupChatModel?.StopListening();
-                GroupChatModel = new DocumentViewModel<Obvodor.Models.Chats.Chat>(Google.Firebase.Firestore, chatId);
+                GroupChatModel = new DocumentViewModel<Obvodor.Models.Chats.Chat>(Framework.Google.Firebase.Firestore, chatId);
                 GroupChatModel.Updated += (object sender, DocumentViewModel<Obvodor.Models.Chats.Chat>.ModelUpdatedArgs e) =>
                 {
                     App.State.CurrentChat = e.Model;
@@ -353,7 +352,7 @@ namespace Obvodor.Views.Groups
             if (ThisGroup.IsPrivate) {
                 AddMenuItem(new MenuPopup.MenuItem(i18n.MyProfile, () =>
                 {
-                    Navigation.PushAsync(new FollowerProfilePage(ThisGroup, App.State.AuthUser.Id, showAdmins: true));
+                    Navigation.PushAsync(new FollowerProfilePage(ThisGroup, App.State.AuthUser.Id, showCancel: true));
                 }, null, i18n.ProfileDesc));
             }
             // When only admins can invite, the menu item is shown to admins only; otherwise

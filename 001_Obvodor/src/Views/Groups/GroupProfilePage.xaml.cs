@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 using Obvodor.Models.Groups;
 using Obvodor.ViewModels;
 using Rg.Plugins.Popup.Services;
-using Mivitor.Xampfire.Shared;
 using FFImageLoading.Forms;
 using Obvodor.Views.Controls;
 using Obvodor.Views.ValueConverters;

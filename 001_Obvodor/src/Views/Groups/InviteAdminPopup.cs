@@ -30,13 +30,13 @@ namespace Obvodor.Views.Groups
 
         private StackLayout inviteLayout;
 
-        public Group Group { get; set; }
+        public Models.Groups.Group Group { get; set; }
   
         public bool HasSubmitted { get; set; }
 
         public string ShareUrl { get; set; }
 
-        public InviteAdminPopup(Group group) : base(true)
+        public InviteAdminPopup(Models.Groups.Group group) : base(true)
         {
             this.Group = group;
 

@@ -10,13 +10,11 @@ namespace Obvodor.Views.Groups
 	using Obvodor.Framework;
 	using Mivitor.Xampfire.Firestore.Models;
 	using Obvodor.Extensions;
-	using Mivitor.Xampfire.Firestore.Views.ValueConverters;
 	using Obvodor.Views.CustomRenderers;
 	using Rg.Plugins.Popup.Services;
 	using Obvodor.Resources;
 
 	/// <seealso cref="Components.ObvodorPage" />
-	[XamlFilePath("Views/Groups/ModifyTabModal.xaml")]
 	public partial class ModifyTabModal : ObvodorPage
 	{
 		/// <summary>
@@ -82,7 +80,7 @@ namespace Obvodor.Views.Groups
 		/// <value>
 		/// The this group.
 		/// </value>
-		private Group ThisGroup { get; set; }
+		private Models.Groups.Group ThisGroup { get; set; }
 
 		/// <summary>
 		/// The indices
@@ -111,7 +109,7 @@ namespace Obvodor.Views.Groups
 		/// </summary>
 		/// <param name="tab">The tab.</param>
 		/// <param name="thisgroup">The thisgroup.</param>
-		public ModifyTabModal(GroupTab tab, Group thisgroup) : base(false)
+		public ModifyTabModal(GroupTab tab, Models.Groups.Group thisgroup) : base(false)
 		{
 			// Editing works on a clone so cancelling leaves the caller's tab untouched; only Done
 			// hands the edited copy back through Saved.

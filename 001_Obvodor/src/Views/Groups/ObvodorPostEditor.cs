@@ -5,39 +5,20 @@ using Obvodor.Extensions;
 using Obvodor.Framework;
 using Obvodor.Models;
 using Obvodor.Models.Groups;
-using Obvodor.ResourceHolders.Languages;
 using Obvodor.Resources;
-using Obvodor.Services;
 using Obvodor.ViewModels;
 using Obvodor.Views.Components;
-using Obvodor.Views.Components.DataEditors;
-using Obvodor.Views.Profile;
-using Obvodor.Views.Profile.Settings;
-using DeviceHelper;
 using EmailValidation;
 using FFImageLoading.Forms;
-using Firebase.Auth;
 using Mivitor.Xampfire.Firestore.Models;
-using Microcharts;
-using Microcharts.Forms;
-using Plugin.ContactService.Abstractions;
 using Plugin.ContactService.Shared;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Obvodor.Views.Components.Cells;
-using Obvodor.Views.Settings;
-using Humanizer;
 using Newtonsoft.Json.Linq;
-using Obvodor.Framework.Cells;
-using Obvodor.Views.Explore;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
-using Mivitor.Xampfire.Framework.Firebase.Firestore.Query.OrderBys;
-using Mivitor.Xampfire.Framework.Firebase.Firestore.Query.WhereClauses;
-using Plugin.FirebaseStorage;
-using Plugin.FirebasePushNotification;
 using MenuItem = Obvodor.Views.Components.MenuPopup.MenuItem;
 
 // ReSharper disable AssignNullToNotNullAttribute
@@ -151,7 +132,7 @@ namespace Obvodor.Views.Groups
 
 			if (!ThisChallenge.IsNew)
 			{
-				EnTitleEntry.Text = ThisChallenge.TranslatedTitle.GetTranslated(language: "en", strict: true);
+				EnTitleEntry.Text = ThisChallenge.TranslatedTitle.GetTranslated(lang: "en", tryOtherLang: false);
 			}
 
 			EnBodyLabel = new Label()
@@ -173,7 +154,7 @@ namespace Obvodor.Views.Groups
 
 			if (!ThisChallenge.IsNew)
 			{
-				EnRichEditor.Editor.Text = ThisChallenge.TranslatedBody.GetTranslated(language: "en", strict: true);
+				EnRichEditor.Editor.Text = ThisChallenge.TranslatedBody.GetTranslated(lang: "en", tryOtherLang: false);
 			}
 
 			Frame enEditorFrame = new Frame()
@@ -205,7 +186,7 @@ namespace Obvodor.Views.Groups
 
 			if (!ThisChallenge.IsNew)
 			{
-				EsTitleEntry.Text = ThisChallenge.TranslatedTitle.GetTranslated(language: "es", strict: true);
+				EsTitleEntry.Text = ThisChallenge.TranslatedTitle.GetTranslated(lang: "es", tryOtherLang: false);
 			}
 
 			EsBodyLabel = new Label()
@@ -224,7 +205,7 @@ namespace Obvodor.Views.Groups
 
 			if (!ThisChallenge.IsNew)
 			{
-				EsRichEditor.Editor.Text = ThisChallenge.TranslatedBody.GetTranslated(language: "es", strict: true);
+				EsRichEditor.Editor.Text = ThisChallenge.TranslatedBody.GetTranslated(lang: "es", tryOtherLang: false);
 			}
 
 			Frame esEditorFrame = new Frame()
@@ -458,7 +439,7 @@ namespace Obvodor.Views.Groups
         }
 
 		/// <summary>
-		/// The popup is rebuilt on every tap so that isSelected reflects the current icon. Each
+		/// The popup is rebuilt on every tap so that selected reflects the current icon. Each
 		/// option's action sets SelectedIcon, which updates the button through the setter.
 		/// </summary>
 		async void IconPickerButton_Clicked(object sender, EventArgs e)
@@ -466,106 +447,106 @@ namespace Obvodor.Views.Groups
 			MenuItem bellOption = new MenuItem(
 				"Bell",
 				() => { SelectedIcon = FontAwesome.Bell; },
-				text: FontAwesome.Bell,
-				isSelected: SelectedIcon == FontAwesome.Bell
+				icon: FontAwesome.Bell,
+				selected: SelectedIcon == FontAwesome.Bell
 			);
 
 			MenuItem bibleOption = new MenuItem(
 				"Bible",
 				() => { SelectedIcon = FontAwesome.Bible; },
-				text: FontAwesome.Bible,
-				isSelected: SelectedIcon == FontAwesome.Bible
+				icon: FontAwesome.Bible,
+				selected: SelectedIcon == FontAwesome.Bible
 			);
 
 			MenuItem hostOption = new MenuItem(
 				"Host",
 				() => { SelectedIcon = FontAwesome.PlusCircle; },
-				text: FontAwesome.PlusCircle,
-				isSelected: SelectedIcon == FontAwesome.PlusCircle
+				icon: FontAwesome.PlusCircle,
+				selected: SelectedIcon == FontAwesome.PlusCircle
 			);
 
 			MenuItem chaliceOption = new MenuItem(
 				"Chalice",
 				() => { SelectedIcon = FontAwesome.Chalice; },
-				text: FontAwesome.Chalice,
-				isSelected: SelectedIcon == FontAwesome.Chalice
+				icon: FontAwesome.Chalice,
+				selected: SelectedIcon == FontAwesome.Chalice
 			);
 
 			MenuItem kingOption = new MenuItem(
 				"Crown 1",
 				() => { SelectedIcon = FontAwesome.ChessKing; },
-				text: FontAwesome.ChessKing,
-				isSelected: SelectedIcon == FontAwesome.ChessKing
+				icon: FontAwesome.ChessKing,
+				selected: SelectedIcon == FontAwesome.ChessKing
 			);
 
 			MenuItem queenOption = new MenuItem(
 				"Crown 2",
 				() => { SelectedIcon = FontAwesome.ChessQueen; },
-				text: FontAwesome.ChessQueen,
-				isSelected: SelectedIcon == FontAwesome.ChessQueen
+				icon: FontAwesome.ChessQueen,
+				selected: SelectedIcon == FontAwesome.ChessQueen
 			);
 
 			MenuItem crownOption = new MenuItem(
 				"Crown 3",
 				() => { SelectedIcon = FontAwesome.Crown; },
-				text: FontAwesome.Crown,
-				isSelected: SelectedIcon == FontAwesome.Crown
+				icon: FontAwesome.Crown,
+				selected: SelectedIcon == FontAwesome.Crown
 			);
 
 			MenuItem churchOption = new MenuItem(
 				"Church",
 				() => { SelectedIcon = FontAwesome.Church; },
-				text: FontAwesome.Church,
-				isSelected: SelectedIcon == FontAwesome.Church
+				icon: FontAwesome.Church,
+				selected: SelectedIcon == FontAwesome.Church
 			);
 
 			MenuItem crossOption = new MenuItem(
 				"Cross",
 				() => { SelectedIcon = FontAwesome.Cross; },
-				text: FontAwesome.Cross,
-				isSelected: SelectedIcon == FontAwesome.Cross
+				icon: FontAwesome.Cross,
+				selected: SelectedIcon == FontAwesome.Cross
 			);
 
 			MenuItem doveOption = new MenuItem(
 				"Dove",
 				() => { SelectedIcon = FontAwesome.Dove; },
-				text: FontAwesome.Dove,
-				isSelected: SelectedIcon == FontAwesome.Dove
+				icon: FontAwesome.Dove,
+				selected: SelectedIcon == FontAwesome.Dove
 			);
 
 			MenuItem dumbbellOption = new MenuItem(
 				"Dumbbell",
 				() => { SelectedIcon = FontAwesome.Dumbbell; },
-				text: FontAwesome.Dumbbell,
-				isSelected: SelectedIcon == FontAwesome.Dumbbell
+				icon: FontAwesome.Dumbbell,
+				selected: SelectedIcon == FontAwesome.Dumbbell
 			);
 
 			MenuItem fireOption = new MenuItem(
 				"Fire",
 				() => { SelectedIcon = FontAwesome.Fire; },
-				text: FontAwesome.Fire,
-				isSelected: SelectedIcon == FontAwesome.Fire
+				icon: FontAwesome.Fire,
+				selected: SelectedIcon == FontAwesome.Fire
 			);
 
 			MenuItem fishOption = new MenuItem(
 				"Fish",
 				() => { SelectedIcon = FontAwesome.Fish; },
-				text: FontAwesome.Fish,
-				isSelected: SelectedIcon == FontAwesome.Fish
+				icon: FontAwesome.Fish,
+				selected: SelectedIcon == FontAwesome.Fish
 			);
 
 			MenuItem prayKneelOption = new MenuItem(
 				"PrayKneel",
 				() => { SelectedIcon = FontAwesome.Pray; },
-				text: FontAwesome.Pray,
-				isSelected: SelectedIcon == FontAwesome.Pray
+				icon: FontAwesome.Pray,
+				selected: SelectedIcon == FontAwesome.Pray
 			);
 
 			MenuItem prayOption = new MenuItem(
 				"Pray",
 				() => { SelectedIcon = FontAwesome.PrayingHands; },
-				text: FontAwesome.PrayingHands,
-				isSelected: SelectedIcon == FontAwesome.PrayingHands
+				icon: FontAwesome.PrayingHands,
+				selected: SelectedIcon == FontAwesome.PrayingHands
 			);
 
 			// The order here decides the order in the popup, which differs from the declaration
@@ -674,14 +655,14 @@ namespace Obvodor.Views.Groups
 			ThisChallenge.TranslatedTags.Add("en", new List<TagIndex>());
 			ThisChallenge.TranslatedTags.Add("es", new List<TagIndex>());
 
-			ThisChallenge.TranslatedTitle.SetTranslated(EnTitleEntry.Text.Trim(), language: "en");
-			ThisChallenge.TranslatedBody.SetTranslated(EnRichEditor.Editor.Text.Trim(), language: "en");
+			ThisChallenge.TranslatedTitle.SetTranslated(EnTitleEntry.Text.Trim(), lang: "en");
+			ThisChallenge.TranslatedBody.SetTranslated(EnRichEditor.Editor.Text.Trim(), lang: "en");
             ThisChallenge.TranslatedTags["en"] = EnRichEditor.Editor.Tags;
 
 			// A null Spanish entry is turned into "" before Trim, so an untouched field never
 			// throws.
-			ThisChallenge.TranslatedTitle.SetTranslated((EsTitleEntry.Text ?? "").Trim(), language: "es");
-			ThisChallenge.TranslatedBody.SetTranslated((EsRichEditor.Editor.Text ?? "").Trim(), language: "es");
+			ThisChallenge.TranslatedTitle.SetTranslated((EsTitleEntry.Text ?? "").Trim(), lang: "es");
+			ThisChallenge.TranslatedBody.SetTranslated((EsRichEditor.Editor.Text ?? "").Trim(), lang: "es");
 			ThisChallenge.TranslatedTags["es"] = EsRichEditor.Editor.Tags;
 
 

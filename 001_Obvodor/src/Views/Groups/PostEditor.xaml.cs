@@ -6,7 +6,6 @@ namespace Obvodor.Views.Groups
 	using System.Text.RegularExpressions;
 	using Obvodor.Extensions;
 	using Obvodor.Models.Groups;
-	using Mivitor.Xampfire.Firebase.Firestore;
 	using Mivitor.Xampfire.Firestore.Models;
 	using Mivitor.Xampfire.Injections.Firebase.Firestore;
 	using Obvodor.Framework;
@@ -99,14 +98,14 @@ namespace Obvodor.Views.Groups
         /// <value>
         /// This group.
         /// </value>
-        public Group ThisGroup { get; set; }
+        public Models.Groups.Group ThisGroup { get; set; }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PostEditor"/> class.
         /// </summary>
         /// <param name="group">The group.</param>
         /// <param name="post">The post.</param>
-        public PostEditor(Group group, Post post) : base(false)
+        public PostEditor(Models.Groups.Group group, Post post) : base(false)
         {
             this.ShouldSlideForKeyboard = true;
 
@@ -213,7 +212,7 @@ namespace Obvodor.Views.Groups
             if (this.ThisGroup.CustomLinks.ContainsKey(path))
             {
                 this.ThisGroup.CustomLinks.Remove(path);
-                await this.ThisGroup.GetDocumentRef<Group>().UpdateAsync(new Dictionary<string, object>()
+                await this.ThisGroup.GetDocumentRef<Models.Groups.Group>().UpdateAsync(new Dictionary<string, object>()
                 {
                     { "customLinks", this.ThisGroup.CustomLinks },
                 });
@@ -230,7 +229,7 @@ namespace Obvodor.Views.Groups
                     tabViewer.PostsViewModel.RemoveItem(this.ThisPost);
                     break;
                 }
-                var gpp = page as GroupProfilePage<Group>;
+                var gpp = page as GroupProfilePage<Models.Groups.Group>;
 
                 if (gpp != null)
                 {
@@ -254,7 +253,7 @@ namespace Obvodor.Views.Groups
             }
             else
             {
-                await this.Navigation.PopToAsync(typeof(GroupProfilePage<Group>));
+                await this.Navigation.PopToAsync(typeof(GroupProfilePage<Models.Groups.Group>));
             }
         }
 
@@ -285,7 +284,7 @@ namespace Obvodor.Views.Groups
 					{
 						// A new post gets its id and path before saving, so DocRefPath is
 						// available below as the link list key.
-						this.ThisPost.SetId(Obvodor.Framework.Google.Firebase.Firestore.GenerateUid(), this.ThisGroup.GetSubcollectionRef<Post>().GetPath());
+						this.ThisPost.SetId<Post>(Obvodor.Framework.Google.Firebase.Firestore.GenerateUid(), this.ThisGroup.GetSubcollectionRef<Post>().GetPath());
 					}
 					var post = this.ThisPost;
 					// Content made of nothing but one http or https address, with optional
@@ -312,7 +311,7 @@ namespace Obvodor.Views.Groups
 
 					// The whole link map is written back on every save, even when nothing in it
 					// changed.
-					await this.ThisGroup.GetDocumentRef<Group>().UpdateAsync(new Dictionary<string, object>()
+					await this.ThisGroup.GetDocumentRef<Models.Groups.Group>().UpdateAsync(new Dictionary<string, object>()
 					{
 						{ "customLinks", this.ThisGroup.CustomLinks},
 					});

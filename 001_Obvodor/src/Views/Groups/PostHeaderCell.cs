@@ -6,7 +6,6 @@ using Obvodor.Models.Groups;
 using Obvodor.Resources;
 using Obvodor.Views.Controls;
 using Obvodor.Views.Chats;
-using Obvodor.ViewModels.Chats;
 using Obvodor.Views.CustomRenderers;
 using Obvodor.Views.ValueConverters;
 using Xamarin.Forms;
@@ -79,7 +78,7 @@ namespace Obvodor.Views.Groups
                 BindingContext = App.State,
                 FontSize = 30
             };
-            ChallengeCompleteButton.SetDynamicResource(Button.TextColorProperty, nameof(ColorScheme.SecondaryTextColor));
+            ChallengeCompleteButton.SetDynamicResource(Button.TextColorProperty, nameof(Constants.Colors.SecondaryTextColor));
 
             var FooterStack = new StackLayout
             {
@@ -96,7 +95,7 @@ namespace Obvodor.Views.Groups
             {
                 HeightRequest = 1
             };
-            Separator.SetDynamicResource(BoxView.BackgroundColorProperty, nameof(ColorScheme.InboundChatBubbleColor));
+            Separator.SetDynamicResource(BoxView.BackgroundColorProperty, nameof(Constants.Colors.InboundChatBubbleColor));
 
             Layout = new StackLayout
             {
@@ -118,19 +117,19 @@ namespace Obvodor.Views.Groups
             if (BindingContext is Models.Groups.Post Post)
             {
                 ThisPost = Post;
-                string CurrentGroupFollower = $"{nameof(ViewModels.Groups.PostViewerModel.CurrentGroupFollower)}";
+                string CurrentGroupFollower = $"{nameof(ViewModels.AppState.AppStateViewModel.CurrentGroupFollower)}";
 
-                ChallengeButton.SetBinding(VisualElement.IsVisibleProperty, $"{CurrentGroupFollower}.{nameof(GroupFollower.ParticipatedPosts)}",
+                ChallengeButton.SetBinding(VisualElement.IsVisibleProperty, $"{CurrentGroupFollower}.{nameof(Follower.ParticipatedPosts)}",
                     converter: new MutateConverter<Dictionary<string, bool>, bool>(p => Post.CanParticipate && !p.ContainsKey(Post.Id))
                 );
 
-                ChallengeButton.SetBinding(Button.CommandProperty, $"{CurrentGroupFollower}.{nameof(GroupFollower.ToggleCompleted)}");
+                ChallengeButton.SetBinding(Button.CommandProperty, $"{CurrentGroupFollower}.{nameof(Follower.ToggleCompleted)}");
                 ChallengeButton.CommandParameter = Post;
-                ChallengeCompleteButton.SetBinding(VisualElement.IsVisibleProperty, $"{CurrentGroupFollower}.{nameof(GroupFollower.ParticipatedPosts)}",
+                ChallengeCompleteButton.SetBinding(VisualElement.IsVisibleProperty, $"{CurrentGroupFollower}.{nameof(Follower.ParticipatedPosts)}",
                     converter: new MutateConverter<Dictionary<string, bool>, bool>(p => Post.CanParticipate && p.ContainsKey(Post.Id))
                 );
 
-                ChallengeCompleteButton.SetBinding(Button.CommandProperty, $"{CurrentGroupFollower}.{nameof(GroupFollower.ToggleCompleted)}");
+                ChallengeCompleteButton.SetBinding(Button.CommandProperty, $"{CurrentGroupFollower}.{nameof(Follower.ToggleCompleted)}");
                 ChallengeCompleteButton.CommandParameter = Post;
 
                 // Participant count shows only for posts that allow participation and have at

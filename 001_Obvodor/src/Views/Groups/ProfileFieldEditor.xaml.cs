@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Obvodor.Views.Components;
-using Obvodor.Views.Components.Modals;
 using Plugin.Media;
 using Obvodor.Framework;
 using Obvodor.Views.Groups;
 using Obvodor.Models;
 using Obvodor.Models.Groups;
-using XampFire.Shared;
 
 namespace Obvodor.Views.Groups
 {

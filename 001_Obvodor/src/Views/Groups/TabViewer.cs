@@ -62,7 +62,7 @@ namespace Obvodor.Views.Groups
       PostsCollectionRef = ThisGroup.GetSubcollectionRef<Post>();
       // Posts are filtered to this tab and loaded newest first, 20 at a time, from the group's
       // post subcollection.
-      PostsViewModel = new CollectionViewModel<Post>(Google.Firebase.Firestore, new WhereClause("tabId", "==", ThisTab.Id))
+      PostsViewModel = new CollectionViewModel<Post>(Framework.Google.Firebase.Firestore, new WhereClause("tabId", "==", ThisTab.Id))
       {
         ExplicitPath = PostsCollectionRef.GetPath(),
         OrderBy = "CreatedAt",

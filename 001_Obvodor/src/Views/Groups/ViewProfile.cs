@@ -8,7 +8,6 @@ using Obvodor.Views.Chats;
 using Obvodor.Views.Components;
 using Obvodor.Views.Controls;
 using Obvodor.Views.CustomRenderers;
-using Mivitor.Xampfire.Extensions;
 using Rg.Plugins.Popup.Services;
 using System;
 using Xamarin.Essentials;
@@ -197,11 +196,11 @@ namespace Obvodor.Views.Groups
             await DisplayAlert(i18n.Warning, i18n.FindAdminsMessage, i18n.Ok);
             return;
           }
-          await Google.Firebase.Firestore.GetCollection<Group>().GetDocument(ThisGroup.Id).GetCollection<Follower>().GetDocument(OurFollower.Id).DeleteAsync();
+          await Framework.Google.Firebase.Firestore.GetCollection<Group>().GetDocument(ThisGroup.Id).GetCollection<Follower>().GetDocument(OurFollower.Id).DeleteAsync();
         }
         else
         {
-          await Google.Firebase.Firestore.GetCollection<Group>().GetDocument(ThisGroup.Id).GetCollection<Follower>().GetDocument(OurFollower.Id).DeleteAsync();
+          await Framework.Google.Firebase.Firestore.GetCollection<Group>().GetDocument(ThisGroup.Id).GetCollection<Follower>().GetDocument(OurFollower.Id).DeleteAsync();
         }
         // Leaving returns to the inbox, and removing someone else returns to the group profile.
         if (OurFollower.Id == App.State.AuthUser.Id)

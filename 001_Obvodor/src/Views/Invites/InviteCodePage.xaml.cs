@@ -11,9 +11,7 @@ using Obvodor.Framework.Google;
 using Obvodor.Views.ValueConverters;
 using Mivitor.Xampfire.Firestore;
 using Mivitor.Xampfire.Firestore.Models;
-using Mivitor.Xampfire.Firestore.Interfaces;
 using Mivitor.Xampfire.Firestore.ViewModels;
-using Mivitor.Xampfire.Firestore.EventArgs;
 
 namespace Obvodor.Views.Invites
 {
@@ -110,7 +108,7 @@ namespace Obvodor.Views.Invites
 				DocumentName = ThisChat.Name,
 				JourneyId = ThisChat.ActiveJourney?.Id
 			};
-			invite.SetId(code);
+			invite.SetId<Models.Invites.ChatInvite>(code);
 
 			Analytics.TrackEvent("invite_code_generated", new Dictionary<string, object>
 			{

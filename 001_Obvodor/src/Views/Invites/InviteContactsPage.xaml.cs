@@ -77,7 +77,7 @@ namespace Obvodor.Views.Invites
 			await invite.UpsertAsync(false);
 
 			// The returned dynamic link is not stored or shown.
-			await Firebase.DynamicLinkCreate("https://app.example/invite/chat/" + invite.Id);
+			await Firebase.DynamicLinkCreate("https://app.example/invite/chat/" + invite.Id, true, false);
 		}
 
 		Entry ContactEntry { get; set; }

@@ -129,8 +129,8 @@ namespace Obvodor.Views.Invites
 
 			Analytics.TrackEvent("invite_link_" + collection + "_generated");
 
-			var url = await Firebase.DynamicLinkCreate("https://app.example/invite/" + collection + "/" + invite.Id + "/" + App.State.AuthUser.Id,
-				socialMetaTagParameters: new SocialMetaTagParameters
+			var url = await Firebase.DynamicLinkCreate("https://app.example/invite/" + collection + "/" + invite.Id + "/" + App.State.AuthUser.Id, true, false,
+				socialMeta: new SocialMetaTagParameters
 				{
 					Title = invite.DocumentName
 				});

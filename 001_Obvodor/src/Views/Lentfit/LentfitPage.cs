@@ -43,7 +43,7 @@ namespace Obvodor.Views.Lentfit
 		{
 			Title = i18n.LentFit;
 
-			ViewModel = new CollectionViewModel<LentfitDay>(Google.Firebase.Firestore) { OrderBy = "Date" };
+			ViewModel = new CollectionViewModel<LentfitDay>(Framework.Google.Firebase.Firestore) { OrderBy = "Date" };
 
 			ViewModel.Updated += InitDay;
 

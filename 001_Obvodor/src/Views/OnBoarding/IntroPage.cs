@@ -2,7 +2,6 @@ using Obvodor.Resources;
 using Obvodor.Framework;
 using Obvodor.Views.Components;
 using Obvodor.Views.Controls;
-using Obvodor.Models.SpiritualSupport;
 using Xamarin.Forms;
 
 namespace Obvodor.Views.OnBoarding

@@ -16,7 +16,7 @@ namespace Obvodor.Views.OnBoarding {
         public const double ButtonHeight = 50;
 
         public static readonly Thickness InputSpacing = new Thickness(0, 0, 0, 10);
-        private Button RegisterButton { get; set; }
+        private Xamarin.Forms.Button RegisterButton { get; set; }
         private LoadingLine Loader { get; set; }
 
         public LoginPage() {
@@ -135,7 +135,7 @@ namespace Obvodor.Views.OnBoarding {
                 OnLogin();
             };
 
-            var emailLoginBtn = new Button() {
+            var emailLoginBtn = new Xamarin.Forms.Button() {
                 Text = i18n.LoginEmail,
                 HeightRequest = ButtonHeight,
                 CornerRadius = 25,
@@ -161,7 +161,7 @@ namespace Obvodor.Views.OnBoarding {
             emailLoginLayout.Children.Add(emailLoginBtn, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
             emailLoginLayout.Children.Add(emailIcon, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
 
-            RegisterButton = new Button {
+            RegisterButton = new Xamarin.Forms.Button {
                 FontAttributes = FontAttributes.Bold,
                 HeightRequest = ButtonHeight,
                 CornerRadius = 25,
@@ -173,7 +173,7 @@ namespace Obvodor.Views.OnBoarding {
 
             // Dynamic resources let the colours follow theme changes at runtime.
             RegisterButton.SetDynamicResource(BackgroundColorProperty, "TertiaryTextColor");
-            RegisterButton.SetDynamicResource(Button.TextColorProperty, "TertiaryColor");
+            RegisterButton.SetDynamicResource(Xamarin.Forms.Button.TextColorProperty, "TertiaryColor");
 
             Label altText = new Label {
                 Text = i18n.Or,

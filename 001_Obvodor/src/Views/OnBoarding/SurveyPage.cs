@@ -4,7 +4,6 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Plugin.Multilingual;
 
 using Obvodor.Framework;
-using Obvodor.Framework.State;
 using Obvodor.Models;
 using Obvodor.Resources;
 using Obvodor.Views.Controls;

@@ -6,8 +6,9 @@ using Xamarin.Forms;
 
 using Obvodor.Framework;
 using Obvodor.Models.Groups;
-using Obvodor.Models.User;
+using static Obvodor.Models.User;
 using Obvodor.Models.Bible;
+using Obvodor.Views.Components;
 using Obvodor.Views.Controls;
 using Obvodor.ViewModels;
 using static Obvodor.Models.User.ProfileObject;

@@ -1,14 +1,10 @@
 using System;
-using Obvodor.Common;
 using Obvodor.Framework;
 using Obvodor.Framework.Google;
 using Obvodor.Models;
 using Obvodor.Models.Bible;
-using Obvodor.Models.Parishes;
-using Obvodor.Models.PostResources;
 using Obvodor.Views.Components;
 using Obvodor.Views.Controls;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 
 namespace Obvodor.Views.OnBoarding

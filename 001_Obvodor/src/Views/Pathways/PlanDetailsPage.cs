@@ -179,9 +179,9 @@ namespace Obvodor.Views.Pathways
                         // reads the new status while UpsertAsync is running.
                         ThisPlan.Status = "Submitted";
                         SubmitButton.Text = Framework.i18n.Translate(ThisPlan.Status);
-                        // prune is false here, presumably meaning stored fields missing from the
-                        // local copy are left alone.
-                        await ThisPlan.UpsertAsync(prune: false);
+                        // overwrite is false here, so stored fields missing from the local copy are
+                        // left alone.
+                        await ThisPlan.UpsertAsync(overwrite: false);
                     }
                     break;
             }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Obvodor.Framework;
-using Obvodor.Framework.Google.Firebase;
+using static Obvodor.Framework.Google.Firebase;
 using Obvodor.Models;
 using Obvodor.Models.Pathways;
 using Obvodor.Resources;

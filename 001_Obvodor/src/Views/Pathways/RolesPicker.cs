@@ -17,12 +17,12 @@ namespace Obvodor.Views.Pathways
     public class RolesPicker : ObvodorPage
     {
         ListView RolesList;
-        RolesPickerViewModel ViewModel;
+        ViewModels.Pathways.RolesPickerViewModel ViewModel;
 
         public RolesPicker() : base(false)
         {
             Title = "Select Roles";
-            ViewModel = new RolesPickerViewModel();
+            ViewModel = new ViewModels.Pathways.RolesPickerViewModel();
             BindingContext = ViewModel;
 
             var template = new DataTemplate(() => {

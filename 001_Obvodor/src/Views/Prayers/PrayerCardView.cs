@@ -61,15 +61,15 @@ namespace Obvodor.Views.Prayers
 
 			var leftChevron = new Label
 			{
-				Text = Resources.FontAwesome.ChevronLeft,
+				Text = Obvodor.Resources.FontAwesome.ChevronLeft,
 				VerticalTextAlignment = TextAlignment.Center,
-				FontFamily = Resources.FontAwesome.FontLight
+				FontFamily = Obvodor.Resources.FontAwesome.FontLight
 			};
 			var rightChevron = new Label
 			{
-				Text = Resources.FontAwesome.ChevronRight,
+				Text = Obvodor.Resources.FontAwesome.ChevronRight,
 				VerticalTextAlignment = TextAlignment.Center,
-				FontFamily = Resources.FontAwesome.FontLight
+				FontFamily = Obvodor.Resources.FontAwesome.FontLight
 			};
 			var continueLabel = new Label
 			{

@@ -39,7 +39,7 @@ namespace Obvodor.Views.Prayers
 				FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
 				LineBreakMode = LineBreakMode.TailTruncation
 			};
-			preview.SetDynamicResource(Label.TextColorProperty, Constants.Colors.FadedTextColor);
+			preview.SetDynamicResource(Label.TextColorProperty, nameof(Constants.Colors.FadedTextColor));
 
 			preview.SetBinding(Label.TextProperty, nameof(SearchResult.Body));
 			// The preview is hidden when Body is empty; search results built here never set Body,

@@ -5,13 +5,11 @@ using Xamarin.Forms;
 using FFImageLoading.Forms;
 using Xamarin.Essentials;
 
-using XampFire.Shared;
 using Obvodor.Views.Components;
 using Obvodor.Injections;
 using Obvodor.Models;
 using Obvodor.Resources;
 using Obvodor.Extensions;
-using Obvodor.Controllers;
 using Obvodor.Framework;
 using Obvodor.Views.CustomRenderers;
 

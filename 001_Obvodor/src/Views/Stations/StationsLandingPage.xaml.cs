@@ -46,7 +46,7 @@ namespace Obvodor.Views.Stations
 
         #endregion
 
-        public StationsLandingPage() : base(includeRefreshbutton: false)
+        public StationsLandingPage() : base(false)
         {
             InitializeComponent();
             Init();

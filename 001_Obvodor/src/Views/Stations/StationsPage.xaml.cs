@@ -13,7 +13,7 @@ namespace Obvodor.Views.Stations
     {
         protected override PrayResource CurrentResource => new PrayResource.Stations();
         public CarouselView Carousel { get; set; }
-        public StationsPage(Prayer[] prayers) : base(includeRefreshbutton: false)
+        public StationsPage(Prayer[] prayers) : base(false)
         {
             // Starts on the first station's title, since the carousel opens at position zero.
             Title = i18n.Station1;
@@ -22,7 +22,7 @@ namespace Obvodor.Views.Stations
             {
                 HorizontalScrollBarVisibility = ScrollBarVisibility.Never,
                 ItemsSource = prayers,
-                ItemTemplate = new DataTemplate(() => new PrayerCardView(includeFontSlider: true))
+                ItemTemplate = new DataTemplate(() => new PrayerCardView(isSwipeVisible: true))
             };
 
             Content = Carousel;

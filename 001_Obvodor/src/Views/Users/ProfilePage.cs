@@ -352,17 +352,17 @@ namespace Obvodor.Views.Users
             var updated = await ThisUser.UpdateFullProfile(
                 firstName: FirstNameEntry.Text,
                 lastName: LastNameEntry.Text,
-                image: imageReference,
+                imageRef: imageReference,
                 email: EmailEntry?.Text,
-                selectedParish: Survey.SelectedParish,
-                selectedLocation: Survey.SelectedLocation,
+                homeParish: Survey.SelectedParish,
+                homeLocation: Survey.SelectedLocation,
                 age: Survey.Age,
                 gender: Survey.Gender,
                 vocation: Survey.Vocation,
                 vocationDetails: Survey.VocationDetails,
                 profession: Survey.Profession,
-                language: Survey.PreferredLanguage,
-                bible: Survey.SelectedBible
+                preferredLanguage: Survey.PreferredLanguage,
+                bibleVersion: Survey.SelectedBible
             );
 
             // On failure the page stays open with the edits in place and no message is shown.

@@ -6,7 +6,6 @@ using Obvodor.Framework;
 using Obvodor.Injections;
 using Obvodor.Views.Components;
 using Obvodor.Models.Catechism.Database;
-using Obvodor.Models.Bible.Database;
 using Obvodor.Models;
 using Obvodor.Models.Bible;
 using Xamarin.Forms;

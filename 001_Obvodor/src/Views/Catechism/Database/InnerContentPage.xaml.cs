@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Obvodor.Models.Catechism.Database;
-using Obvodor.Views.Styles;
 
 namespace Obvodor.Views.Catechism.Database
 {
@@ -19,7 +18,7 @@ namespace Obvodor.Views.Catechism.Database
         public Grid grid;
         public ListView listView;
 
-        public SearchPage() : base(inTabs: false)
+        public SearchPage() : base(false)
         {
             Title = Framework.i18n.Search;
             grid = new Grid();

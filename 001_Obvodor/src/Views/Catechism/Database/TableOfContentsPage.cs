@@ -13,7 +13,7 @@ namespace Obvodor.Views.Catechism.Database
     /// </summary>
     public class TableOfContentsPage : Views.Components.ObvodorPage
     {
-        public TableOfContentsPage() : base(inTabs: false)
+        public TableOfContentsPage() : base(false)
         {
             Title = Framework.i18n.Catechism;
             ToolbarItems.Add(new ToolbarItem

@@ -1,0 +1,4 @@
+namespace Obvodor.Host
+{
+    static class Program { static void Main(string[] args) { } }
+}
