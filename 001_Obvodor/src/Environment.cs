@@ -27,12 +27,14 @@ namespace Obvodor
         /// </summary>
         public static string ObvodorUid => Instance.IsDev ? "DEV_OFFICIAL_ACCOUNT_UID" : "PROD_OFFICIAL_ACCOUNT_UID";
 
-        public static string DynamicLinkDomain => Instance.IsDev ? "https://dev.obvodor.example" : "https://go.obvodor.example";
+        public static string DynamicLinkDomain { get => dynamicLinkDomain ?? (Instance.IsDev ? "https://dev.obvodor.example" : "https://go.obvodor.example"); set => dynamicLinkDomain = value; }
+        private static string dynamicLinkDomain;
         /// <summary>
         /// This domain ends with "/" and DynamicLinkDomain does not, so joined paths must account
         /// for the difference.
         /// </summary>
-        public static string CloudFunctionDomain => Instance.IsDev ? "https://functions-staging.obvodor.example/" : "https://functions.obvodor.example/";
+        public static string CloudFunctionDomain { get => cloudFunctionDomain ?? (Instance.IsDev ? "https://functions-staging.obvodor.example/" : "https://functions.obvodor.example/"); set => cloudFunctionDomain = value; }
+        private static string cloudFunctionDomain;
 
         public static bool OsSupportsDarkMode => Instance.OsSupportsDarkMode;
         public static AppTheme CurrentDeviceTheme => Instance.CurrentDeviceTheme;

@@ -11,6 +11,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Plugin.Media;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -44,6 +45,11 @@ namespace Obvodor.Host
         public bool QuitRequested { get; private set; }
 
         /// <summary>
+        /// The screen as the app opened, before it was started (OnStart).
+        /// </summary>
+        public string LaunchScreen { get; private set; }
+
+        /// <summary>
         /// Open alerts, action sheets and prompts, the oldest first: the screen shows the first one.
         /// </summary>
         readonly List<object> dialogs = new List<object>();
@@ -66,11 +72,11 @@ namespace Obvodor.Host
             MessagingCenter.Subscribe<Page, AlertArguments>(phone, Page.AlertSignalName, (p, a) => phone.dialogs.Add(a));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(phone, Page.ActionSheetSignalName, (p, a) => phone.dialogs.Add(a));
             MessagingCenter.Subscribe<Page, PromptArguments>(phone, Page.PromptSignalName, (p, a) => phone.dialogs.Add(a));
-            phone.Do(() =>
-            {
-                phone.App = createApp();
-                phone.App.SendStart();
-            });
+            CrossMedia.Current.PickFile = () => phone.AskFileAsync("Pick a photo");
+            CrossMedia.Current.TakeFile = () => phone.AskFileAsync("Take a photo");
+            phone.Do(() => phone.App = createApp());
+            phone.LaunchScreen = phone.Screen();
+            phone.Do(phone.App.SendStart);
             return phone;
         }
 
@@ -109,13 +115,26 @@ namespace Obvodor.Host
         }
 
         /// <summary>
-        /// The renderer's part: the page on top gets Appearing, the one it covers Disappearing.
+        /// The gallery or camera: the photo is a file whose path is typed; none when cancelled.
+        /// </summary>
+        async Task<string> AskFileAsync(string title)
+        {
+            var path = await AskAsync(title, "The photo's file path");
+            return string.IsNullOrWhiteSpace(path) ? null : path.Trim();
+        }
+
+        /// <summary>
+        /// The renderer's part: the pages on the screen are enabled, the page on top gets Appearing, the one it covers
+        /// Disappearing.
         /// </summary>
         void SyncAppearing()
         {
             var now = new List<Page>();
             for (var page = BasePage(); page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
                 now.Add(page);
+            // A page on the screen has its renderer: its dialogs are shown from then on.
+            foreach (var page in now.Concat(PopupNavigation.Instance.PopupStack))
+                page.IsPlatformEnabled = true;
             if (now.SequenceEqual(shown))
                 return;
             foreach (var page in Enumerable.Reverse(shown).Except(now))

@@ -14,11 +14,16 @@ namespace Obvodor.Framework.Google
     /// </summary>
     public class Places
     {
+        /// <summary>
+        /// The base URL of Google's Maps web services (Places and Geocoding).
+        /// </summary>
+        public static string BaseUrl { get; set; } = "https://maps.googleapis.com/maps/api/";
+
         public static async Task<PlaceResponse> Autocomplete(string input)
         {
             // Uses the signed-in user's Uid as the session token, so this requires a current user
             // or it throws.
-            return await API.MakeRequest<PlaceResponse>("https://maps.googleapis.com/maps/api/place/autocomplete/json", null, new Dictionary<string, string>
+            return await API.MakeRequest<PlaceResponse>(BaseUrl + "place/autocomplete/json", null, new Dictionary<string, string>
             {
                 { "input", input },
                 { "key", Constants.GoogleApiCredentials.BrowserKey },
@@ -30,7 +35,7 @@ namespace Obvodor.Framework.Google
 
         public static async Task<PlaceDetailsResponse> PlaceDetails(string placeId)
         {
-            return await API.MakeRequest<PlaceDetailsResponse>("https://maps.googleapis.com/maps/api/place/details/json", null, new Dictionary<string, string>
+            return await API.MakeRequest<PlaceDetailsResponse>(BaseUrl + "place/details/json", null, new Dictionary<string, string>
             {
                 { "placeid", placeId },
                 { "key", Constants.GoogleApiCredentials.BrowserKey },
@@ -42,7 +47,7 @@ namespace Obvodor.Framework.Google
 
         public static async Task<GeocodeResponse> Geocode(string address)
         {
-            return await API.MakeRequest<GeocodeResponse>("https://maps.googleapis.com/maps/api/geocode/json", null, new Dictionary<string, string>
+            return await API.MakeRequest<GeocodeResponse>(BaseUrl + "geocode/json", null, new Dictionary<string, string>
             {
                 { "address", address },
                 { "language", App.CurrentLanguage },
@@ -52,7 +57,7 @@ namespace Obvodor.Framework.Google
 
         public static async Task<GeocodeResponse> ReverseGeocode(GeoPoint geopoint)
         {
-            return await API.MakeRequest<GeocodeResponse>("https://maps.googleapis.com/maps/api/geocode/json", null, new Dictionary<string, string>
+            return await API.MakeRequest<GeocodeResponse>(BaseUrl + "geocode/json", null, new Dictionary<string, string>
             {
                 { "latlng", $"{geopoint.Latitude},{geopoint.Longitude}" },
                 { "language", App.CurrentLanguage },

@@ -1,9 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XampFire;
-using Shared;
 using Obvodor.ViewModels;
-using Obvodor.Models.DBModels;
 using Obvodor.Views.Controls;
 using Obvodor.Resources;
 

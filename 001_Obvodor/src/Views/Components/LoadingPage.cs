@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XampFire;
-using Shared;
+using Obvodor.Extensions;
 using Obvodor.ViewModels;
 using Obvodor.Resources;
 using Lottie.Forms;
@@ -34,14 +33,14 @@ namespace Obvodor.Views.Components
                     VerticalOptions = LayoutOptions.End,
                     HorizontalOptions = LayoutOptions.Start,
                     Margin = new Thickness(0, 0, 0, -10)
-                }.SetDynamicResource(Label.TextColorProperty, "PrimaryColor"),
-            }.SetDynamicResource(BackgroundColorProperty, "TertiaryColor");
+                }.DynamicResource(Label.TextColorProperty, "PrimaryColor"),
+            }.DynamicResource(BackgroundColorProperty, "TertiaryColor");
 
             var image = new Image()
             {
                 Aspect = Aspect.AspectFit,
                 WidthRequest = 200
-            }.SetDynamicResource(Image.SourceProperty, "LogoLoadingAnim");
+            }.DynamicResource(Image.SourceProperty, "LogoLoadingAnim");
 
             var lottie = new Lottie.Forms.AnimationView
             {

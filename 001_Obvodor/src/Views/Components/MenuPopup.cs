@@ -1,8 +1,7 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XampFire;
-using Shared;
+using Obvodor.Extensions;
 using Obvodor.ViewModels;
 using Obvodor.Resources;
 using Rg.Plugins.Popup.Pages;
@@ -52,7 +51,7 @@ namespace Obvodor.Views.Components
                 HasShadow = false,
                 Padding = new Thickness(10, 10, 10, cancelButtonHeight + safeAreaHeight),
                 CornerRadius = 15
-            }.SetDynamicResource(BackgroundColorProperty, "MenuPopupBackgroundColor");
+            }.DynamicResource(BackgroundColorProperty, "MenuPopupBackgroundColor");
         }
 
         public bool IsSelectable { get; set; }
@@ -203,20 +202,20 @@ namespace Obvodor.Views.Components
                     MinimumWidthRequest = 30,
                     HorizontalTextAlignment = TextAlignment.Center,
                     VerticalTextAlignment = TextAlignment.Center
-                }.SetDynamicResource(Label.TextColorProperty, "SecondaryTextColor");
+                }.DynamicResource(Label.TextColorProperty, "SecondaryTextColor");
                 Icon = icon;
                 mainStackLayout.Children.Add(IconLabel);
 
                 TitleLabel = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
-                }.SetDynamicResource(Label.TextColorProperty, "SecondaryTextColor");
+                }.DynamicResource(Label.TextColorProperty, "SecondaryTextColor");
                 Title = title;
 
                 SubtitleLabel = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
-                }.SetDynamicResource(Label.TextColorProperty, "FadedTextColor");
+                }.DynamicResource(Label.TextColorProperty, "FadedTextColor");
                 Subtitle = subtitle;
 
                 mainStackLayout.Children.Add(new StackLayout()
@@ -239,7 +238,7 @@ namespace Obvodor.Views.Components
                     FontSize = 20,
                     HorizontalTextAlignment = TextAlignment.Center,
                     VerticalTextAlignment = TextAlignment.Center
-                }.SetDynamicResource(Label.TextColorProperty, "SecondaryTextColor");
+                }.DynamicResource(Label.TextColorProperty, "SecondaryTextColor");
                 IsSelected = selected;
                 mainStackLayout.Children.Add(CheckmarkLabel);
 

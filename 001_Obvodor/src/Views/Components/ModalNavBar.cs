@@ -1,8 +1,7 @@
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XampFire;
-using Shared;
+using Obvodor.Extensions;
 using Obvodor.ViewModels;
 using Obvodor.Resources;
 
@@ -27,7 +26,7 @@ namespace Obvodor.Views.Components
                 Text = leftButtonText,
                 HorizontalOptions = LayoutOptions.Start,
                 BackgroundColor = Color.Transparent
-            }.SetDynamicResource(Button.TextColorProperty, "NavigationBarTextColor");
+            }.DynamicResource(Button.TextColorProperty, "NavigationBarTextColor");
 
             TitleLabel = new Label()
             {
@@ -35,14 +34,14 @@ namespace Obvodor.Views.Components
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label))
-            }.SetDynamicResource(Label.TextColorProperty, "NavigationBarTextColor");
+            }.DynamicResource(Label.TextColorProperty, "NavigationBarTextColor");
 
             RightButton = new Button()
             {
                 Text = rightButtonText,
                 HorizontalOptions = LayoutOptions.End,
                 BackgroundColor = Color.Transparent
-            }.SetDynamicResource(Button.TextColorProperty, "NavigationBarTextColor");
+            }.DynamicResource(Button.TextColorProperty, "NavigationBarTextColor");
 
             RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
             // Both side columns are 2 × 40 + 10 = 90 units, so the star middle column, and with it

@@ -1,8 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XampFire;
-using Shared;
 using Obvodor.ViewModels;
 using Obvodor.Resources;
 

@@ -6,6 +6,7 @@ using Obvodor.Framework;
 using Obvodor.Framework.Google;
 using Obvodor.Framework.Google.Response;
 using Obvodor.Views.Controls;
+using Obvodor.Views.CustomRenderers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Prediction = Obvodor.Framework.Google.Response.PlaceResponse.Prediction;

@@ -14,7 +14,7 @@ namespace Obvodor.Views.Components
         public PlacesPickerTemplateSelector()
         {
             PredictionTemplate = new DataTemplate(typeof(Controls.DynamicTextCell));
-            PredictionTemplate.SetBinding(TextCell.TextProperty, nameof(Models.PlacePrediction.Description));
+            PredictionTemplate.SetBinding(TextCell.TextProperty, nameof(Framework.Google.Response.PlaceResponse.Prediction.Description));
             ParishTemplate = new DataTemplate(typeof(ParishCell));
             MassTimesTemplate = new DataTemplate(typeof(MassTimesCell));
         }

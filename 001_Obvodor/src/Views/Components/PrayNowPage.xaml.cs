@@ -313,7 +313,7 @@ namespace Obvodor.Views.Components
             Loader.IsLoading = true;
 
             IntentionState.Current.Request = Prayer.Text;
-            _ = await IntentionState.Current.UpsertAsync();
+            await IntentionState.Current.UpsertAsync();
 
             Loader.IsLoading = false;
         }
@@ -334,7 +334,7 @@ namespace Obvodor.Views.Components
 
             Loader.IsLoading = true;
 
-            _ = await IntentionState.Current.DeleteAsync();
+            await IntentionState.Current.DeleteAsync();
 
             Loader.IsLoading = false;
 

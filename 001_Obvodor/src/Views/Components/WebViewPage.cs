@@ -1,5 +1,4 @@
 using System;
-using Obvodor.Controllers;
 using Obvodor.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
@@ -14,7 +13,7 @@ namespace Obvodor.Views.Components
     public class WebViewPage : ObvodorPage
     {
         string Domain { get; set; }
-        public WebView WebView { get; set; }
+        public Xamarin.Forms.WebView WebView { get; set; }
         bool PageLoaded = false;
         /// <summary>
         /// Declared countdown values are not referenced in the shown code.
@@ -31,7 +30,7 @@ namespace Obvodor.Views.Components
         {
             Domain = domain;
 
-            WebView = new WebView();
+            WebView = new Xamarin.Forms.WebView();
             WebView.SetDynamicResource(BackgroundColorProperty, "PrimaryBackgroundColor");
 
             WebView.Navigating += (object sender, WebNavigatingEventArgs e) =>

@@ -1,10 +1,6 @@
 using Xamarin.Forms;
 using SQLite;
 using Lottie.Forms;
-using Obvodor.Controller;
-using Obvodor.Character;
-using Obvodor.Utils;
-using Obvodor.Controller.DataConverters;
 using FFImageLoading.Transformations;
 using Obvodor.Resources;
 

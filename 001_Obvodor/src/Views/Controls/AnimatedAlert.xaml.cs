@@ -2,10 +2,6 @@ using System;
 using Xamarin.Forms;
 using SQLite;
 using Lottie.Forms;
-using Obvodor.Controller;
-using Obvodor.Character;
-using Obvodor.Utils;
-using Obvodor.Controller.DataConverters;
 using FFImageLoading.Transformations;
 using Obvodor.Resources;
 

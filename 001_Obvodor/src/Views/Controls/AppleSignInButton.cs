@@ -12,7 +12,7 @@ namespace Obvodor.Views.Controls
         /// </summary>
         public event EventHandler OnClicked;
         public event EventHandler<BaseUserProfile> OnSignIn;
-        public event EventHandler<Obvodor.Controller.Authentication.Apple.Validation.ErrorEventArgs> OnSignInError;
+        public event EventHandler<ErrorEventArgs> OnSignInError;
 
         /// <summary>
         /// Public field, false by default; nothing in this class reads it.
@@ -38,7 +38,7 @@ namespace Obvodor.Views.Controls
         public void RaiseSignInError(string errorDescription)
         {
             // Only the description string is carried into the error args.
-            OnSignInError?.Invoke(this, new Obvodor.Controller.Authentication.Apple.Validation.ErrorEventArgs { Description = errorDescription });
+            OnSignInError?.Invoke(this, new ErrorEventArgs { Description = errorDescription });
         }
     }
 }

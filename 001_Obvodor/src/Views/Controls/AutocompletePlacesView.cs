@@ -4,6 +4,7 @@ namespace Obvodor.Views.Controls
     using Obvodor.Framework.Google;
     using Obvodor.Framework.Google.Response;
     using Obvodor.Models;
+    using Obvodor.Views.CustomRenderers;
     using Mivitor.Xampfire.Firestore.Models;
     using System;
     using System.Collections.Generic;

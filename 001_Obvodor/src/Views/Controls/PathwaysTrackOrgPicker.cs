@@ -11,7 +11,6 @@ using Mivitor.Xampfire.Firestore.ViewModels;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using XampFire.Shared.Infrastructure.ViewModels;
 
 namespace Obvodor.Views.Controls
 {

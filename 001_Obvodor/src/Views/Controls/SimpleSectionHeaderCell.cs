@@ -31,9 +31,9 @@ namespace Obvodor.Views.Controls
             };
 
             if (hasBackgroundColor)
-                layout.SetDynamicResource(BackgroundColorProperty, "SecondaryBackgroundColor");
+                layout.SetDynamicResource(VisualElement.BackgroundColorProperty, "SecondaryBackgroundColor");
             else
-                layout.SetDynamicResource(BackgroundColorProperty, "PrimaryBackgroundColor");
+                layout.SetDynamicResource(VisualElement.BackgroundColorProperty, "PrimaryBackgroundColor");
 
             layout.Padding = new Thickness(8, 6);
 

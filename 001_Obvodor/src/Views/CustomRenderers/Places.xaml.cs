@@ -1,11 +1,8 @@
-using Obvodor.Framework.Google.Config;
 using Obvodor.Framework.Google.Response;
 using Obvodor.Resources;
-using Mivitor.Xampfire.Injections.Xamarin;
 using Rg.Plugins.Popup.Services;
 using System;
 using Xamarin.Forms;
-using Point = Obvodor.Framework.Google.Response.GeocodeResponse.Point;
 using Result = Obvodor.Framework.Google.Response.GeocodeResponse.Result;
 
 namespace Obvodor.Views.CustomRenderers

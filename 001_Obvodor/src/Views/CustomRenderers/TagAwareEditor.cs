@@ -255,24 +255,24 @@ namespace Obvodor.Views.CustomRenderers
             }
 
 			// --- Bible book ---
-			var bookRegex = new Regex("(?<book>" + String.Join("|", Bible.BookNames) + ")$", RegexOptions.Multiline);
+			var bookRegex = new Regex("(?<book>" + String.Join("|", Models.Bible.Bible.BookNames) + ")$", RegexOptions.Multiline);
 			Match bookMatch = bookRegex.Match(txtToSelection);
 			if (bookMatch.Success)
 			{
 				// The book pattern has no IgnoreCase, so the captured name equals a list entry and
 				// IndexOf finds it. Numbering is one-based: the first name gives 1.
-				int book_num = Bible.BookNames.IndexOf(bookMatch.Groups["book"].Value) + 1;
+				int book_num = Models.Bible.Bible.BookNames.IndexOf(bookMatch.Groups["book"].Value) + 1;
 				var chapters = await App.BibleDatabase.GetChapters(book_num);
 				SetAutocompleteResults(chapters, i18n.Chapter);
 				return;
 			}
 
 			// --- Bible chapter ---
-			var chapterRegex = new Regex("(?<book>" + String.Join("|", Bible.BookNames) + ") (?<chapter>\\d+)(?<colon>:?)$", RegexOptions.Multiline);
+			var chapterRegex = new Regex("(?<book>" + String.Join("|", Models.Bible.Bible.BookNames) + ") (?<chapter>\\d+)(?<colon>:?)$", RegexOptions.Multiline);
 			Match chapterMatch = chapterRegex.Match(txtToSelection);
 			if (chapterMatch.Success)
 			{
-				int book_num = Bible.BookNames.IndexOf(chapterMatch.Groups["book"].Value) + 1;
+				int book_num = Models.Bible.Bible.BookNames.IndexOf(chapterMatch.Groups["book"].Value) + 1;
 				int verseCount = await App.BibleDatabase.VerseCountForChapter(book_num, int.Parse(chapterMatch.Groups["chapter"].Value));
                 var verses = Enumerable.Range(1, verseCount).Select(i => new Verse { verse_num = i });
 				SetAutocompleteResults(verses, i18n.Verse);
@@ -280,11 +280,11 @@ namespace Obvodor.Views.CustomRenderers
 			}
 
             // --- Bible verse dash ---
-            var chapterVerseReg = new Regex("(?<book>" + String.Join("|", Bible.BookNames) + ") (?<chapter>\\d+):(?<verse>\\d+)(?<dash>-?)$", RegexOptions.Multiline);
+            var chapterVerseReg = new Regex("(?<book>" + String.Join("|", Models.Bible.Bible.BookNames) + ") (?<chapter>\\d+):(?<verse>\\d+)(?<dash>-?)$", RegexOptions.Multiline);
             Match chapterVerseMatch = chapterVerseReg.Match(txtToSelection);
             if (chapterVerseMatch.Success)
             {
-                int book_num = Bible.BookNames.IndexOf(chapterVerseMatch.Groups["book"].Value) + 1;
+                int book_num = Models.Bible.Bible.BookNames.IndexOf(chapterVerseMatch.Groups["book"].Value) + 1;
                 int verseCount = await App.BibleDatabase.VerseCountForChapter(book_num, int.Parse(chapterVerseMatch.Groups["chapter"].Value));
                 int currentVerseNum = int.Parse(chapterVerseMatch.Groups["verse"].Value);
                 if (currentVerseNum < verseCount)

@@ -51,7 +51,7 @@ namespace Obvodor.Views.Goals
 		private void Init(Goal goal)
 		{
 			// global app
-			Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>().UseWindowSoftInputModeAdjust(WindowSoftInputModeAdjust.Resize);
+			Xamarin.Forms.Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>().UseWindowSoftInputModeAdjust(WindowSoftInputModeAdjust.Resize);
 			ShouldSlideForKeyboard = true;
 
 			// vars

@@ -14,6 +14,7 @@ using FFImageLoading.Forms;
 using Obvodor.Views.Controls;
 using Obvodor.Views.ValueConverters;
 using Obvodor.Framework;
+using Obvodor.Extensions;
 using static Obvodor.Models.User;
 using Lottie.Forms;
 

@@ -222,7 +222,7 @@ namespace Obvodor.Views.OnBoarding {
                 Content = stack
             };
 
-            scroll.SetDynamicResource(VisualElement.BackgroundColorProperty, "TertiaryColor");
+            scroll.SetDynamicResource(Xamarin.Forms.VisualElement.BackgroundColorProperty, "TertiaryColor");
 
             Content = scroll;
         }

@@ -20,7 +20,7 @@ namespace Obvodor.Views.OnBoarding
 
         public SurveyPage()
         {
-            On<iOS>().SetUseSafeArea(true);
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
             Survey = new SurveyView();
             var actionButton = new SecondaryButton(false)
             {
@@ -35,7 +35,7 @@ namespace Obvodor.Views.OnBoarding
                 FontSize = 18,
                 Text = i18n.SurveyReason
             };
-            var scrollview = new ScrollView
+            var scrollview = new Xamarin.Forms.ScrollView
             {
                 Content = new StackLayout
                 {
