@@ -75,7 +75,7 @@ namespace Obvodor.Views.Confession
                 {
                     FontFamily = FontAwesome.FontSolid,
                     Size = (double)Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
-                    Glyph = "question-circle"
+                    Glyph = FontAwesome.QuestionCircle
                 }
             };
 
