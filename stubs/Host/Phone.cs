@@ -33,6 +33,11 @@ namespace Obvodor.Host
         public TimeSpan Quiet { get; set; } = TimeSpan.FromMilliseconds(200);
 
         /// <summary>
+        /// While the app keeps posting work, it has settled once the screen is unchanged for this long.
+        /// </summary>
+        public TimeSpan Stable { get; set; } = TimeSpan.FromMilliseconds(500);
+
+        /// <summary>
         /// A timer due within this time is waited for before the screen is shown.
         /// </summary>
         public TimeSpan TimerWindow { get; set; } = TimeSpan.FromSeconds(2);
@@ -216,6 +221,8 @@ namespace Obvodor.Host
                 thread = Thread.CurrentThread.ManagedThreadId;
                 var end = clock.ElapsedMilliseconds + (long)phone.MaxRun.TotalMilliseconds;
                 var repeated = new HashSet<Timer>();
+                string lastScreen = null;
+                long looked = -100, stableSince = 0, fired = -1;
                 try
                 {
                     while (clock.ElapsedMilliseconds < end)
@@ -232,6 +239,7 @@ namespace Obvodor.Host
                                 timers.Remove(next);
                                 work = () =>
                                 {
+                                    fired = clock.ElapsedMilliseconds;
                                     if (next.Callback())
                                     {
                                         repeated.Add(next);
@@ -260,9 +268,23 @@ namespace Obvodor.Host
                             if (queue.Count > 0)
                                 continue;
                         }
-                        var forTimer = next != null && !repeated.Contains(next) && next.Due - clock.ElapsedMilliseconds <= phone.TimerWindow.TotalMilliseconds;
-                        var wait = forTimer ? Math.Max(0, next.Due - clock.ElapsedMilliseconds) : (long)phone.Quiet.TotalMilliseconds;
-                        if (!signal.WaitOne((int)Math.Min(wait, Math.Max(0, end - clock.ElapsedMilliseconds))) && !forTimer)
+                        var now = clock.ElapsedMilliseconds;
+                        // A one-shot timer due soon is waited for (an animation that ends), unless one has run
+                        // without changing the screen (an animation that loops).
+                        var forTimer = next != null && !repeated.Contains(next) && next.Due - now <= phone.TimerWindow.TotalMilliseconds && fired <= stableSince;
+                        // An app that polls (await Task.Delay in a loop) never goes quiet: it has settled once the
+                        // screen stays the same.
+                        if (now - looked >= 100)
+                        {
+                            looked = now;
+                            var screen = phone.Screen();
+                            if (screen != lastScreen)
+                                (lastScreen, stableSince) = (screen, now);
+                            else if (!forTimer && now - stableSince >= phone.Stable.TotalMilliseconds && now - fired >= phone.Quiet.TotalMilliseconds)
+                                break;
+                        }
+                        var wait = forTimer ? Math.Min(100, Math.Max(0, next.Due - now)) : (long)phone.Quiet.TotalMilliseconds;
+                        if (!signal.WaitOne((int)Math.Min(wait, Math.Max(0, end - now))) && !forTimer)
                             break;
                     }
                 }
@@ -330,7 +352,7 @@ namespace Obvodor.Host
                 return new MemoryStream(await client.GetByteArrayAsync(uri, cancellationToken));
             }
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on this phone");
+            public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorage();
 
             public void OpenUriAction(Uri uri) => Console.WriteLine($"Browser opens {uri.AbsoluteUri}");
 
@@ -341,6 +363,29 @@ namespace Obvodor.Host
             /// </summary>
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
                 new SizeRequest(new Size(Math.Min(widthConstraint, 100), Math.Min(heightConstraint, 20)));
+        }
+
+        /// <summary>
+        /// The app's isolated storage (where Xamarin.Forms caches downloaded images): a folder under the temp folder.
+        /// </summary>
+        class IsolatedStorage : IIsolatedStorageFile
+        {
+            static readonly string Root = Path.Combine(Path.GetTempPath(), "obvodor-phone-isolated");
+
+            static string Full(string path) => Path.Combine(Root, path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
 
         class ScreenInfo : DeviceInfo

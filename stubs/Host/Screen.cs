@@ -86,7 +86,8 @@ namespace Obvodor.Host
                 case PromptArguments p:
                     Add($"-- prompt: {p.Title} --", null, null, "");
                     Add(p.Message, null, null, "");
-                    Add($"<{p.Placeholder} = {p.InitialValue}>  [{p.Accept}] [{p.Cancel}]  (answer TEXT, or answer {p.Cancel})", null, null, "");
+                    Add(string.IsNullOrEmpty(p.Placeholder + p.InitialValue) ? null : $"<{p.Placeholder} = {p.InitialValue}>", null, null, "");
+                    Add($"[{p.Accept}] [{p.Cancel}]  (answer TEXT, or answer {p.Cancel})", null, null, "");
                     break;
             }
         }
@@ -325,16 +326,16 @@ namespace Obvodor.Host
         };
 
         /// <summary>
-        /// Icon-font glyphs (the private use area) are shown by the name the app's FontAwesome class gives them.
+        /// Icon-font glyphs (the private use area) are shown by the names the app's font classes give them.
         /// </summary>
         string Icons(string text)
         {
             if (text == null || !text.Any(c => c >= '\ue000' && c <= '\uf8ff'))
                 return text;
-            icons ??= App.GetType().Assembly.GetTypes().Where(t => t.Name == "FontAwesome")
-                .SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
-                .Select(f => (f.Name, Value: f.GetValue(null) as string)).Where(f => f.Value?.Length == 1)
-                .GroupBy(f => f.Value[0]).ToDictionary(g => g.Key, g => g.First().Name);
+            icons ??= App.GetType().Assembly.GetTypes().Where(t => t.Name == "FontAwesome" || t.Name.EndsWith("Font"))
+                .SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                    .Select(f => (f.Name, Value: f.GetValue(null) as string)).Where(f => f.Value?.Length == 1).GroupBy(f => f.Value[0]).Select(g => g.First()))
+                .GroupBy(f => f.Value[0]).ToDictionary(g => g.Key, g => string.Join("/", g.Select(f => f.Name)));
             return string.Concat(text.Select(c => c >= '\ue000' && c <= '\uf8ff' ? "{" + (icons.TryGetValue(c, out var name) ? name : "icon") + "}" : c.ToString()));
         }
     }

@@ -51,8 +51,11 @@ namespace Obvodor.Host
             firestore.LoadSeed(dataDir);
             DependencyService.RegisterSingleton<IAuth>(auth);
             DependencyService.RegisterSingleton<IFirestore>(firestore);
-            DependencyService.RegisterSingleton<IStorage>(new Storage(stateDir, dataDir) { LocalDataDir = files });
-            DependencyService.RegisterSingleton<IDynamicLinks>(new DynamicLinks(stateDir));
+            var storage = new Storage(stateDir, dataDir) { LocalDataDir = files };
+            var dynamicLinks = new DynamicLinks(stateDir);
+            Backend.LocalBackend.Start(dataDir, stateDir, firestore, storage, dynamicLinks);
+            DependencyService.RegisterSingleton<IStorage>(storage);
+            DependencyService.RegisterSingleton<IDynamicLinks>(dynamicLinks);
             DependencyService.RegisterSingleton<IMessaging>(new Messaging(stateDir));
             DependencyService.RegisterSingleton<IInstanceId>(new InstanceId(stateDir));
             DependencyService.RegisterSingleton<IAnalytics>(new Analytics());

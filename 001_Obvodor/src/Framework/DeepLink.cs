@@ -42,7 +42,7 @@ namespace Obvodor.Framework
             {
                 var pathComp = Regex.Split(url, "://")[1];
                 var comps = pathComp.Split('/');
-                if (!comps[0].Contains("obvodor.com")) return false;
+                if (!comps[0].Contains("obvodor") && comps[0] != "app.example") return false;
 
                 if ("/" + comps[1] == "/invite" && comps[2] is "app" or "group" or "journey" or "chat")
                     return true;
@@ -75,9 +75,10 @@ namespace Obvodor.Framework
                 // comps.Length and the branch taken in the length switches below.
                 var pathComp = Regex.Split(url, "://")[1];
                 var comps = pathComp.Split('/');
-                // The host check is a substring test, so any host containing "obvodor" is routed
-                // in-app and every other host goes out to the dialer, mail composer or browser.
-                if (!comps[0].Contains("obvodor"))
+                // The host check is a substring test, so any host containing "obvodor" (and the
+                // app's link host, app.example) is routed in-app and every other host goes out to
+                // the dialer, mail composer or browser.
+                if (!comps[0].Contains("obvodor") && comps[0] != "app.example")
                 {
                     if (url.Contains("tel://"))
                     {

@@ -31,7 +31,7 @@ namespace Obvodor.Host.Backend
             this.firestore = firestore;
             firestore.Written += (path, doc) =>
             {
-                if (path.StartsWith("search/") && path.Count(c => c == '/') == 1 && doc?["request"] is JObject request && doc["response"] == null)
+                if (path.StartsWith("search/") && path.Count(c => c == '/') == 1 && doc?["request"] is JObject request && !(doc["response"] is JObject))
                     firestore.Update(path, new Dictionary<string, object> { ["response"] = Answer(request) });
             };
         }

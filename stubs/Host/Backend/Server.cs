@@ -73,7 +73,7 @@ namespace Obvodor.Host.Backend
         }
 
         public static Response Json(object value, int status = 200) =>
-            Text(value as string ?? JsonConvert.SerializeObject(value), "application/json; charset=utf-8", status);
+            Text(JsonConvert.SerializeObject(value), "application/json; charset=utf-8", status);
 
         public static Response Text(string text, string contentType = "text/html; charset=utf-8", int status = 200) =>
             new Response { Status = status, ContentType = contentType, Body = Encoding.UTF8.GetBytes(text) };

@@ -27,7 +27,7 @@ namespace Obvodor.Host.Firebase
         /// <summary>
         /// Where WriteToFile puts a file, as the app's local data folder.
         /// </summary>
-        public string LocalDataDir { get; set; } = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+        public string LocalDataDir { get; set; } = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
 
         public Storage(string stateDir, string dataDir = null)
         {

@@ -124,7 +124,7 @@ namespace Obvodor.Views.Catechism
                 FetchAndDisplayCrossReferenceAsync(crossRefMatch);
                 e.Cancel = true;
             }
-            else if (e.Url.Contains("https://obvodor.com"))
+            else if (e.Url.Contains("https://obvodor.example"))
             {
                 App.OnLocalDeepLinkReceived(e.Url);
                 e.Cancel = true;
