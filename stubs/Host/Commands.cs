@@ -13,8 +13,8 @@ namespace Obvodor.Host
 {
     public partial class Phone
     {
-        public const string Help = "Commands: tap TEXT, type FIELD = TEXT, toggle TEXT, pick FIELD = ITEM, answer TEXT, back, tab TITLE, "
-            + "open URL, notify TYPE ID, sleep, resume, screen, quit.";
+        public const string Help = "Commands: tap TEXT, press TEXT, type FIELD = TEXT, toggle TEXT, pick FIELD = ITEM, answer TEXT, back, "
+            + "tab TITLE, open URL, notify TYPE ID, sleep, resume, screen, quit.";
 
         /// <summary>
         /// The account service whose Google, Facebook and Apple sign-ins the host plays.
@@ -47,6 +47,13 @@ namespace Obvodor.Host
                     if (line.Element is VisualElement visual && !visual.IsEnabled || line.Element is MenuItem item && !item.IsEnabled)
                         return $"'{arg}' is disabled.";
                     line.Tap();
+                    return null;
+                case "press":
+                    // A long press: the renderer runs the view's LongPressCommand (the app's linkable labels).
+                    var held = Match(Render().Where(l => LongPress(l.Element) != null), arg);
+                    if (held == null)
+                        return $"Nothing to long-press shows '{arg}'.";
+                    LongPress(held.Element).Execute(null);
                     return null;
                 case "type":
                     return WithField(arg, e => e is InputView || e is EntryCell, (field, text) =>
@@ -99,6 +106,7 @@ namespace Obvodor.Host
                                 return $"'{text}' is not among: {string.Join(", ", picker.Items)}.";
                             picker.SelectedIndex = index;
                         }
+                        ((VisualElement)field).Unfocus();
                         return null;
                     });
                 case "answer":
@@ -154,7 +162,7 @@ namespace Obvodor.Host
             if (at < 0)
                 return "Say FIELD = TEXT.";
             var (name, text) = (arg.Substring(0, at).Trim(), arg.Substring(at + 1).Trim());
-            var fields = Render().Where(l => isField(l.Element)).ToList();
+            var fields = Render().Where(l => isField(l.Element) && (openPicker == null || l.Element == openPicker)).ToList();
             var field = int.TryParse(name, out var n) && n >= 1 && n <= fields.Count ? fields[n - 1]
                 : fields.FirstOrDefault(l => string.Equals(l.Element.StyleId, name, StringComparison.OrdinalIgnoreCase)) ?? Match(fields, name);
             if (field == null)
@@ -204,6 +212,11 @@ namespace Obvodor.Host
         /// </summary>
         string Back()
         {
+            if (openPicker != null)
+            {
+                openPicker.Unfocus();
+                return null;
+            }
             var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
             if (popup != null)
             {
@@ -230,6 +243,9 @@ namespace Obvodor.Host
             var type = button.GetType();
             if (type.GetMethod("RaiseSignIn") == null)
             {
+                // A touch presses, releases and clicks the button, as the platform's button does.
+                ((IButtonController)button).SendPressed();
+                ((IButtonController)button).SendReleased();
                 ((IButtonController)button).SendClicked();
                 return;
             }
@@ -246,6 +262,9 @@ namespace Obvodor.Host
             else
                 button.GetType().GetMethod("RaiseSignIn").Invoke(button, new object[] { Auth.SignInWithProvider(provider, email.Trim()) });
         }
+
+        static System.Windows.Input.ICommand LongPress(Element element) =>
+            element?.GetType().GetProperty("LongPressCommand")?.GetValue(element) as System.Windows.Input.ICommand;
 
         static void Observe(Task task) => task.ContinueWith(t => Report(t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
     }

@@ -26,6 +26,8 @@ namespace Obvodor.Host
 
         readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
         Dictionary<char, string> icons;
+        readonly HashSet<View> hooked = new HashSet<View>();
+        View openPicker;
         List<Line> lines;
         bool bullet, mark;
 
@@ -64,9 +66,27 @@ namespace Obvodor.Host
             }
             if (leaf is ContentPage content && content.Content != null)
                 Walk(content.Content, "", null);
+            if (openPicker != null)
+                Add($"-- {FieldName(openPicker, null)} is open: pick its value, or back --", null, null, "");
             if (dialogs.Count > 0)
                 AddDialog(dialogs[0]);
             return lines;
+        }
+
+        /// <summary>
+        /// The picker's renderer opens its dialog when the app focuses the picker (a hidden one too); picking a value
+        /// or back closes it (unfocuses the picker).
+        /// </summary>
+        void OpenOnFocus(View picker)
+        {
+            if (!hooked.Add(picker))
+                return;
+            picker.FocusChangeRequested += (sender, e) =>
+            {
+                picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+                openPicker = e.Focus ? picker : openPicker == picker ? null : openPicker;
+                e.Result = true;
+            };
         }
 
         void AddDialog(object dialog)
@@ -104,7 +124,9 @@ namespace Obvodor.Host
 
         void Walk(Element element, string indent, Action tap)
         {
-            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0))
+            if (element is Picker || element is DatePicker || element is TimePicker)
+                OpenOnFocus((View)element);
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0) && element != openPicker)
                 return;
             var outerMark = mark;
             if (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer gesture)

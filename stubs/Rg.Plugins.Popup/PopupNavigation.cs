@@ -22,7 +22,8 @@ namespace Rg.Plugins.Popup.Services
         public event EventHandler<PopupNavigationEventArgs> Popped;
 
         /// <summary>
-        /// The page joins the application (so its resources resolve) and appears on top.
+        /// The page joins the main page, as the package's platform code does (so its resources resolve and its
+        /// Navigation is the app's), and appears on top.
         /// </summary>
         public Task PushAsync(PopupPage page, bool animate = true)
         {
@@ -30,7 +31,7 @@ namespace Rg.Plugins.Popup.Services
                 throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
 
             stack.Add(page);
-            page.Parent = Application.Current;
+            page.Parent = Application.Current.MainPage;
             page.SendAppearing();
             page.SendAppearingAnimationEnd();
             Pushed?.Invoke(this, new PopupNavigationEventArgs(page));

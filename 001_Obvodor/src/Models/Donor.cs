@@ -43,7 +43,7 @@ namespace Obvodor.Models
         public string GiveBody => string.Format(i18n.WillYouPayItForward, DisplayName, Location);
 
         /// <summary>
-        /// Only resets assignedAt in the store; other fields are never written, and overwrite is
+        /// Only stamps assignedAt in the store; other fields are never written, and overwrite is
         /// ignored.
         /// </summary>
         public override async Task UpsertAsync(bool overwrite = false)
@@ -55,11 +55,11 @@ namespace Obvodor.Models
 
             var dataRef = GetDocumentRef<Donor>();
 
-            // Writing MinValue puts this donor first in GetNextAsync's ordering, so it is chosen
-            // again next time.
+            // Writing now puts this donor last in GetNextAsync's ordering, so the next pick moves
+            // on to the donor assigned longest ago.
             await dataRef.UpdateAsync(new Dictionary<string, object>
             {
-                { "assignedAt", DateTime.MinValue }
+                { "assignedAt", DateTime.Now }
             });
 
             // The local copy shows today so NeedsRefresh is false, unlike the stored value.

@@ -22,7 +22,7 @@ namespace Obvodor.Models
         /// </summary>
         public int Length => Math.Max(End - Start, 0);
 
-        public const string LinkPattern = @"http(s)?:\/\/[\w.-]+(?:\.[\w\.-]+)+[\w\-\._~:/?#[\]@!\$&'\(\)\*\+,;=.]+";
+        public const string LinkPattern = @"http(s)?:\/\/[\w.-]+(?:\.[\w\.-]+)+[\w\-\._~:/?#[\]@!\$&'\(\)\*\+,;=.{}]+";
         public const string EmailPattern = @"(?("")("".+?(?<!\\)""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9]))";
         /// <summary>
         /// The trailing $ anchors a phone number to the end of a line (Multiline is set where this
@@ -33,7 +33,7 @@ namespace Obvodor.Models
         /// Named groups url, email and tel let the caller tell which alternative matched; they are
         /// the three patterns above joined into one, so a change to one must be copied here.
         /// </summary>
-        public const string UriPattern = @"(?<url>http(s)?:\/\/[\w.-]+(?:\.[\w\.-]+)+[\w\-\._~:/?#[\]@!\$&'\(\)\*\+,;=.]+)|(?<email>(?(\"")(\"".+?(?<!\\)\""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9])))|(?<tel>(\+\d{1,2}\s)?\(?\d{3}\)?[\s.-]?\d{3}[\s.-]?\d{4}$)";
+        public const string UriPattern = @"(?<url>http(s)?:\/\/[\w.-]+(?:\.[\w\.-]+)+[\w\-\._~:/?#[\]@!\$&'\(\)\*\+,;=.{}]+)|(?<email>(?(\"")(\"".+?(?<!\\)\""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9])))|(?<tel>(\+\d{1,2}\s)?\(?\d{3}\)?[\s.-]?\d{3}[\s.-]?\d{4}$)";
 
         /// <summary>
         /// Matches [text](url) where url starts with "/" or with http, https, tel or mailto
@@ -97,8 +97,9 @@ namespace Obvodor.Models
                         var linkUrl = mdconvert.Groups[2].Value;
 
                         // End is measured against the collapsed text, so the span covers only the
-                        // visible link text.
-                        dex(new TagIndex { Tag = linkText, Start = mdconvert.Index, End = mdconvert.Index + linkText.Length, DeepLinkUrl = linkUrl });
+                        // visible link text. A path of the app ("/...") is made absolute on the app's
+                        // web host, as the section tags below are.
+                        dex(new TagIndex { Tag = linkText, Start = mdconvert.Index, End = mdconvert.Index + linkText.Length, DeepLinkUrl = linkUrl.StartsWith("/") ? $"https://obvodor.example{linkUrl}" : linkUrl });
 
                         input = input
                             .Remove(mdconvert.Index, mdconvert.Length)
@@ -125,7 +126,7 @@ namespace Obvodor.Models
                                 }
 
                                 // Substitutes the signed-in user's id into any "{userId}"
-                                // placeholder in the address.
+                                // placeholder in the address (braces are part of the url group).
                                 t = t.Replace("{userId}", App.State.AuthUser.Id);
                                 dex(TagForMatch(m, t, false));
                             }
@@ -177,15 +178,16 @@ namespace Obvodor.Models
                 }
 
                 // Bible verses
+                // Books are named in the text's language (lang), not the app's.
                 var verseMatches = MakeRegex(
-                    @"(?<book>" + Bible.Bible.BookAbbreviationsRegexPattern + @")[ ]{1,3}(?<chapter>\d+):?(?<verse_start>\d+)?-?(?<verse_end>\d+)?")
+                    @"(?<book>" + Bible.Bible.i18nBookAbbreviationsRegexPattern[lang] + @")[ ]{1,3}(?<chapter>\d+):?(?<verse_start>\d+)?-?(?<verse_end>\d+)?")
                     .Matches(input);
                 foreach (Match v in verseMatches)
                 {
                     // The book group is upper-cased to look up BookAbbreviations, so the
                     // dictionary keys must be upper case. Example: "jn 3:16" gives /bible/<mapped
                     // book>/3/16.
-                    var verseTag = $"{"/bible"}/{Bible.Bible.BookAbbreviations[v.Groups["book"].Value.ToUpper()]}/{v.Groups["chapter"].Value}";
+                    var verseTag = $"{"/bible"}/{Bible.Bible.i18nBookAbbreviations[lang][v.Groups["book"].Value.ToUpper()]}/{v.Groups["chapter"].Value}";
                     if (v.Groups["verse_start"].Value.Length > 0)
                     {
                         verseTag += $"/{v.Groups["verse_start"].Value}";
@@ -318,11 +320,14 @@ namespace Obvodor.Models
                 }
 
                 // Prayers
-                var prayers = App.State.Globals.i18nPrayersIndex[lang];
+                // A language missing from the index has no prayers to tag, and the custom links
+                // below still run.
+                Dictionary<string, string> prayers = null;
+                App.State.Globals.i18nPrayersIndex?.TryGetValue(lang, out prayers);
                 // The cheap substring test skips prayers that cannot match before a regex is
                 // built. A prayer value appearing under several keys always resolves to the first
                 // such key.
-                foreach (var prayer in prayers?.Values.Where(p => input.ToLower().Contains(p.ToLower())))
+                foreach (var prayer in prayers?.Values.Where(p => input.ToLower().Contains(p.ToLower())) ?? Enumerable.Empty<string>())
                 {
                     if (!string.IsNullOrWhiteSpace(prayer))
                     {

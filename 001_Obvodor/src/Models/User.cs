@@ -669,13 +669,14 @@ namespace Obvodor.Models
             {
                 // Local state changes first; a failure later leaves it removed here while the
                 // remote data may still list it.
+                var journeysPath = Preferences.Following.TryGetValue(groupId, out var followed) && followed.Type == "Journey" ? GetCollectionName<Journey>() : null;
                 Preferences.Following.Remove(groupId);
                 var chatManager = App.Instance.AuthManager.ChatsViewModel;
                 var itemToRemove = chatManager.Items.FirstOrDefault(i => i.Id == groupId);
                 chatManager.Items.Remove(itemToRemove);
-                // The follower document is looked up under the Journey collection by group id.
+                // The follower document is under journeys for a followed journey, else under groups.
                 await Firebase.Firestore
-                    .GetCollection<Journey>()
+                    .GetCollection<Group>(journeysPath)
                     .GetDocument(groupId)
                     .GetCollection<Follower>()
                     .GetDocument(App.State.AuthUser.Id)

@@ -1,5 +1,6 @@
 // Stand-in for the app's Cloud Functions (HTTP triggers under Environment.CloudFunctionDomain): queryNearbyGroups,
-// handleGroupAdminInvite and initInboxForExistingUser, working on the Firestore stand-in's store.
+// handleGroupAdminInvite and initInboxForExistingUser, and the trigger that counts the users on a page (counters),
+// working on the Firestore stand-in's store.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -22,6 +23,51 @@ namespace Obvodor.Host.Backend
         public Functions(Firestore firestore)
         {
             this.firestore = firestore;
+            // The triggers on chats/{id}/members/{uid} and users/{uid}: a new member is put in the chat's memberIndex (the
+            // inbox lists it), and a user's pendingChatId is cleared once the user is a member of that chat.
+            firestore.Written += (path, doc) =>
+            {
+                var parts = path.Split('/');
+                if (parts.Length == 4 && parts[0] == "chats" && parts[2] == "members" && doc != null && firestore.Get("chats/" + parts[1]) != null)
+                    firestore.Update("chats/" + parts[1], new System.Collections.Generic.Dictionary<string, object> { ["memberIndex." + parts[3]] = true });
+                else if (parts.Length == 2 && parts[0] == "users" && doc?["pendingChatId"]?.Type == JTokenType.String && firestore.Get($"chats/{doc["pendingChatId"]}/members/{parts[1]}") != null)
+                    firestore.Update(path, new System.Collections.Generic.Dictionary<string, object> { ["pendingChatId"] = null });
+            };
+            // The trigger on chats/{id}/messages/{mid}: the chat's messageCount and lastMessage (the newest message's text).
+            firestore.Written += (path, doc) =>
+            {
+                var parts = path.Split('/');
+                if (parts.Length != 4 || parts[0] != "chats" || parts[2] != "messages" || firestore.Get("chats/" + parts[1]) == null)
+                    return;
+                var messages = firestore.List($"chats/{parts[1]}/messages").Select(m => m.Value).OrderBy(m => (DateTime?)m["createdAt"]).ToList();
+                firestore.Update("chats/" + parts[1], new System.Collections.Generic.Dictionary<string, object> { ["messageCount"] = messages.Count, ["lastMessage"] = (string)messages.LastOrDefault()?["content"] });
+            };
+            // The stats job keeps userStats/{uid}; a new user's stats start at zero.
+            firestore.Written += (path, doc) =>
+            {
+                var parts = path.Split('/');
+                if (parts.Length == 2 && parts[0] == "users" && doc != null && firestore.Get("userStats/" + parts[1]) == null)
+                    firestore.Set("userStats/" + parts[1], new JObject { ["userCount"] = 0, ["plogCount"] = 0 }, false);
+            };
+            // The trigger on counters/{id}/users/{uid}: the counter's count is the number of users on the page.
+            firestore.Written += (path, doc) =>
+            {
+                var parts = path.Split('/');
+                if (parts.Length == 4 && parts[0] == "counters" && parts[2] == "users" && firestore.Get(parts[0] + "/" + parts[1]) != null)
+                    firestore.Update(parts[0] + "/" + parts[1], new System.Collections.Generic.Dictionary<string, object> { ["count"] = firestore.List(parts[0] + "/" + parts[1] + "/users").Count });
+            };
+            // The triggers on a group's or journey's posts and followers and on the messages of a group, journey or post: the
+            // parent's postCount, followerCount or messageCount is the number of its documents.
+            firestore.Written += (path, doc) =>
+            {
+                var parts = path.Split('/');
+                var parent = string.Join("/", parts.Take(parts.Length - 2));
+                var field = parts[0] != "groups" && parts[0] != "journeys" || parts.Length < 4 ? null
+                    : parts.Length == 4 && parts[2] == "posts" ? "postCount" : parts.Length == 4 && parts[2] == "followers" ? "followerCount"
+                    : parts[parts.Length - 2] == "messages" ? "messageCount" : null;
+                if (field != null && firestore.Get(parent) != null)
+                    firestore.Update(parent, new System.Collections.Generic.Dictionary<string, object> { [field] = firestore.List(parent + "/" + parts[parts.Length - 2]).Count });
+            };
         }
 
         public void MapTo(Server server, string path)

@@ -158,7 +158,16 @@ namespace Obvodor.Host.Firebase
 
         public ICollectionReference<T> GetParent() => new CollectionRef<T>(db, path.Substring(0, Math.Max(path.LastIndexOf('/'), 0)));
 
-        public Task<IDocumentSnapshot<T>> GetAsync() => Task.FromResult<IDocumentSnapshot<T>>(new DocumentSnapshot<T>(path, db.Get(path)));
+        /// <summary>
+        /// The SDK hands the read back through a completion listener on the app's thread, after the caller has gone on.
+        /// </summary>
+        public Task<IDocumentSnapshot<T>> GetAsync()
+        {
+            var read = new TaskCompletionSource<IDocumentSnapshot<T>>();
+            var snapshot = new DocumentSnapshot<T>(path, db.Get(path));
+            StandIn.Dispatch(() => read.SetResult(snapshot));
+            return read.Task;
+        }
 
         public ICollectionReference<T> GetCollection(string explicitPath = null) => GetCollection<T>(explicitPath);
 

@@ -36,7 +36,7 @@ namespace Obvodor.Models.Bible
         /// must wrap it, for example "(" + pattern + @")\s*\d+". Otherwise the "|" splits their
         /// whole expression.
         /// </summary>
-        private static readonly Dictionary<string, string> i18nBookAbbreviationsRegexPattern;
+        internal static readonly Dictionary<string, string> i18nBookAbbreviationsRegexPattern;
 
         /// <summary>
         /// Decides whether scripture text is read from the device (true) or fetched online (false).
@@ -116,7 +116,7 @@ namespace Obvodor.Models.Bible
                     new() { Id = 16, ChapterCount = 13, Name = i18n.Translate(i18n.Language.English, "Nehemiah"), IsOldTestament = true, Abbreviations = new() { { "NEHEMIAH", 16 }, { "NEH", 16 }, { "NE", 16 } } },
                     new() { Id = 17, ChapterCount = 14, Name = i18n.Translate(i18n.Language.English, "Tobit"), IsOldTestament = true, Abbreviations = new() { { "TOBIT", 17 }, { "TOB", 17 }, { "TB", 17 } } },
                     new() { Id = 18, ChapterCount = 16, Name = i18n.Translate(i18n.Language.English, "Judith"), IsOldTestament = true, Abbreviations = new() { { "JUDITH", 18 }, { "JDT", 18 }, { "JTH", 18 } } },
-                    new() { Id = 19, ChapterCount = 15, Name = i18n.Translate(i18n.Language.English, "Esther"), IsOldTestament = true, Abbreviations = new() { { "ESTHER", 19 }, { "ESTH", 19 }, { "EST", 19 }, { "ES", 19 } } },
+                    new() { Id = 19, ChapterCount = 16, Name = i18n.Translate(i18n.Language.English, "Esther"), IsOldTestament = true, Abbreviations = new() { { "ESTHER", 19 }, { "ESTH", 19 }, { "EST", 19 }, { "ES", 19 } } },
                     new() { Id = 20, ChapterCount = 16, Name = i18n.Translate(i18n.Language.English, "Maccabees1"), IsOldTestament = true, Abbreviations = new() { { "1 MACCABEES", 20 }, { "1 MACC", 20 }, { "1 MC", 20 }, { "1 MA", 20 } } },
                     new() { Id = 21, ChapterCount = 15, Name = i18n.Translate(i18n.Language.English, "Maccabees2"), IsOldTestament = true, Abbreviations = new() { { "2 MACCABEES", 21 }, { "2 MACC", 21 }, { "2 MC", 21 }, { "2 MA", 21 } } },
                     new() { Id = 22, ChapterCount = 42, Name = i18n.Translate(i18n.Language.English, "Job"), IsOldTestament = true, Abbreviations = new() { { "JOB", 22 }, { "JB", 22 } } },
@@ -192,7 +192,7 @@ namespace Obvodor.Models.Bible
                     new() { Id = 16, ChapterCount = 13, Name = i18n.Translate(i18n.Language.Spanish, "Nehemiah"), IsOldTestament = true, Abbreviations = new() { { "NEHEMÍAS", 16 }, { "NEH", 16 }, { "NE", 16 } } },
                     new() { Id = 17, ChapterCount = 14, Name = i18n.Translate(i18n.Language.Spanish, "Tobit"), IsOldTestament = true, Abbreviations = new() { { "TOBÍAS", 17 }, { "TOB", 17 } } },
                     new() { Id = 18, ChapterCount = 16, Name = i18n.Translate(i18n.Language.Spanish, "Judith"), IsOldTestament = true, Abbreviations = new() { { "JUDIT", 18 }, { "JDT", 18 } } },
-                    new() { Id = 19, ChapterCount = 15, Name = i18n.Translate(i18n.Language.Spanish, "Esther"), IsOldTestament = true, Abbreviations = new() { { "ESTER", 19 }, { "EST", 19 } } },
+                    new() { Id = 19, ChapterCount = 16, Name = i18n.Translate(i18n.Language.Spanish, "Esther"), IsOldTestament = true, Abbreviations = new() { { "ESTER", 19 }, { "EST", 19 } } },
                     new() { Id = 20, ChapterCount = 16, Name = i18n.Translate(i18n.Language.Spanish, "Maccabees1"), IsOldTestament = true, Abbreviations = new() { { "1 MACABEOS", 20 }, { "1 MAC", 20 } } },
                     new() { Id = 21, ChapterCount = 15, Name = i18n.Translate(i18n.Language.Spanish, "Maccabees2"), IsOldTestament = true, Abbreviations = new() { { "2 MACABEOS", 21 }, { "2 MAC", 21 } } },
                     new() { Id = 22, ChapterCount = 42, Name = i18n.Translate(i18n.Language.Spanish, "Job"), IsOldTestament = true, Abbreviations = new() { { "JOB", 22 }, { "JB", 22 } } },

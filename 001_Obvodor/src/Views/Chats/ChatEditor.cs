@@ -327,6 +327,10 @@ namespace Obvodor.Views.Chats
                 ThumbUrl = ThisChat.ThumbUrl,
             };
 
+            // A new chat gets its id first, so its pictures are stored under it.
+            if (ThisChat.IsNew)
+                ThisChat.SetId<Chat>(Firebase.Firestore.GenerateUid());
+
             if (NewImagePath != null)
                 imageReference = await StorageHelper.StoreImageAsync(NewImagePath, "chats/" + ThisChat.Id);
 

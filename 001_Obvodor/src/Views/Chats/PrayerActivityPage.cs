@@ -117,6 +117,9 @@ namespace Obvodor.Views.Chats
             {
                 Request = message.Content,
                 CreatedAt = message.CreatedAt,
+                AuthorId = message.UserId,
+                AuthorName = message.UserName,
+                AuthorThumbnail = message.UserThumbnail,
             };
             ThisIntention.SetId<Intention>(message.Id);
 

@@ -245,7 +245,8 @@ namespace Obvodor.Views.Goals
 			ThisGoal.SetRecurType(Goal.RecurTypes[TypePicker.SelectedIndex], DataPicker.SelectedIndex, SubdataPicker.SelectedIndex);
 
 			var isNew = ThisGoal.IsNew;
-			Analytics.TrackEvent("goal_added");
+			if (isNew)
+				Analytics.TrackEvent("goal_added");
 			// The write finishes before Modified is raised and the modal closes, so listeners
 			// receive the stored goal.
 			await ThisGoal.UpsertAsync();

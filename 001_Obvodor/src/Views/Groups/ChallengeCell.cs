@@ -216,6 +216,11 @@ namespace Obvodor.Views.Groups
                 groupId = tpage.ThisGroup.Id;
                 ThisGroup = tpage.ThisGroup;
             }
+            else if (App.CurrentPage is ChallengesPage cpage)
+            {
+                groupId = cpage.ThisGroup.Id;
+                ThisGroup = cpage.ThisGroup;
+            }
 
             if (User.HasAccess(groupId, "Admin"))
             {

@@ -197,7 +197,7 @@ namespace Obvodor.Views.Groups
 
 		async void OnChallengeInit(object sender, DocumentViewModel<Challenge>.ModelUpdatedArgs e)
 		{
-			Title = ThisChallenge.Title;
+			Title = ThisChallenge.DisplayTitle;
 
 			// Unsubscribe from event since we don't want to mark post as viewed every time its changed
 			ViewModel.Updated -= OnChallengeInit;
@@ -305,9 +305,9 @@ namespace Obvodor.Views.Groups
 					Tags = CommentEditor.Editor.AllTags
 				};
 				// The id is set on the client so the message can be shown in the list before the
-				// write finishes.
+				// write finishes, under the pinned challenge and above the older messages.
 				msg.SetId<Message>(Framework.Google.Firebase.Firestore.GenerateUid(), ThisChallenge.GetSubcollectionRef<Message>().GetPath());
-				MessagesViewModel.Items.Add(msg);
+				MessagesViewModel.Items.Insert(1, msg);
 
 				Framework.Analytics.TrackEvent("challenge_message_sent");
 				await msg.UpsertAsync();

@@ -240,8 +240,6 @@ namespace Obvodor.Views.Groups
                 {
                     UpdateViewModel();
 
-                    // The handler reads ViewModel.FollowGroup without a null check, so opening the
-                    // menu while the group is not followed throws inside this async handler.
                     FollowButton.Clicked += async (sender, e) =>
                     {
                         // The three levels map onto the two flags: both on, posts only, or both
@@ -252,7 +250,7 @@ namespace Obvodor.Views.Groups
                             NotifyAllClicked,
                             Resources.FontAwesome.Bell,
                             i18n.NotifyAllDesc,
-                            ViewModel.FollowGroup.NotifyChatEnabled && ViewModel.FollowGroup.NotifyEnabled,
+                            ViewModel.FollowGroup?.NotifyChatEnabled == true && ViewModel.FollowGroup.NotifyEnabled,
                             Resources.FontAwesome.FontSolid);
 
                         var notifyPosts = new MenuPopup.MenuItem(
@@ -260,7 +258,7 @@ namespace Obvodor.Views.Groups
                             NotifySomeClicked,
                             Resources.FontAwesome.Bell,
                             i18n.NotifySomeDesc,
-                            ViewModel.FollowGroup.NotifyEnabled && !ViewModel.FollowGroup.NotifyChatEnabled,
+                            ViewModel.FollowGroup?.NotifyEnabled == true && !ViewModel.FollowGroup.NotifyChatEnabled,
                             null);
 
                         // Chat on with posts off matches none of the items, so in that state
@@ -270,7 +268,7 @@ namespace Obvodor.Views.Groups
                             MuteClicked,
                             Resources.FontAwesome.BellSlash,
                             null,
-                            !ViewModel.FollowGroup.NotifyEnabled && !ViewModel.FollowGroup.NotifyChatEnabled,
+                            ViewModel.FollowGroup?.NotifyEnabled == false && !ViewModel.FollowGroup.NotifyChatEnabled,
                             null);
                         // Leave group is appended after the three level items so it shows at the
                         // end of the menu.

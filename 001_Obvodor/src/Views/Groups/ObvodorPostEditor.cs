@@ -590,7 +590,7 @@ namespace Obvodor.Views.Groups
                     });
 			}
 
-			await ThisGroup.GetSubcollectionRef<Post>().GetDocument(ThisChallenge.Id).DeleteAsync();
+			await ThisGroup.GetSubcollectionRef<Challenge>().GetDocument(ThisChallenge.Id).DeleteAsync();
 
 			IsLoading = false;
 

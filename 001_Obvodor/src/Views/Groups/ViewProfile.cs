@@ -196,11 +196,11 @@ namespace Obvodor.Views.Groups
             await DisplayAlert(i18n.Warning, i18n.FindAdminsMessage, i18n.Ok);
             return;
           }
-          await Framework.Google.Firebase.Firestore.GetCollection<Group>().GetDocument(ThisGroup.Id).GetCollection<Follower>().GetDocument(OurFollower.Id).DeleteAsync();
+          await ThisGroup.GetSubcollectionRef<Follower>().GetDocument(OurFollower.Id).DeleteAsync();
         }
         else
         {
-          await Framework.Google.Firebase.Firestore.GetCollection<Group>().GetDocument(ThisGroup.Id).GetCollection<Follower>().GetDocument(OurFollower.Id).DeleteAsync();
+          await ThisGroup.GetSubcollectionRef<Follower>().GetDocument(OurFollower.Id).DeleteAsync();
         }
         // Leaving returns to the inbox, and removing someone else returns to the group profile.
         if (OurFollower.Id == App.State.AuthUser.Id)

@@ -42,10 +42,11 @@ namespace Obvodor.Views.Invites
                 App.State.AuthUser.PendingChatId = ClaimedInvite.DocumentId;
                 await App.State.AuthUser.UpsertAsync(false);
                 // Whichever comes first, the cleared PendingChatId or the 11-second wait, calls
-                // InviteFinished; both paths can run, so it may run twice.
+                // InviteFinished; the wait only when the claim is still pending.
                 App.Instance.AuthManager.UserUpdated += AuthUser_Updated;
                 await Task.Delay(11000);
-                InviteFinished();
+                if (App.State.AuthUser.PendingChatId != null)
+                    InviteFinished();
             }
             else
             {

@@ -112,7 +112,6 @@ namespace Obvodor.Views.Invites
 
 			Analytics.TrackEvent("invite_code_generated", new Dictionary<string, object>
 			{
-				{ "userId", invite.UserId },
 				{ "chatId", invite.DocumentId }
 			});
 

@@ -246,8 +246,8 @@ namespace Obvodor.Views.OnBoarding
                 IsVisible = false,
                 Placeholder = Framework.i18n.ParishOrOrder
             };
-            // The converter reads the vocation index only when IsLaity changes. It shows the entry
-            // for a chosen vocation that is not laity.
+            // IsLaity is raised on every vocation pick, so the converter reads the new index. It
+            // shows the entry for a chosen vocation that is not laity.
             VocationDetailsEntry.SetBinding(IsVisibleProperty,
                 nameof(ViewModel.IsLaity),
                 converter: new ValueConverters.MutateConverter<bool, bool>(b => !b && VocationPicker.SelectedIndex > 0)
@@ -435,7 +435,11 @@ namespace Obvodor.Views.OnBoarding
             public bool IsLaity
             {
                 get => isLaity;
-                set => SetProperty(ref isLaity, value);
+                set
+                {
+                    isLaity = value;
+                    OnPropertyChanged();
+                }
             }
 
             bool isAdult;

@@ -68,8 +68,8 @@ namespace Mivitor.Xampfire.Firestore.Models
                 return boolVal;
             } else
             {
-                // A null token makes reader.Value null, so this line throws.
-                var strVal = reader.Value.ToString().ToLower();
+                // A null token has no value and gives false.
+                var strVal = reader.Value?.ToString().ToLower();
                 return strVal == "1" || strVal == "true";
             }
         }

@@ -263,9 +263,8 @@ namespace Mivitor.Xampfire.Firestore.ViewModels
 				IsFetchingPage = false;
 				if (ReportEachChange)
 				{
-					// SkipWhile stops at the first document not already shown, so every later
-					// document is reported as added even if already present.
-					foreach (var d in snapshot.Documents.SkipWhile(d => Items.Any(i => i.Id == d.Id)))
+					// Only the documents not already shown are reported as added.
+					foreach (var d in snapshot.Documents.Where(d => !Items.Any(i => i.Id == d.Id)))
 					{
 						OnDocumentChange(DocumentChangeType.Added, d);
 					}
@@ -275,6 +274,11 @@ namespace Mivitor.Xampfire.Firestore.ViewModels
 					// If we just loaded to a certain value let's update the page count accordingly
 					PagesFetched = (int)Math.Ceiling((double)snapshot.Count / Limit);
 					FieldValueToLoad = null;
+				}
+				else
+				{
+					// Fewer documents than the limit asked for means the query has no more to give.
+					HasFetchedAll = SortLocally || Limit <= 0 || snapshot.Count < Limit * PagesFetched;
 				}
 			}
 			Updated?.Invoke(this, new QueryUpdatedArgs { Snapshot = snapshot });
@@ -510,7 +514,7 @@ namespace Mivitor.Xampfire.Firestore.ViewModels
 		{
 			if (ListenerUnsubscribe != null)
 				return;
-			// Resetting here only; nothing in this class sets HasFetchedAll to true.
+			// Set again from the first page's snapshot.
 			HasFetchedAll = false;
 			RestartListener();
 		}

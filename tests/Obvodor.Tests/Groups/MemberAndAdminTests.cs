@@ -1,0 +1,152 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Obvodor.Host.Firebase;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Obvodor.Tests.Groups
+{
+    /// <summary>
+    /// Members and admins: the member list and its search, profiles, the private St. Brendan Choir and its questions,
+    /// the admin's settings (group info, tabs), and claiming a parish that has no admin.
+    /// </summary>
+    [Collection("Phone")]
+    public class MemberAndAdminTests : IDisposable
+    {
+        readonly AtHome home = new AtHome();
+
+        public void Dispose() => home.Dispose();
+
+        static Firestore Store => (Firestore)DependencyService.Get<Mivitor.Xampfire.Injections.Firebase.Firestore.IFirestore>();
+
+        string Uid => home.Phone.Auth.CurrentUser.Uid;
+
+        void MakeAdmin(string groupId) => home.Phone.Do(() => Store.Set("permissions/" + Uid,
+            new JObject { [groupId] = new JObject { ["type"] = "Group", ["title"] = groupId, ["role"] = "Admin" } }, true));
+
+        void JoinTheChoir()
+        {
+            home.Phone.Run("open https://obvodor.example/groups/st-brendan-choir");
+            home.Phone.Run("tap Follow");
+            home.Phone.Run("tap Receive Notifications");
+        }
+
+        [Fact]
+        public void MembersOfAPrivateGroupAreFoundByTheirAnswers()
+        {
+            JoinTheChoir();
+            var screen = home.Phone.Run("tap Members");
+            Assert.Contains("- (image https://images.example/images/user-thumb.png)\n  Peter Hale", screen);
+            Assert.Contains("Advanced Search", home.Phone.Run("tap Search Members"));
+            home.Phone.Run("pick 1 = Alto");
+            screen = home.Phone.Run("tap Search");
+
+            Assert.Contains("Showing Results: 1", screen);
+            Assert.Contains("Maria Lopez", screen);
+            Assert.DoesNotContain("Peter Hale", screen);
+        }
+
+        [Fact]
+        public void AnAdminMakesAMemberAdminThenRemovesThem()
+        {
+            MakeAdmin("st-brendan");
+            home.Phone.Run("open https://obvodor.example/groups/st-brendan");
+            home.Phone.Run("tap Members");
+            home.Phone.Run("tap Maria Lopez");
+            home.Phone.Run("tap Settings");
+            Assert.Contains("[{Crown}]", home.Phone.Run("tap Make Admin"));
+            Assert.Equal("Maria Lopez", (string)Store.Get("groups/st-brendan/admins/maria-lopez")["displayName"]);
+
+            home.Phone.Run("tap Maria Lopez");
+            home.Phone.Run("tap Settings");
+            Assert.Contains("-- alert: Remove Member --", home.Phone.Run("tap Remove Member"));
+            Assert.Contains("(GroupProfilePage)", home.Phone.Run("answer Yes"));
+            Assert.Null(Store.Get("groups/st-brendan/followers/maria-lopez"));
+        }
+
+        [Fact]
+        public void MyAnswersInAPrivateGroupNeedTheRequiredOnes()
+        {
+            JoinTheChoir();
+            home.Phone.Run("tap Settings");
+            Assert.Contains("(FollowerProfilePage)", home.Phone.Run("tap My Profile"));
+            Assert.Contains("Please fill in all required fields.", home.Phone.Run("tap Save"));
+            home.Phone.Run("answer OK");
+            home.Phone.Run("pick 1 = Soprano");
+            home.Phone.Run("type 3 = Violin");
+            Assert.Contains("(GroupProfilePage)", home.Phone.Run("tap Save"));
+
+            var answers = Store.Get($"groups/st-brendan-choir/followers/{Uid}")["profileFields"];
+            Assert.Equal("Soprano", (string)answers["voice"]);
+            Assert.Equal("Violin", (string)answers["instrument"]);
+        }
+
+        [Fact]
+        public void AnAdminChangesTheGroupInfoAndItsTabs()
+        {
+            MakeAdmin("st-brendan");
+            home.Phone.Run("open https://obvodor.example/groups/st-brendan");
+            home.Phone.Run("tap Settings");
+            Assert.Contains("(GroupProfileEditorPage)", home.Phone.Run("tap Group Info"));
+            home.Phone.Run("type PhoneEntry = (217) 555-0199");
+            Assert.Contains("(217) 555-0199 (tap)", home.Phone.Run("tap Save"));
+            Assert.Equal("(217) 555-0199", (string)Store.Get("groups/st-brendan")["profile"]["phone"]);
+
+            home.Phone.Run("tap Settings");
+            home.Phone.Run("tap Tabs");
+            home.Phone.Run("tap {Plus}");
+            home.Phone.Run("type TabNameEntry = Youth");
+            home.Phone.Run("tap Done");
+            home.Phone.Run("tap Mass Times");
+            home.Phone.Run("pick 1 = 1");
+            home.Phone.Run("tap Done");
+            home.Phone.Run("tap Bulletin");
+            home.Phone.Run("tap Delete");
+
+            var tabs = ((JArray)Store.Get("groups/st-brendan")["tabs"]).Select(t => (string)t["name"]);
+            Assert.Equal(new[] { "Mass Times", "Youth" }, tabs);
+            Assert.Contains("Members (tap)\n  Mass Times (tap)\n  Youth (tap)", home.Phone.Run("back"));
+        }
+
+        [Fact]
+        public void AnAdminAddsAndDeletesProfileQuestions()
+        {
+            MakeAdmin("st-brendan-choir");
+            home.Phone.Run("open https://obvodor.example/groups/st-brendan-choir");
+            home.Phone.Run("tap Settings");
+            Assert.Contains("- Voice part *\n  Multiple Choice", home.Phone.Run("tap Profile Fields"));
+            home.Phone.Run("tap plus");
+            home.Phone.Run("type FieldNameEntry = Years in choir");
+            home.Phone.Run("pick 1 = Short Answer");
+            home.Phone.Run("toggle Required");
+            Assert.Contains("- Years in choir *\n  Short Answer", home.Phone.Run("tap Done"));
+            home.Phone.Run("tap Instrument");
+            home.Phone.Run("tap Delete");
+
+            var fields = ((JArray)Store.Get("groups/st-brendan-choir")["profileFields"]).ToList();
+            Assert.Equal(new[] { "Voice part", "Years in choir" }, fields.Select(f => (string)f["name"]));
+            Assert.True((bool)fields[1]["isRequired"]);
+            Assert.Equal("ShortAnswer", (string)fields[1]["type"]);
+        }
+
+        [Fact]
+        public void ANonAdminClaimsAParishOrInvitesItsAdmin()
+        {
+            home.Phone.Run("open https://obvodor.example/groups/holy-family");
+            Assert.Contains("[I am an admin]", home.Phone.Run("tap Get my group online"));
+            Assert.Contains("Your request is being reviewed.", home.Phone.Run("answer I am an admin"));
+            home.Phone.Run("answer OK");
+            var claim = Store.Get($"groupAdmins/{Uid}_holy-family");
+            Assert.Equal("holy-family", (string)claim["group"]["id"]);
+            Assert.False((bool)claim["isApproved"]);
+
+            home.Phone.Run("tap Get my group online");
+            home.Phone.Run("answer Invite someone");
+            home.Phone.Run("type Email = pastor@holyfamily.example");
+            var screen = home.Phone.Run("tap Invite");
+            Assert.Contains("Here's your admin invite link", screen);
+            Assert.Contains("/links/", screen);
+        }
+    }
+}
