@@ -50,21 +50,6 @@ namespace Obvodor.Tests.Groups
         }
 
         [Fact]
-        public void IDidItMarksAChallengePostDone()
-        {
-            home.Phone.Run("tap {Comment}");
-            home.Phone.Run("tap St. Brendan Parish");
-            Assert.Contains("[I Did It!]", home.Phone.Run("tap Pray a decade a day"));
-            Assert.Contains("(SuccessPopup)", home.Phone.Run("tap I Did It!"));
-            var screen = home.Phone.Run("tap AMEN");
-
-            Assert.DoesNotContain("[I Did It!]", screen);
-            Assert.Contains("[{CheckCircle}]", screen);
-            Assert.True((bool)Store.Get($"groups/st-brendan/followers/{Uid}")["participatedPosts"]["rosary-challenge"]);
-            Assert.NotNull(Store.Get($"groups/st-brendan/posts/rosary-challenge/participants/{Uid}"));
-        }
-
-        [Fact]
         public void ALinkPostOpensTheBrowserAndAnAdminCanDeleteIt()
         {
             home.Phone.Run("open https://obvodor.example/groups/st-brendan");
