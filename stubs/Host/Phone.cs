@@ -280,11 +280,12 @@ namespace Obvodor.Host
                             var screen = phone.Screen();
                             if (screen != lastScreen)
                                 (lastScreen, stableSince) = (screen, now);
-                            else if (!forTimer && now - stableSince >= phone.Stable.TotalMilliseconds && now - fired >= phone.Quiet.TotalMilliseconds)
+                            else if (!forTimer && now - stableSince >= phone.Stable.TotalMilliseconds && now - fired >= phone.Quiet.TotalMilliseconds && ThreadPool.PendingWorkItemCount == 0)
                                 break;
                         }
                         var wait = forTimer ? Math.Min(100, Math.Max(0, next.Due - now)) : (long)phone.Quiet.TotalMilliseconds;
-                        if (!signal.WaitOne((int)Math.Min(wait, Math.Max(0, end - now))) && !forTimer)
+                        // Work the app handed to the thread pool (Task.Run) that has not started yet is waited for too.
+                        if (!signal.WaitOne((int)Math.Min(wait, Math.Max(0, end - now))) && !forTimer && ThreadPool.PendingWorkItemCount == 0)
                             break;
                     }
                 }

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using Obvodor.Host;
+using Obvodor.Host.Firebase;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Obvodor.Tests
@@ -12,6 +15,11 @@ namespace Obvodor.Tests
     public sealed class AtHome : IDisposable
     {
         static readonly Lazy<string> template = new Lazy<string>(SignUp);
+
+        /// <summary>
+        /// The backend's store (the Firestore stand-in) of the phone that runs now.
+        /// </summary>
+        public static Firestore Store => (Firestore)DependencyService.Get<IFirestore>();
 
         public string State { get; } = Path.Combine(Path.GetTempPath(), "obvodor-home-" + Guid.NewGuid().ToString("N"));
         public Phone Phone { get; }

@@ -4,6 +4,7 @@ using Newtonsoft.Json.Linq;
 using Obvodor.Host.Firebase;
 using Xamarin.Forms;
 using Xunit;
+using static Obvodor.Tests.AtHome;
 
 namespace Obvodor.Tests.Chats
 {
@@ -14,8 +15,6 @@ namespace Obvodor.Tests.Chats
     [Collection("Phone")]
     public class ChatTests
     {
-        internal static Firestore Store => (Firestore)DependencyService.Get<Mivitor.Xampfire.Injections.Firebase.Firestore.IFirestore>();
-
         internal static string Uid(AtHome home) => home.Phone.Auth.CurrentUser.Uid;
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System.Linq;
 using Xunit;
 using static Obvodor.Tests.Chats.ChatTests;
+using static Obvodor.Tests.AtHome;
 
 namespace Obvodor.Tests.Chats
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static Obvodor.Tests.Chats.ChatTests;
+using static Obvodor.Tests.AtHome;
 
 namespace Obvodor.Tests.Chats
 {

@@ -7,6 +7,7 @@ using Obvodor.Themes;
 using Obvodor.Views.Components;
 using Xamarin.Forms;
 using Xunit;
+using static Obvodor.Tests.AtHome;
 
 namespace Obvodor.Tests.Components
 {
@@ -16,8 +17,6 @@ namespace Obvodor.Tests.Components
     [Collection("Phone")]
     public class ComponentsTests
     {
-        static Firestore Store => (Firestore)DependencyService.Get<IFirestore>();
-
         static string Uid => App.State.AuthUser.Id;
 
         static void AddIntention(AtHome home, string request)

@@ -8,6 +8,7 @@ using Obvodor.Host.Firebase;
 using Xamarin.Forms;
 using Xunit;
 using IFirestore = Mivitor.Xampfire.Injections.Firebase.Firestore.IFirestore;
+using static Obvodor.Tests.AtHome;
 
 namespace Obvodor.Tests.Framework
 {
@@ -18,8 +19,6 @@ namespace Obvodor.Tests.Framework
     [Collection("Phone")]
     public class FrameworkTests
     {
-        static Firestore Store => (Firestore)DependencyService.Get<IFirestore>();
-
         static string Uid => App.State.AuthUser.Id;
 
         /// <summary>

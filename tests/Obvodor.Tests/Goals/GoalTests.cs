@@ -6,6 +6,7 @@ using Obvodor.Injections;
 using Obvodor.Tests.OnBoarding;
 using Xamarin.Forms;
 using Xunit;
+using static Obvodor.Tests.AtHome;
 
 namespace Obvodor.Tests.Goals
 {
@@ -56,7 +57,7 @@ namespace Obvodor.Tests.Goals
             Assert.Contains("event goal_added", Printed(() => screen = home.Phone.Run("tap Save")));
             Assert.Contains("Pray the rosary (tap)\nEvery Second Friday, 7:30 PM", screen);
 
-            var (path, goal) = SignInTests.Store.List($"users/{uid}/goals").Single();
+            var (path, goal) = Store.List($"users/{uid}/goals").Single();
             Assert.Equal("MonthlyByWeek", (string)goal["recurType"]);
             Assert.Equal(2, (int)goal["recurData"]);
             Assert.Equal(5, (int)goal["recurSubdata"]);
@@ -72,7 +73,7 @@ namespace Obvodor.Tests.Goals
             home.Phone.Run("tap New goal");
             home.Phone.Run("type 1 = Read the Gospel");
             home.Phone.Run("tap Save");
-            var id = SignInTests.Store.List($"users/{uid}/goals").Single().Key.Split('/').Last();
+            var id = Store.List($"users/{uid}/goals").Single().Key.Split('/').Last();
 
             var screen = home.Phone.Run("tap Read the Gospel");
             Assert.Contains("== Read the Gospel (GoalViewPage) ==", screen);
@@ -91,7 +92,7 @@ namespace Obvodor.Tests.Goals
             home.Phone.Run("tap Settings");
             Assert.Contains("-- alert: Delete Goal --", home.Phone.Run("tap Delete"));
             Assert.Contains("You haven't set any goals yet.", home.Phone.Run("answer Delete"));
-            var goal = SignInTests.Store.Get($"users/{uid}/goals/{id}");
+            var goal = Store.Get($"users/{uid}/goals/{id}");
             Assert.False((bool)goal["isActive"]);
             Assert.Equal(3, (int)goal["recurData"]);
             Assert.Equal(19, (int)goal["recurSubdata"]);

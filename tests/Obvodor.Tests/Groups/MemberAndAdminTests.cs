@@ -4,6 +4,7 @@ using Newtonsoft.Json.Linq;
 using Obvodor.Host.Firebase;
 using Xamarin.Forms;
 using Xunit;
+using static Obvodor.Tests.AtHome;
 
 namespace Obvodor.Tests.Groups
 {
@@ -17,8 +18,6 @@ namespace Obvodor.Tests.Groups
         readonly AtHome home = new AtHome();
 
         public void Dispose() => home.Dispose();
-
-        static Firestore Store => (Firestore)DependencyService.Get<Mivitor.Xampfire.Injections.Firebase.Firestore.IFirestore>();
 
         string Uid => home.Phone.Auth.CurrentUser.Uid;
 

@@ -7,6 +7,7 @@ using Obvodor.Tests.Goals;
 using Obvodor.Tests.OnBoarding;
 using Xamarin.Forms;
 using Xunit;
+using static Obvodor.Tests.AtHome;
 
 namespace Obvodor.Tests.Invites
 {
@@ -18,8 +19,6 @@ namespace Obvodor.Tests.Invites
     [Collection("Phone")]
     public class InviteTests
     {
-        static Firestore Store => SignInTests.Store;
-
         internal static string LongLink(string shortLink) => ((DynamicLinks)DependencyService.Get<IDynamicLinks>()).Resolve(shortLink);
 
         [Fact]

@@ -3,6 +3,7 @@ using Obvodor.Tests.Goals;
 using Obvodor.Tests.Invites;
 using Obvodor.Tests.OnBoarding;
 using Xunit;
+using static Obvodor.Tests.AtHome;
 
 namespace Obvodor.Tests.Journeys
 {
@@ -30,11 +31,11 @@ namespace Obvodor.Tests.Journeys
             var screen = home.Phone.Run(Link);
             Assert.Contains("(JoinPage) ==\nAdvent Journey\n[Join]", screen);
             Assert.Contains("(HomePage)", home.Phone.Run("tap Back"));
-            Assert.Null(SignInTests.Store.Get(Follower(home)));
+            Assert.Null(Store.Get(Follower(home)));
 
             Join(home);
             Assert.Contains("- Day 1\n  Watch and pray", home.Phone.Screen());
-            Assert.Equal("Anna Novak", (string)SignInTests.Store.Get(Follower(home))["username"]);
+            Assert.Equal("Anna Novak", (string)Store.Get(Follower(home))["username"]);
             home.Phone.Run("back");
             Assert.Contains("(GroupProfilePage)", home.Phone.Run(Link));
         }
@@ -52,8 +53,8 @@ namespace Obvodor.Tests.Journeys
 
             var screen = home.Phone.Run("tap Invite");
             Assert.Contains("The link expires in 3 days.", screen);
-            var chatId = (string)SignInTests.Store.Get(Follower(home))["chatId"];
-            var invite = SignInTests.Store.List("journeyInvites").Find(i => (string)i.Value["smallGroupChatId"] == chatId);
+            var chatId = (string)Store.Get(Follower(home))["chatId"];
+            var invite = Store.List("journeyInvites").Find(i => (string)i.Value["smallGroupChatId"] == chatId);
             Assert.Equal("advent-journey", (string)invite.Value["journeyId"]);
             var link = InviteTests.LongLink(Regex.Match(screen, @"http://\S+/links/\S+").Value);
             Assert.Contains(System.Uri.EscapeDataString($"https://app.example/invite/journey/{invite.Key.Split('/')[1]}/{home.Phone.Auth.CurrentUser.Uid}"), link);
@@ -71,7 +72,7 @@ namespace Obvodor.Tests.Journeys
             Assert.Contains("(SupportPopup)", home.Phone.Run("tap Dismiss"));
 
             var printed = GoalTests.Printed(() => home.Phone.Run("tap Give"));
-            var nonce = (string)SignInTests.Store.Get("users/" + uid)["donation"]["nonce"];
+            var nonce = (string)Store.Get("users/" + uid)["donation"]["nonce"];
             Assert.False(string.IsNullOrEmpty(nonce));
             Assert.Contains($"Browser opens https://app.example/give?form=give&userId={uid}&nonce={nonce}&utm_source=app-android", printed);
             Assert.Contains("event journey_ask_considered", printed);
@@ -79,7 +80,7 @@ namespace Obvodor.Tests.Journeys
             home.Phone.Run("back");
             home.Phone.Run("back");
             Assert.Contains("(PostViewer)", home.Phone.Run("tap Watch and pray"));
-            Assert.NotEqual(System.DateTime.MinValue, (System.DateTime)SignInTests.Store.Get(Follower(home))["donorAskedAt"]);
+            Assert.NotEqual(System.DateTime.MinValue, (System.DateTime)Store.Get(Follower(home))["donorAskedAt"]);
         }
 
         [Fact]
@@ -91,11 +92,11 @@ namespace Obvodor.Tests.Journeys
             Assert.Contains("ReminderTimePicker is open", home.Phone.Run("tap Set Reminder"));
             Assert.Contains("[7:30 AM]", home.Phone.Run("pick 1 = 07:30"));
             Assert.Equal("Advent Journey: Daily at 07:30", GoalTests.Reminders.Reminders["journeys_advent-journey"]);
-            Assert.Contains("https://app.example/journeys/advent-journey", (string)SignInTests.Store.Get(goal)["content"]);
+            Assert.Contains("https://app.example/journeys/advent-journey", (string)Store.Get(goal)["content"]);
 
             Assert.Contains("-- alert: Remove Reminder --", home.Phone.Run("tap {Close}"));
             Assert.Contains("[Set Reminder]", home.Phone.Run("answer Remove"));
-            Assert.False((bool)SignInTests.Store.Get(goal)["isActive"]);
+            Assert.False((bool)Store.Get(goal)["isActive"]);
             Assert.False(GoalTests.Reminders.Reminders.ContainsKey("journeys_advent-journey"));
         }
 
@@ -108,11 +109,11 @@ namespace Obvodor.Tests.Journeys
             home.Phone.Run("tap Pray a decade");
             Assert.Contains("(SuccessPopup) ==\nGreat Job!", home.Phone.Run("tap I Did It"));
             Assert.Contains("[{CheckCircle}]", home.Phone.Run("tap AMEN"));
-            Assert.True((bool)SignInTests.Store.Get(Follower(home))["participatedPosts"]["day-2"]);
-            Assert.NotNull(SignInTests.Store.Get(participant));
+            Assert.True((bool)Store.Get(Follower(home))["participatedPosts"]["day-2"]);
+            Assert.NotNull(Store.Get(participant));
 
             Assert.Contains("[I Did It!]", home.Phone.Run("tap {CheckCircle}"));
-            Assert.Null(SignInTests.Store.Get(participant));
+            Assert.Null(Store.Get(participant));
         }
     }
 }

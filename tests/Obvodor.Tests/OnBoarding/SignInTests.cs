@@ -5,6 +5,7 @@ using Obvodor.Host;
 using Obvodor.Host.Firebase;
 using Xamarin.Forms;
 using Xunit;
+using static Obvodor.Tests.AtHome;
 
 namespace Obvodor.Tests.OnBoarding
 {
@@ -14,8 +15,6 @@ namespace Obvodor.Tests.OnBoarding
     [Collection("Phone")]
     public class SignInTests
     {
-        internal static Firestore Store => (Firestore)DependencyService.Get<Mivitor.Xampfire.Injections.Firebase.Firestore.IFirestore>();
-
         static void LogOut(AtHome home)
         {
             home.Phone.Run("tap {UserCircle}");

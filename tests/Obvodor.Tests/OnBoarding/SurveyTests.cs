@@ -1,4 +1,5 @@
 using Xunit;
+using static Obvodor.Tests.AtHome;
 
 namespace Obvodor.Tests.OnBoarding
 {
@@ -27,7 +28,7 @@ namespace Obvodor.Tests.OnBoarding
             home.Phone.Run("tap Female");
             Assert.Contains("tabs: *Home*", home.Phone.Run("tap Save"));
 
-            var profile = SignInTests.Store.Get("users/" + uid)["profile"];
+            var profile = Store.Get("users/" + uid)["profile"];
             Assert.Equal(System.DateTime.Now.Year - 30, (int)profile["birthYear"]);
             Assert.Equal("Married", (string)profile["vocation"]);
             Assert.Equal("Working", (string)profile["profession"]);
@@ -47,7 +48,7 @@ namespace Obvodor.Tests.OnBoarding
             Assert.Contains("[Douay-Rheims]", home.Phone.Run("tap Douay-Rheims"));
             home.Phone.Run("tap Save");
 
-            Assert.Equal("DRA", (string)SignInTests.Store.Get("users/" + uid)["preferences"]["bibleVersion"]["key"]);
+            Assert.Equal("DRA", (string)Store.Get("users/" + uid)["preferences"]["bibleVersion"]["key"]);
         }
     }
 }
