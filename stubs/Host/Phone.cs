@@ -86,7 +86,8 @@ namespace Obvodor.Host
         }
 
         /// <summary>
-        /// The app is gone: its popups close and the dialogs are no longer answered.
+        /// The app is gone: its popups close and the dialogs are no longer answered. Application.Current keeps it
+        /// until the next app starts, since the app's finalizers (SupportPopup's) still read App.Instance.
         /// </summary>
         public void Stop()
         {
@@ -95,7 +96,6 @@ namespace Obvodor.Host
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             foreach (var popup in PopupNavigation.Instance.PopupStack.ToList())
                 PopupNavigation.Instance.RemovePageAsync(popup);
-            Application.Current = null;
             if (Current == this)
                 Current = null;
         }
