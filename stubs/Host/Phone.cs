@@ -221,6 +221,14 @@ namespace Obvodor.Host
                 thread = Thread.CurrentThread.ManagedThreadId;
                 var end = clock.ElapsedMilliseconds + (long)phone.MaxRun.TotalMilliseconds;
                 var repeated = new HashSet<Timer>();
+                // Work the app handed to the thread pool (Task.Run, the database's async calls) is waited for too:
+                // none queued, and no more worker threads busy than when the command began.
+                ThreadPool.GetAvailableThreads(out var idleAtStart, out _);
+                bool PoolQuiet()
+                {
+                    ThreadPool.GetAvailableThreads(out var idle, out _);
+                    return ThreadPool.PendingWorkItemCount == 0 && idle >= idleAtStart;
+                }
                 string lastScreen = null;
                 long looked = -100, stableSince = 0, fired = -1;
                 try
@@ -280,12 +288,11 @@ namespace Obvodor.Host
                             var screen = phone.Screen();
                             if (screen != lastScreen)
                                 (lastScreen, stableSince) = (screen, now);
-                            else if (!forTimer && now - stableSince >= phone.Stable.TotalMilliseconds && now - fired >= phone.Quiet.TotalMilliseconds && ThreadPool.PendingWorkItemCount == 0)
+                            else if (!forTimer && now - stableSince >= phone.Stable.TotalMilliseconds && now - fired >= phone.Quiet.TotalMilliseconds && PoolQuiet())
                                 break;
                         }
                         var wait = forTimer ? Math.Min(100, Math.Max(0, next.Due - now)) : (long)phone.Quiet.TotalMilliseconds;
-                        // Work the app handed to the thread pool (Task.Run) that has not started yet is waited for too.
-                        if (!signal.WaitOne((int)Math.Min(wait, Math.Max(0, end - now))) && !forTimer && ThreadPool.PendingWorkItemCount == 0)
+                        if (!signal.WaitOne((int)Math.Min(wait, Math.Max(0, end - now))) && !forTimer && PoolQuiet())
                             break;
                     }
                 }
