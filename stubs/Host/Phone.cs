@@ -86,11 +86,18 @@ namespace Obvodor.Host
         }
 
         /// <summary>
+        /// Stopped apps are kept, as a phone keeps one app for good: SupportPopup's finalizer reads App.Instance's
+        /// AuthManager, which a later app has not set while it builds its XAML.
+        /// </summary>
+        static readonly List<Application> stopped = new List<Application>();
+
+        /// <summary>
         /// The app is gone: its popups close and the dialogs are no longer answered. Application.Current keeps it
-        /// until the next app starts, since the app's finalizers (SupportPopup's) still read App.Instance.
+        /// until the next app starts.
         /// </summary>
         public void Stop()
         {
+            stopped.Add(App);
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
