@@ -9,8 +9,9 @@ using Xunit;
 namespace Obvodor.Tests
 {
     /// <summary>
-    /// A phone whose user (Anna Novak, anna@example.org, of St. Brendan Parish in Springfield) has signed up and
-    /// reached the home tabs. The sign-up runs once; each test starts from its own copy of that phone's state.
+    /// A phone whose user (Anna Novak, anna@example.org, of St. Brendan Parish in Springfield) has signed up, at the
+    /// second try, and reached the home tabs. The sign-up runs once; each test starts from its own copy of that phone's
+    /// state.
     /// </summary>
     public sealed class AtHome : IDisposable
     {
@@ -43,6 +44,11 @@ namespace Obvodor.Tests
             var phone = Phone.Start(stateDir: state);
             phone.Run("tap Get Started");
             phone.Run("tap Create Account");
+            phone.Run("type First Name = Ana");
+            phone.Run("type Last Name = Nowak");
+            phone.Run("type Email = anna.example.org");
+            Assert.Contains("The email address is badly formatted.", phone.Run("type Password = secret123"));
+            phone.Run("answer OK");
             phone.Run("type First Name = Anna");
             phone.Run("type Last Name = Novak");
             phone.Run("type Email = anna@example.org");

@@ -372,12 +372,12 @@ namespace Obvodor.Framework
         }
 
         /// <summary>
-        /// Only has an effect before a User exists; the names are picked up when the record is
-        /// first created on login.
+        /// Only has an effect before the User record exists; the names of the last try are picked
+        /// up when the record is first created on login.
         /// </summary>
         public void SignupUserInfo(string firstName, string lastName)
         {
-            if (App.State.AuthUser == null)
+            if (App.State.AuthUser == null || App.State.AuthUser.IsNew)
                 App.State.AuthUser = new User { FirstName = firstName, LastName = lastName };
         }
 

@@ -461,8 +461,9 @@ namespace Obvodor.Models
                 Profile.HomeLocation = homeLocation;
                 Profile.Gender = gender;
                 // Birth year is derived from age: age 30 gives the current year minus 30, so it
-                // can be off by one around the birthday.
-                Profile.BirthYear = DateTime.Now.Year - age;
+                // can be off by one around the birthday. No age chosen (-1) keeps the birth year.
+                if (age >= 0)
+                    Profile.BirthYear = DateTime.Now.Year - age;
                 Profile.ApplicationLanguage = preferredLanguage;
                 Firebase.Analytics.SetAnalyticsUserProperty("language", App.CurrentLanguage);
                 Preferences.BibleVersion = bibleVersion;
@@ -518,10 +519,10 @@ namespace Obvodor.Models
                     // The popup is closed whether the update succeeded or failed.
                     await PopupNavigation.Instance.PopAsync();
                 };
-                page.Cancel += async (sender, e) =>
+                // The popup closes itself on cancel.
+                page.Cancel += (sender, e) =>
                 {
                     tcs.SetResult(false);
-                    await PopupNavigation.Instance.PopAsync();
                 };
                 PopupNavigation.Instance.PushAsync(page);
             }

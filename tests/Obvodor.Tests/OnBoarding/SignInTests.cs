@@ -78,6 +78,7 @@ namespace Obvodor.Tests.OnBoarding
             Assert.Contains("tabs: *Home*", home.Phone.Run("answer anna@example.org"));
             Assert.Equal(uid, home.Phone.Auth.CurrentUser.Uid);
             Assert.Equal("Anna", (string)Store.Get("users/" + uid)["firstName"]);
+            Assert.Equal("Novak", (string)Store.Get("users/" + uid)["lastName"]);
         }
 
         [Fact]

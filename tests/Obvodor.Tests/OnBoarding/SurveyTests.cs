@@ -49,6 +49,22 @@ namespace Obvodor.Tests.OnBoarding
             home.Phone.Run("tap Save");
 
             Assert.Equal("DRA", (string)Store.Get("users/" + uid)["preferences"]["bibleVersion"]["key"]);
+            // No age chosen keeps the birth year.
+            Assert.Equal(0, (int)Store.Get("users/" + uid)["profile"]["birthYear"]);
+        }
+
+        [Fact]
+        public void ANewEmailAsksForThePasswordAndCancelKeepsTheOldOne()
+        {
+            using var home = new AtHome();
+            var uid = home.Phone.Auth.CurrentUser.Uid;
+            home.Phone.Run("tap {UserCircle}");
+            home.Phone.Run("type 3 = anna.novak@example.org");
+            Assert.Contains("(ReauthenticatePage)", home.Phone.Run("tap Save"));
+            var screen = "";
+            Assert.DoesNotContain("The app failed", Framework.FrameworkTests.Printed(() => screen = home.Phone.Run("tap Cancel")));
+            Assert.Contains("(ProfilePage)", screen);
+            Assert.Equal("anna@example.org", (string)Store.Get("users/" + uid)["email"]);
         }
     }
 }
