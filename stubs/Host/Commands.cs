@@ -133,7 +133,9 @@ namespace Obvodor.Host
                     var type = App.GetType().Assembly.GetTypes().FirstOrDefault(t => t.Name == args[0] && t.Namespace?.Contains(".Models") == true);
                     if (type == null || args.Length < 2)
                         return $"No model type '{args[0]}' (notify TYPE ID).";
-                    Observe((Task)App.GetType().GetMethod("OnNotificationReceived").MakeGenericMethod(type).Invoke(App, new object[] { args[1], null }));
+                    // A post's notification names its group (GROUP/POST, GROUP/community), which the platform head hands in.
+                    var ids = args[1].Split('/', 2);
+                    Observe(Notify(type, type.Name == "Post" && ids.Length == 2 ? ids : new[] { null, args[1] }));
                     return null;
                 case "sleep":
                     App.SendSleep();
@@ -265,6 +267,12 @@ namespace Obvodor.Host
 
         static System.Windows.Input.ICommand LongPress(Element element) =>
             element?.GetType().GetProperty("LongPressCommand")?.GetValue(element) as System.Windows.Input.ICommand;
+
+        async Task Notify(Type type, string[] groupAndId)
+        {
+            var group = await Mivitor.Xampfire.Firestore.Models.BaseModel.GetModelAsync<Obvodor.Models.Groups.Group>(groupAndId[0]);
+            await (Task)App.GetType().GetMethod("OnNotificationReceived").MakeGenericMethod(type).Invoke(App, new object[] { groupAndId[1], group });
+        }
 
         static void Observe(Task task) => task.ContinueWith(t => Report(t.Exception.InnerException), TaskContinuationOptions.OnlyOnFaulted);
     }

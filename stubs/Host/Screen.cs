@@ -137,7 +137,7 @@ namespace Obvodor.Host
             switch (element)
             {
                 case Label label:
-                    Add(Icons(label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text), label, tap, indent);
+                    Add(Icons(label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.UpdateFormsText(label.Text, label.TextTransform)), label, tap, indent);
                     break;
                 case Button button:
                     Add($"[{Icons(button.Text)}]{(button.IsEnabled ? "" : " (disabled)")}", button, () => TapButton(button), indent);

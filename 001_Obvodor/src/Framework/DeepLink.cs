@@ -132,10 +132,10 @@ namespace Obvodor.Framework
                                 result.Page = new AppInvitePage();
                                 break;
                             case "app":
-                                // An app invite only records who sent it and sets no page. That is
-                                // why it still reaches the browser fallback when the result is not
-                                // a success.
+                                // An app invite only records who sent it and sets no page; it is
+                                // handled, so it stays in the app instead of going to the browser.
                                 UserPrefs.InvitedById = comps[3];
+                                result.IsLaunchable = false;
                                 break;
                             case "chat": // Chat invite
                                 // For chat, group and journey invites, comps[3] is the claim id

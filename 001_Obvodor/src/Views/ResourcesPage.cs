@@ -60,13 +60,13 @@ namespace Obvodor.Views
 			PrayLayout.Children.Add(new ResourceTile { BindingContext = new Models.PrayResource.Stations() });
 			var prayers = App.State.AuthUser.RecentResources.Where(r => r.IsPrayer).Take(MaxPrayerCount).ToList();
 
-			// Fills the missing slots with index prayers sorted by title. For example, 4 recent
-			// prayers leave 5 slots for the first 5 titles alphabetically.
+			// Fills the missing slots with index prayers not shown yet, sorted by title. For example,
+			// 4 recent prayers leave 5 slots for the first 5 other titles alphabetically.
 			if (prayers.Count < MaxPrayerCount)
 			{
 
 				var diff = MaxPrayerCount - prayers.Count;
-				prayers.AddRange(App.State.Globals.PrayersIndex.OrderBy(p => p.Value).Take(diff).Select(p =>
+				prayers.AddRange(App.State.Globals.PrayersIndex.Where(p => !prayers.Any(r => r.Link == "https://app.example/prayers/" + p.Key)).OrderBy(p => p.Value).Take(diff).Select(p =>
 				{
 
 					var link = "https://app.example/prayers/" + p.Key;

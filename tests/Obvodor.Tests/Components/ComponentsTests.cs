@@ -133,6 +133,9 @@ namespace Obvodor.Tests.Components
             Assert.Contains("St. Joseph Mission", screen);
 
             Assert.Contains("[No parish selected]", home.Phone.Run("tap Peoria"));
+            // Too short a name has no city to search, not the last one's.
+            Assert.Contains("Please choose your city.", home.Phone.Run("type Enter your city = Ch"));
+            home.Phone.Run("answer OK");
             screen = home.Phone.Run("tap No parish selected");
             Assert.Contains("I don't have a parish", screen);
             Assert.DoesNotContain("St. Joseph Mission", screen);

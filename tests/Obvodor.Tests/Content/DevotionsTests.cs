@@ -26,7 +26,9 @@ namespace Obvodor.Tests.Content
             var screen = phone.Run("tap Amen");
             Assert.Contains("== Jesus is condemned to death (StationsPage) ==", screen);
             Assert.Contains("- (image https://assets.example/stations/classic/14.jpg)", screen);
-            Assert.Contains("He stays silent before his judges. / Text by [Obvodor]()", screen);
+            Assert.Contains("He stays silent before his judges. / Text by Obvodor, Image by Parish Art Guild (tap)", screen);
+            phone.Run("tap Text by");
+            Assert.Contains("Browser opens https://art.example/guild", Goals.GoalTests.Printed(() => phone.Run("answer Parish Art Guild")));
             phone.Run("back");
             phone.Run("back");
             Assert.Contains("Traditional (tap)", phone.Run("tap Stations"));

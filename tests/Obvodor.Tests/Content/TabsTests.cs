@@ -51,6 +51,7 @@ namespace Obvodor.Tests.Content
             Assert.Contains("Our Father, who art in heaven", phone.Run("tap Our Father"));
             screen = phone.Run("back");
             Assert.True(screen.IndexOf("\nOur Father") < screen.IndexOf("\nAct of Contrition"), screen);
+            Assert.Equal(2, screen.Split("\nOur Father\n").Length);
         }
 
         [Fact]

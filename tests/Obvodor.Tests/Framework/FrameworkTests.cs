@@ -52,22 +52,29 @@ namespace Obvodor.Tests.Framework
             using var home = new AtHome();
             Assert.Contains("(RosaryHomePage)", home.Phone.Run("open https://obvodor.example/rosary"));
             home.Phone.Run("back");
+            Assert.Contains("(web) Live from St. Brendan", home.Phone.Run("open https://obvodor.example/rosary/live"));
+            home.Phone.Run("answer OK");
+            home.Phone.Run("back");
 
             var printed = Printed(() =>
             {
                 home.Phone.Run("open tel://2175550111");
                 home.Phone.Run("open https://example.org/news");
                 home.Phone.Run("open https://obvodor.example/nowhere");
+                home.Phone.Run("open https://obvodor.example/invite/app/maria-lopez");
             });
             Assert.Contains("Phone dials 2175550111", printed);
             Assert.Contains("Browser opens https://example.org/news", printed);
             Assert.Contains("Browser opens https://obvodor.example/nowhere", printed);
+            // An app invite records who invited and stays in the app.
+            Assert.DoesNotContain("Browser opens https://obvodor.example/invite", printed);
+            Assert.Equal("maria-lopez", global::Obvodor.Framework.UserPrefs.InvitedById);
             Assert.Contains("(HomePage)", home.Phone.Screen());
             Assert.StartsWith("The app does not take this link.", home.Phone.Run("open obvodor.example/rosary"));
 
-            // A short link is resolved to the invite it stands for.
+            // A short link is resolved to the invite it stands for, on either name of the app's host.
             var links = DependencyService.Get<IDynamicLinks>();
-            var shortLink = links.Create(new DynamicLinkParameters("https://app.example/invite/group/claim1/user7", global::Obvodor.Environment.DynamicLinkDomain), true).Result;
+            var shortLink = links.Create(new DynamicLinkParameters("https://obvodor.example/invite/group/claim1/user7", global::Obvodor.Environment.DynamicLinkDomain), true).Result;
             Assert.Contains("(ClaimLinkPopup)", home.Phone.Run("open " + shortLink));
         }
 
@@ -121,7 +128,7 @@ namespace Obvodor.Tests.Framework
         }
 
         [Fact]
-        public void ATappedPrayerNotificationOpensTheMessageOverItsGroup()
+        public void ATappedPrayerOrPostNotificationOpensItOverItsGroup()
         {
             using var home = new AtHome();
             var screen = home.Phone.Run("notify Plog groups/holy-family/messages/rain");
@@ -130,6 +137,9 @@ namespace Obvodor.Tests.Framework
             Assert.Contains("(CommunityChatPage)", home.Phone.Run("back"));
             Assert.Contains("Holy Family Parish (GroupProfilePage)", home.Phone.Run("back"));
             Assert.Contains("(HomePage)", home.Phone.Run("back"));
+
+            Assert.Contains("== Advent penance service (PostViewer) ==", home.Phone.Run("notify Post st-brendan/advent-penance"));
+            Assert.Contains("St. Brendan Parish (GroupProfilePage)", home.Phone.Run("back"));
         }
 
         [Fact]

@@ -55,7 +55,7 @@ namespace Obvodor.Framework.Google
             builder.Query = query.ToString();
             string html = await API.MakeRequest(builder.ToString(), null, null);
             // Takes the first quoted invite URL in the page; with no match, matches[0] throws.
-            var matches = Regex.Matches(html, @"""(https://app.example/invite.*?)""");
+            var matches = Regex.Matches(html, @"""(https://(?:app|obvodor).example/invite.*?)""");
             return matches[0].Groups[1].Value;
         }
     }

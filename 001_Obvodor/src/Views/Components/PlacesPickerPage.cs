@@ -164,6 +164,7 @@ namespace Obvodor.Views.Components
             }
             else
             {
+                Predictions = null;
                 SetItems<object>(null);
             }
         }

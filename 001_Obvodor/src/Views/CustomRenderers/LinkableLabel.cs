@@ -57,6 +57,13 @@ namespace Obvodor.Views.CustomRenderers
             LinkTap = new TapGestureRecognizer { Command = new Command(OpenLink) };
         }
 
+        /// <summary>
+        /// The text as the renderer shows it: a markdown link reads as its name, the span its
+        /// tag covers.
+        /// </summary>
+        public override string UpdateFormsText(string source, TextTransform textTransform) =>
+            base.UpdateFormsText(TagIndex.StripMarkdown(source), textTransform);
+
         protected override void OnPropertyChanged(string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);

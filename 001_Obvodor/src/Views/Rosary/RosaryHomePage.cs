@@ -239,6 +239,9 @@ namespace Obvodor.Views.Rosary
                 else if (rosaryOptionId == ContinueLastRosaryId)
                     option = ContinueLastRosary;
 
+                else if (rosaryOptionId == LiveRosaryId)
+                    option = LiveRosary;
+
                 else if (rosaryOptionId == GloriousMysteriesId || rosaryOptionId == i18n.GloriousMysteries)
                     option = GloriousMysteries;
 
