@@ -1,6 +1,6 @@
 // Stand-in for the app's Cloud Functions (HTTP triggers under Environment.CloudFunctionDomain): queryNearbyGroups,
-// handleGroupAdminInvite and initInboxForExistingUser, and the trigger that counts the users on a page (counters),
-// working on the Firestore stand-in's store.
+// handleGroupAdminInvite and initInboxForExistingUser, and the Firestore triggers (members, messages and their reactions
+// and plogs, admins and permissions, counters), working on the Firestore stand-in's store.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -24,12 +24,13 @@ namespace Obvodor.Host.Backend
         {
             this.firestore = firestore;
             // The triggers on chats/{id}/members/{uid} and users/{uid}: a new member is put in the chat's memberIndex (the
-            // inbox lists it), and a user's pendingChatId is cleared once the user is a member of that chat.
+            // inbox lists it) and a deleted one taken out, and a user's pendingChatId is cleared once the user is a member
+            // of that chat.
             firestore.Written += (path, doc) =>
             {
                 var parts = path.Split('/');
-                if (parts.Length == 4 && parts[0] == "chats" && parts[2] == "members" && doc != null && firestore.Get("chats/" + parts[1]) != null)
-                    firestore.Update("chats/" + parts[1], new System.Collections.Generic.Dictionary<string, object> { ["memberIndex." + parts[3]] = true });
+                if (parts.Length == 4 && parts[0] == "chats" && parts[2] == "members" && firestore.Get("chats/" + parts[1]) != null)
+                    firestore.Update("chats/" + parts[1], new System.Collections.Generic.Dictionary<string, object> { ["memberIndex." + parts[3]] = doc != null ? true : firestore.FieldValueDelete });
                 else if (parts.Length == 2 && parts[0] == "users" && doc?["pendingChatId"]?.Type == JTokenType.String && firestore.Get($"chats/{doc["pendingChatId"]}/members/{parts[1]}") != null)
                     firestore.Update(path, new System.Collections.Generic.Dictionary<string, object> { ["pendingChatId"] = null });
             };
@@ -41,6 +42,47 @@ namespace Obvodor.Host.Backend
                     return;
                 var messages = firestore.List($"chats/{parts[1]}/messages").Select(m => m.Value).OrderBy(m => (DateTime?)m["createdAt"]).ToList();
                 firestore.Update("chats/" + parts[1], new System.Collections.Generic.Dictionary<string, object> { ["messageCount"] = messages.Count, ["lastMessage"] = (string)messages.LastOrDefault()?["content"] });
+            };
+            // The trigger on a new chats/{id} (createdAt is updatedAt only on the write that makes it) that is not a direct
+            // message: its owner (userId) becomes its first member and admin.
+            firestore.Written += (path, doc) =>
+            {
+                var parts = path.Split('/');
+                if (parts.Length != 2 || parts[0] != "chats" || doc?["userId"]?.Type != JTokenType.String || doc["isDirectMessage"]?.Type == JTokenType.Boolean && (bool)doc["isDirectMessage"]
+                    || !JToken.DeepEquals(doc["createdAt"], doc["updatedAt"]))
+                    return;
+                var owner = firestore.Get("users/" + doc["userId"]) ?? new JObject();
+                var stub = new JObject { ["displayName"] = $"{owner["firstName"]} {owner["lastName"]}".Trim(), ["thumbnail"] = owner["thumbnail"] };
+                firestore.Set($"{path}/members/{doc["userId"]}", stub, false);
+                firestore.Set($"{path}/admins/{doc["userId"]}", stub, false);
+            };
+            // The triggers on the admins/{uid} of a chat or group: while the record stands, permissions/{uid} gives the user
+            // the Admin role on it and the member's or follower's isAdmin is true.
+            firestore.Written += (path, doc) =>
+            {
+                var parts = path.Split('/');
+                if (parts.Length != 4 || parts[0] != "chats" && parts[0] != "groups" && parts[0] != "journeys" || parts[2] != "admins")
+                    return;
+                var access = new JObject { ["type"] = parts[0] == "chats" ? "Chat" : "Group", ["title"] = firestore.Get(parts[0] + "/" + parts[1])?["name"], ["role"] = "Admin" };
+                firestore.Set("permissions/" + parts[3], new System.Collections.Generic.Dictionary<string, object> { [parts[1]] = doc != null ? access : firestore.FieldValueDelete }, true);
+                var record = $"{parts[0]}/{parts[1]}/{(parts[0] == "chats" ? "members" : "followers")}/{parts[3]}";
+                if (firestore.Get(record) != null)
+                    firestore.Update(record, new System.Collections.Generic.Dictionary<string, object> { ["isAdmin"] = doc != null });
+            };
+            // The triggers on a message's reactions/{uid} and plogs/{id}: the message's reactionsIndex (each user's reaction)
+            // and plogsIndex (how often each user prayed) follow them.
+            firestore.Written += (path, doc) =>
+            {
+                var parts = path.Split('/');
+                var message = string.Join("/", parts.Take(parts.Length - 2));
+                if (parts.Length < 6 || parts[parts.Length - 4] != "messages" || firestore.Get(message) == null)
+                    return;
+                if (parts[parts.Length - 2] == "reactions")
+                    firestore.Update(message, new System.Collections.Generic.Dictionary<string, object> { ["reactionsIndex"] = new JObject(
+                        firestore.List(message + "/reactions").Select(r => new JProperty(r.Key.Split('/').Last(), r.Value["type"]))) });
+                else if (parts[parts.Length - 2] == "plogs")
+                    firestore.Update(message, new System.Collections.Generic.Dictionary<string, object> { ["plogsIndex"] = new JObject(
+                        firestore.List(message + "/plogs").GroupBy(p => (string)p.Value["userId"]).Select(g => new JProperty(g.Key, g.Count()))) });
             };
             // The stats job keeps userStats/{uid}; a new user's stats start at zero.
             firestore.Written += (path, doc) =>

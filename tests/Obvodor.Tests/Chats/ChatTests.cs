@@ -79,8 +79,11 @@ namespace Obvodor.Tests.Chats
 
             Assert.Contains("[{Heart}]\n  2", home.Phone.Run("tap {Heart}"));
             Assert.Equal("Heart", (string)Store.Get(reaction)["type"]);
+            // The server keeps the message's reactions index, so the reopened chat counts it too.
+            Assert.Contains("[{Heart}]\n  2", home.Phone.Run("notify Chat youth"));
             Assert.Contains("[{Heart}]\n  1", home.Phone.Run("tap {Heart}"));
             Assert.Null(Store.Get(reaction));
+            Assert.Null(Store.Get("chats/youth/messages/welcome")["reactionsIndex"][Uid(home)]);
 
             var sheet = home.Phone.Run("press Welcome");
             Assert.Contains("-- choose: Actions --", sheet);
@@ -115,6 +118,9 @@ namespace Obvodor.Tests.Chats
 
             var (path, chat) = Store.List("chats").Single(c => (string)c.Value["name"] == "Choir");
             Assert.True((bool)chat["memberIndex"][Uid(home)]);
+            // Its creator is its member and admin.
+            Assert.True((bool)Store.Get($"{path}/members/{Uid(home)}")["isAdmin"]);
+            Assert.Equal("Admin", (string)Store.Get("permissions/" + Uid(home))[path.Split('/')[1]]["role"]);
             Assert.Contains(System.Uri.EscapeDataString(path + "/image"), (string)chat["imageUrl"]);
             Assert.Contains(System.Uri.EscapeDataString(path + "/thumb"), (string)chat["thumbUrl"]);
 
@@ -138,8 +144,33 @@ namespace Obvodor.Tests.Chats
             home.Phone.Run("tap Settings");
             Assert.Contains("(on) Silence Notifications", home.Phone.Run("tap Settings"));
             Assert.Contains("-- alert: ", home.Phone.Run("tap Leave"));
-            Assert.Contains("(InboxPage)", home.Phone.Run("answer Leave"));
+            var screen = home.Phone.Run("answer Leave");
+            Assert.Contains("(InboxPage)", screen);
+            Assert.DoesNotContain("Youth Ministry", screen);
             Assert.Null(Store.Get(member));
+        }
+
+        [Fact]
+        public void AMemberEditsAChatThatStaysItsOwnersAndLeavesFromTheirOwnCard()
+        {
+            using var home = new AtHome();
+            Join(home, "youth");
+            home.Phone.Run("tap {Comment}");
+            home.Phone.Run("tap Youth Ministry");
+            home.Phone.Run("tap Settings");
+            home.Phone.Run("tap Settings");
+            home.Phone.Run("tap Save");
+            Assert.Equal("fr-john", (string)Store.Get("chats/youth")["userId"]);
+
+            home.Phone.Run("tap Settings");
+            home.Phone.Run("tap Members");
+            Assert.Contains("Anna Novak\n[Leave]", home.Phone.Run("tap Anna Novak"));
+            Assert.Contains("leave this conversation", home.Phone.Run("tap Leave"));
+            Assert.Contains("(MemberProfilePage)", home.Phone.Run("answer Cancel"));
+            home.Phone.Run("tap Leave");
+            var screen = home.Phone.Run("answer Leave");
+            Assert.Contains("(InboxPage)", screen);
+            Assert.DoesNotContain("Youth Ministry", screen);
         }
 
         [Fact]
@@ -184,10 +215,9 @@ namespace Obvodor.Tests.Chats
         public void AnAdminTakesAwayAnAdminsRightsAndRemovesAMember()
         {
             using var home = new AtHome();
-            home.Phone.Do(() => Store.Set("permissions/" + Uid(home), new JObject
-            {
-                ["youth"] = new JObject { ["type"] = "Chat", ["title"] = "Youth Ministry", ["role"] = "Admin" }
-            }, false));
+            // Anna is made an admin of the chat, as the admins record the server keeps permissions in step with.
+            Join(home, "youth");
+            home.Phone.Do(() => Store.Set($"chats/youth/admins/{Uid(home)}", new JObject { ["displayName"] = "Anna Novak" }, false));
             home.Phone.Run("notify Chat youth");
             home.Phone.Run("tap Settings");
             home.Phone.Run("tap Members");
@@ -196,7 +226,11 @@ namespace Obvodor.Tests.Chats
             home.Phone.Run("tap Remove Admin");
             home.Phone.Run("answer Yes");
             Assert.Null(Store.Get("chats/youth/admins/fr-john"));
+            Assert.False((bool)Store.Get("chats/youth/members/fr-john")["isAdmin"]);
 
+            home.Phone.Run("back");
+            home.Phone.Run("tap Settings");
+            home.Phone.Run("tap Members");
             Assert.Contains("[Make Admin]", home.Phone.Run("tap Fr. John Miller"));
             home.Phone.Run("tap Remove");
             var screen = home.Phone.Run("answer Remove");

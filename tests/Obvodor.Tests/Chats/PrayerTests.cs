@@ -62,6 +62,9 @@ namespace Obvodor.Tests.Chats
             home.Phone.Run("tap {PrayingHands}");
             Assert.Contains("[{PrayingHands}]\n  3", home.Phone.Run("tap {Pray}"));
             Assert.Contains(Store.List("chats/youth/messages/retreat/plogs"), p => (string)p.Value["userId"] == Uid(home) && (string)p.Value["prayerId"] == null);
+            // The server counts the prayers on the message, so the reopened chat shows them.
+            Assert.Equal(2, (int)Store.Get("chats/youth/messages/retreat")["plogsIndex"][Uid(home)]);
+            Assert.Contains("[{PrayingHands}]\n  3", home.Phone.Run("notify Chat youth"));
         }
 
         [Fact]

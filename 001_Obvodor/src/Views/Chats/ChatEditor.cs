@@ -310,7 +310,9 @@ namespace Obvodor.Views.Chats
 
             ThisChat.Name = NameEntry.Text;
             ThisChat.Description = DescEditor.Text;
-            ThisChat.UserId = App.State.AuthUser.Id;
+            // Only a new chat takes its owner from the user who saves it.
+            if (IsNew)
+                ThisChat.UserId = App.State.AuthUser.Id;
             ThisChat.DioceseId = App.State.AuthUser.DioceseId;
             // The whole member index is replaced with just the saver's id, and this happens on
             // edits too, not only on creation.

@@ -161,11 +161,11 @@ namespace Obvodor.Views.Chats
 			else
 			{
 				var chat = (Chat)ParentModel;
-				if (IsAdmin && IsMe)
+				if (IsMe)
 				{
 					// The last remaining admin is blocked from leaving; this counts the chat's
 					// Admin documents, including the current user's own.
-					if ((await chat.GetSubcollectionRef<Admin>().QueryAsync()).Documents.Length <= 1)
+					if (IsAdmin && (await chat.GetSubcollectionRef<Admin>().QueryAsync()).Documents.Length <= 1)
 					{
 						await DisplayAlert(Framework.i18n.Warning, Framework.i18n.FindAdminsMessage, Framework.i18n.Ok);
 						return;
@@ -180,6 +180,9 @@ namespace Obvodor.Views.Chats
 								.GetDocument(App.State.AuthUser.Id)
 								.DeleteAsync();
 						}
+						// Cancel stays on the card.
+						else
+							return;
 					}
 				}
 				else
@@ -196,8 +199,7 @@ namespace Obvodor.Views.Chats
 
 
 			}
-			// Runs on every path through the remove flow, including after Cancel, so the popup
-			// always closes.
+			// Runs after a removal, a leave and a Cancel of the removal, so the popup closes.
 			await PopupNavigation.Instance.PopAllAsync();
 
 			// After leaving, the chat screens are popped back to the inbox.
@@ -215,7 +217,9 @@ namespace Obvodor.Views.Chats
 				? await UserProfile.GetAsync(Follower.Id) ?? new UserProfile()
 				: await UserProfile.GetAsync(Member.Id) ?? new UserProfile();
 
-			NameLabel.Text = profile.DisplayName;
+			// Keeps the member's name when the profile has none.
+			if (!string.IsNullOrWhiteSpace(profile.DisplayName))
+				NameLabel.Text = profile.DisplayName;
 			ParishLabel.Text = profile.HomeParishName;
 
 			// Keeps the member's existing thumbnail when the profile has no image.
