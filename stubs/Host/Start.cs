@@ -47,6 +47,7 @@ namespace Obvodor.Host
 
             StandIn.Dispatch = action => Device.BeginInvokeOnMainThread(action);
             var auth = new Auth(stateDir);
+            auth.LoadSeed(dataDir);
             var firestore = new Firestore(stateDir);
             firestore.LoadSeed(dataDir);
             DependencyService.RegisterSingleton<IAuth>(auth);

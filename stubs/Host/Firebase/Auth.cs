@@ -88,6 +88,18 @@ namespace Obvodor.Host.Firebase
                 CurrentUser = new UserProfile(this, Find(state.CurrentUid), Find(state.CurrentUid).Providers.FirstOrDefault());
         }
 
+        /// <summary>
+        /// Loads the seed's accounts (data/accounts.json, each as kept here) only into an empty store.
+        /// </summary>
+        public void LoadSeed(string dataDir)
+        {
+            var seed = Path.Combine(dataDir, "accounts.json");
+            if (state.Accounts.Count > 0 || !File.Exists(seed))
+                return;
+            state.Accounts.AddRange(StandIn.Load<List<Account>>(seed));
+            Save();
+        }
+
         public BaseUserProfile CurrentUser { get; private set; }
 
         public string[] AuthProviderIds => Find(CurrentUser?.Uid)?.Providers.ToArray() ?? new string[0];

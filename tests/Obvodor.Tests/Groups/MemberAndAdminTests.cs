@@ -10,7 +10,8 @@ namespace Obvodor.Tests.Groups
 {
     /// <summary>
     /// Members and admins: the member list and its search, profiles, the private St. Brendan Choir and its questions,
-    /// the admin's settings (group info, tabs), and claiming a parish that has no admin.
+    /// the admin's settings (group info, tabs, questions) as the seed's admin of St. Brendan and its choir, and claiming a
+    /// parish that has no admin.
     /// </summary>
     [Collection("Phone")]
     public class MemberAndAdminTests : IDisposable
@@ -23,6 +24,19 @@ namespace Obvodor.Tests.Groups
 
         void MakeAdmin(string groupId) => home.Phone.Do(() => Store.Set("permissions/" + Uid,
             new JObject { [groupId] = new JObject { ["type"] = "Group", ["title"] = groupId, ["role"] = "Admin" } }, true));
+
+        /// <summary>
+        /// Anna signs out and the seed's admin, Clare Walsh, signs in.
+        /// </summary>
+        void SignInAsTheAdmin()
+        {
+            home.Phone.Run("tap {UserCircle}");
+            home.Phone.Run("tap Log Out");
+            home.Phone.Run("tap Get Started");
+            home.Phone.Run("tap Continue with Email");
+            home.Phone.Run("type Email = clare@example.org");
+            Assert.Contains("tabs: *Home*", home.Phone.Run("type Password = brendan123"));
+        }
 
         void JoinTheChoir()
         {
@@ -67,6 +81,15 @@ namespace Obvodor.Tests.Groups
         [Fact]
         public void MyAnswersInAPrivateGroupNeedTheRequiredOnes()
         {
+            // Before following there are no answers to show or save.
+            home.Phone.Run("open https://obvodor.example/groups/st-brendan-choir");
+            home.Phone.Run("tap Settings");
+            var screen = "";
+            Assert.DoesNotContain("The app failed", Goals.GoalTests.Printed(() => screen = home.Phone.Run("tap My Profile")));
+            Assert.Contains("(FollowerProfilePage)", screen);
+            Assert.DoesNotContain("[Save]", screen);
+            home.Phone.Run("back");
+
             JoinTheChoir();
             home.Phone.Run("tap Settings");
             Assert.Contains("(FollowerProfilePage)", home.Phone.Run("tap My Profile"));
@@ -82,9 +105,25 @@ namespace Obvodor.Tests.Groups
         }
 
         [Fact]
+        public void LeavingFromOnesOwnProfileLeavesTheWholeGroup()
+        {
+            JoinTheChoir();
+            home.Phone.Run("tap Members");
+            home.Phone.Run("tap Anna Novak");
+            home.Phone.Run("tap Settings");
+            home.Phone.Run("tap Leave Group");
+            home.Phone.Run("answer Yes");
+
+            Assert.Null(Store.Get($"groups/st-brendan-choir/followers/{Uid}"));
+            Assert.Null(Store.Get("users/" + Uid)["preferences"]["following"]["st-brendan-choir"]);
+            Assert.DoesNotContain("groups_st-brendan-choir_posts", ((Messaging)DependencyService.Get<Mivitor.Xampfire.Injections.Firebase.IMessaging>()).Topics);
+            Assert.Contains("[Follow]", home.Phone.Run("open https://obvodor.example/groups/st-brendan-choir"));
+        }
+
+        [Fact]
         public void AnAdminChangesTheGroupInfoAndItsTabs()
         {
-            MakeAdmin("st-brendan");
+            SignInAsTheAdmin();
             home.Phone.Run("open https://obvodor.example/groups/st-brendan");
             home.Phone.Run("tap Settings");
             Assert.Contains("(GroupProfileEditorPage)", home.Phone.Run("tap Group Info"));
@@ -111,16 +150,17 @@ namespace Obvodor.Tests.Groups
         [Fact]
         public void AnAdminAddsAndDeletesProfileQuestions()
         {
-            MakeAdmin("st-brendan-choir");
+            SignInAsTheAdmin();
             home.Phone.Run("open https://obvodor.example/groups/st-brendan-choir");
             home.Phone.Run("tap Settings");
             Assert.Contains("- Voice part *\n  Multiple Choice", home.Phone.Run("tap Profile Fields"));
-            home.Phone.Run("tap plus");
+            home.Phone.Run("tap {Plus}");
+            Assert.Contains("[{PlusCircle}]", home.Phone.Run("pick 1 = Multiple Choice"));
             home.Phone.Run("type FieldNameEntry = Years in choir");
             home.Phone.Run("pick 1 = Short Answer");
             home.Phone.Run("toggle Required");
             Assert.Contains("- Years in choir *\n  Short Answer", home.Phone.Run("tap Done"));
-            home.Phone.Run("tap Instrument");
+            Assert.Contains("<Current Position ▾", home.Phone.Run("tap Instrument"));
             home.Phone.Run("tap Delete");
 
             var fields = ((JArray)Store.Get("groups/st-brendan-choir")["profileFields"]).ToList();

@@ -140,6 +140,12 @@ namespace Obvodor.Views.Groups
             OurFollower = await Follower.GetForGroup(OurGroup, UserId);
 
             IsLoading = false;
+            // Someone who does not follow the group has no answers here and nothing to save.
+            if (OurFollower == null)
+            {
+                ToolbarItems.Clear();
+                return;
+            }
             // The answer controls are built only after the follower loads, so a save pressed
             // before then finds no controls to copy and no required fields to fail, and
             // OurFollower is still null.

@@ -196,12 +196,12 @@ namespace Obvodor.Views.Groups
             await DisplayAlert(i18n.Warning, i18n.FindAdminsMessage, i18n.Ok);
             return;
           }
-          await ThisGroup.GetSubcollectionRef<Follower>().GetDocument(OurFollower.Id).DeleteAsync();
         }
+        // Leaving one's own group does the whole leave, as the group's menu does.
+        if (OurFollower.Id == App.State.AuthUser.Id)
+          await App.State.AuthUser.UnfollowAsync(ThisGroup.Id);
         else
-        {
           await ThisGroup.GetSubcollectionRef<Follower>().GetDocument(OurFollower.Id).DeleteAsync();
-        }
         // Leaving returns to the inbox, and removing someone else returns to the group profile.
         if (OurFollower.Id == App.State.AuthUser.Id)
         {
