@@ -55,6 +55,21 @@ namespace Obvodor.Tests.Content
         }
 
         [Fact]
+        public void InSpanishTheCatechismTileOpensTheSpanishContentsAndAChapterItsPage()
+        {
+            using var home = new AtHome();
+            var phone = home.Phone;
+            phone.Run("tap {UserCircle}");
+            phone.Run("pick 1 = Spanish");
+            Assert.Contains("tabs: *Inicio* | Rezar | Recursos | Donar", phone.Run("tap Save"));
+            phone.Run("tab Recursos");
+            Assert.Contains("- Capítulo primero: El hombre es «capaz» de Dios", phone.Run("tap Catecismo"));
+            var screen = phone.Run("tap Capítulo primero");
+            Assert.Contains("== Catecismo (EsWebContentPage) ==", screen);
+            Assert.Contains("(web http://www.intratext.com/IXT/ESL0022/_P4.HTM)", screen);
+        }
+
+        [Fact]
         public void ACatechismLinkOpensThePageOfItsParagraph()
         {
             using var home = new AtHome();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -91,6 +92,21 @@ namespace Obvodor.Tests.Groups
             home.Phone.Run("tap Edit Post");
             home.Phone.Run("tap Delete");
             Assert.Null(Store.Get("groups/obvodor/challenges/advent-kindness"));
+        }
+
+        [Fact]
+        public void AChallengeSavedUnchangedInSpanishKeepsItsEnglishText()
+        {
+            MakeObvodorAdmin();
+            home.Phone.Do(() => Store.Update("users/" + Uid, new Dictionary<string, object> { ["profile.applicationLanguage"] = "es" }));
+            home.Phone.Run("open https://obvodor.example/groups/obvodor/challenges/advent-kindness");
+            home.Phone.Run("tap Configuración");
+            Assert.Contains("(ObvodorPostEditor)", home.Phone.Run("tap Editar publicación"));
+            home.Phone.Run("tap Guardar");
+
+            var body = Store.Get("groups/obvodor/challenges/advent-kindness")["translatedBody"];
+            Assert.Equal("Do one hidden act of kindness today.", (string)body["en"]);
+            Assert.Equal("Haz hoy un acto de bondad escondido.", (string)body["es"]);
         }
     }
 }

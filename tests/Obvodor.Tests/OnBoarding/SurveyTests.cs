@@ -36,6 +36,25 @@ namespace Obvodor.Tests.OnBoarding
         }
 
         [Fact]
+        public void InSpanishTheLaityAreAskedTheirProfessionToo()
+        {
+            using var home = new AtHome();
+            var uid = home.Phone.Auth.CurrentUser.Uid;
+            home.Phone.Run("tap {UserCircle}");
+            home.Phone.Run("pick 1 = Spanish");
+            home.Phone.Run("tap Save");
+            home.Phone.Run("tap {UserCircle}");
+            home.Phone.Run("pick 2 = 30");
+            Assert.Contains("Ocupación", home.Phone.Run("pick 3 = Casado(a)"));
+            home.Phone.Run("pick 4 = Trabajo");
+            home.Phone.Run("tap Guardar");
+
+            var profile = Store.Get("users/" + uid)["profile"];
+            Assert.Equal("Married", (string)profile["vocation"]);
+            Assert.Equal("Working", (string)profile["profession"]);
+        }
+
+        [Fact]
         public void TheBiblePickerChangesThePreferredBible()
         {
             using var home = new AtHome();

@@ -167,11 +167,6 @@ namespace Obvodor.Views.Groups
             };
             enEditorFrame.SetDynamicResource(VisualElement.BackgroundColorProperty, nameof(Constants.Colors.SecondaryBackgroundColor));
 
-            if(!ThisChallenge.IsNew)
-            {
-                EnRichEditor.Editor.Text = ThisChallenge.Content;
-            }
-
 			EsTitleLabel = new Label()
 			{
 				Text = "Spanish Title:"

@@ -209,9 +209,9 @@ namespace Obvodor.Views.OnBoarding
             VocationPicker.SelectedIndexChanged += (sender, e) =>
             {
                 ViewModel.IsLaity = VocationPicker.SelectedItem != null && (
-                    VocationPicker.SelectedItem.Equals(i18n.Single) ||
-                    VocationPicker.SelectedItem.Equals(i18n.Married) ||
-                    VocationPicker.SelectedItem.Equals(i18n.Widow));
+                    VocationPicker.SelectedItem.Equals("Single") ||
+                    VocationPicker.SelectedItem.Equals("Married") ||
+                    VocationPicker.SelectedItem.Equals("Widow"));
             };
 
             // Like the vocation list, these are keys translated only for display.
