@@ -314,7 +314,7 @@ namespace Obvodor.Views.Chats
             if (IsNew)
                 ThisChat.UserId = App.State.AuthUser.Id;
             ThisChat.DioceseId = App.State.AuthUser.DioceseId;
-            // The whole member index is replaced with just the saver's id, and this happens on
+            // The whole member index is replaced with just the owner's id, and this happens on
             // edits too, not only on creation.
             ThisChat.MemberIndex = new Dictionary<string, bool>
             {
