@@ -225,9 +225,13 @@ namespace Obvodor
                     else
                     {
                         // When signed out, the link is only kept if it should be reopened after
-                        // sign-in. Otherwise it is dropped.
+                        // sign-in, and parsed now so the inviter it names is on the record that
+                        // sign-up creates. Otherwise it is dropped.
                         if (DeepLink.ShouldSurviveLogin(url))
+                        {
                             UserPrefs.StickyDeepLink = url;
+                            DeepLink.Parse(url);
+                        }
                     }
                 });
                 // Returns true as soon as the URL is valid, before it is handled.

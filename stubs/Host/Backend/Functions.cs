@@ -84,12 +84,39 @@ namespace Obvodor.Host.Backend
                     firestore.Update(message, new System.Collections.Generic.Dictionary<string, object> { ["plogsIndex"] = new JObject(
                         firestore.List(message + "/plogs").GroupBy(p => (string)p.Value["userId"]).Select(g => new JProperty(g.Key, g.Count()))) });
             };
-            // The stats job keeps userStats/{uid}; a new user's stats start at zero.
+            // The stats job keeps userStats/{uid} as users and prayers (the documents of any plogs collection) are written:
+            // userCount is the number of users whose invitedById is the user, totalUserCount those reached through invites
+            // at any depth and deepestChain the longest invite chain below the user; plogCount is the number of the user's
+            // prayers and totalPlogCount that of the user's and the whole invite tree's.
             firestore.Written += (path, doc) =>
             {
                 var parts = path.Split('/');
-                if (parts.Length == 2 && parts[0] == "users" && doc != null && firestore.Get("userStats/" + parts[1]) == null)
-                    firestore.Set("userStats/" + parts[1], new JObject { ["userCount"] = 0, ["plogCount"] = 0 }, false);
+                if (!(parts.Length == 2 && parts[0] == "users") && parts[parts.Length - 2] != "plogs")
+                    return;
+                var users = firestore.List("users");
+                var invitees = users.ToLookup(u => (string)u.Value["invitedById"], u => u.Key.Split('/').Last());
+                var plogs = firestore.ListGroup("plogs").ToLookup(p => (string)p.Value["userId"]);
+                foreach (var user in users.Select(u => u.Key.Split('/').Last()))
+                {
+                    // The invite tree, level by level; a user already reached is not counted again.
+                    var reached = new System.Collections.Generic.HashSet<string> { user };
+                    var level = invitees[user].Where(reached.Add).ToList();
+                    var userCount = level.Count;
+                    var depth = 0;
+                    for (; level.Count > 0; depth++)
+                        level = level.SelectMany(u => invitees[u]).Where(reached.Add).ToList();
+                    var stats = new JObject
+                    {
+                        ["userCount"] = userCount,
+                        ["totalUserCount"] = reached.Count - 1,
+                        ["deepestChain"] = depth,
+                        ["plogCount"] = plogs[user].Count(),
+                        ["totalPlogCount"] = reached.Sum(u => plogs[u].Count()),
+                    };
+                    var old = firestore.Get("userStats/" + user);
+                    if (old == null || stats.Properties().Any(s => !JToken.DeepEquals(s.Value, old[s.Name])))
+                        firestore.Set("userStats/" + user, stats, true);
+                }
             };
             // The trigger on counters/{id}/users/{uid}: the counter's count is the number of users on the page.
             firestore.Written += (path, doc) =>
@@ -98,14 +125,16 @@ namespace Obvodor.Host.Backend
                 if (parts.Length == 4 && parts[0] == "counters" && parts[2] == "users" && firestore.Get(parts[0] + "/" + parts[1]) != null)
                     firestore.Update(parts[0] + "/" + parts[1], new System.Collections.Generic.Dictionary<string, object> { ["count"] = firestore.List(parts[0] + "/" + parts[1] + "/users").Count });
             };
-            // The triggers on a group's or journey's posts and followers and on the messages of a group, journey or post: the
-            // parent's postCount, followerCount or messageCount is the number of its documents.
+            // The triggers on a group's or journey's posts and followers, on a post's participants and on the messages of a
+            // group, journey or post: the parent's postCount, followerCount, participantCount or messageCount is the number of
+            // its documents.
             firestore.Written += (path, doc) =>
             {
                 var parts = path.Split('/');
                 var parent = string.Join("/", parts.Take(parts.Length - 2));
                 var field = parts[0] != "groups" && parts[0] != "journeys" || parts.Length < 4 ? null
                     : parts.Length == 4 && parts[2] == "posts" ? "postCount" : parts.Length == 4 && parts[2] == "followers" ? "followerCount"
+                    : parts.Length == 6 && parts[2] == "posts" && parts[4] == "participants" ? "participantCount"
                     : parts[parts.Length - 2] == "messages" ? "messageCount" : null;
                 if (field != null && firestore.Get(parent) != null)
                     firestore.Update(parent, new System.Collections.Generic.Dictionary<string, object> { [field] = firestore.List(parent + "/" + parts[parts.Length - 2]).Count });

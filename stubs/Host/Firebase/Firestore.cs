@@ -122,6 +122,18 @@ namespace Obvodor.Host.Firebase
         }
 
         /// <summary>
+        /// The documents of every collection with this id, wherever it stands (a collection group).
+        /// </summary>
+        public List<KeyValuePair<string, JObject>> ListGroup(string collectionId)
+        {
+            lock (gate)
+            {
+                return docs.Where(d => d.Key.Split('/') is var parts && parts[parts.Length - 2] == collectionId)
+                    .Select(d => new KeyValuePair<string, JObject>(d.Key, (JObject)d.Value.DeepClone())).ToList();
+            }
+        }
+
+        /// <summary>
         /// Writes a document; merge keeps the fields not given and merges nested maps.
         /// </summary>
         public void Set(string path, IDictionary<string, object> fields, bool merge)

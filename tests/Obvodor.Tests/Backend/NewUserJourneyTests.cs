@@ -12,7 +12,7 @@ namespace Obvodor.Tests.Backend
     public class NewUserJourneyTests
     {
         /// <summary>
-        /// Registration, the town typed in the parish picker (Places autocomplete and details), the nearby parishes
+        /// Registration through a friend's app invite, the town typed in the parish picker (Places autocomplete and details), the nearby parishes
         /// (queryNearbyGroups) nearest first, Amen, and the tabs with the Bible downloaded from Storage.
         /// </summary>
         [Fact]
@@ -22,6 +22,7 @@ namespace Obvodor.Tests.Backend
             try
             {
                 var phone = Phone.Start(stateDir: state);
+                phone.Run("open https://app.example/invite/app/clare-walsh");
                 phone.Run("tap Get Started");
                 phone.Run("tap Create Account");
                 phone.Run("type First Name = Anna");
@@ -50,6 +51,8 @@ namespace Obvodor.Tests.Backend
                 var user = firestore.List("users").Single(u => (string)u.Value["email"] == "anna@example.org").Value;
                 Assert.Equal("st-brendan", (string)user["profile"]["homeParishId"]);
                 Assert.Equal("springfield", (string)user["dioceseId"]);
+                Assert.Equal("clare-walsh", (string)user["invitedById"]);
+                Assert.Equal(1, (int)firestore.Get("userStats/clare-walsh")["userCount"]);
                 phone.Stop();
             }
             finally

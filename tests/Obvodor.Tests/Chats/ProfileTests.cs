@@ -32,14 +32,24 @@ namespace Obvodor.Tests.Chats
         public void TheProfileShowsTheUsersImpactWhileTheAppShowsStats()
         {
             using var home = new AtHome();
-            home.Phone.Do(() => Store.Set("userStats/" + Uid(home), new JObject { ["userCount"] = 3, ["totalUserCount"] = 12, ["plogCount"] = 40, ["totalPlogCount"] = 250 }, false));
-            var screen = home.Phone.Run("tap {UserCircle}");
-            Assert.Contains("3 / 12", screen);
-            Assert.Contains("40 / 250", screen);
+            home.Phone.Run("notify Chat youth");
+            home.Phone.Run("tap {PrayingHands}");
+            home.Phone.Run("tap {Rosary}");
+            home.Phone.Run("back");
+            // A friend the user invited, and one that friend invited, who prayed twice.
+            home.Phone.Do(() =>
+            {
+                Store.Set("users/friend", new JObject { ["invitedById"] = Uid(home) }, false);
+                Store.Set("users/friend-of-friend", new JObject { ["invitedById"] = "friend" }, false);
+                Store.Set("plogs/one", new JObject { ["userId"] = "friend-of-friend" }, false);
+                Store.Set("plogs/two", new JObject { ["userId"] = "friend-of-friend" }, false);
+            });
+            Assert.Contains("1 / 2\n1 / 3", home.Phone.Run("tap {UserCircle}"));
+            Assert.Equal(2, (int)Store.Get("userStats/" + Uid(home))["deepestChain"]);
             home.Phone.Run("back");
 
             home.Phone.Do(() => Store.Update("globals/values", new Dictionary<string, object> { ["showUserStats"] = false }));
-            Assert.DoesNotContain("3 / 12", home.Phone.Run("tap {UserCircle}"));
+            Assert.DoesNotContain("1 / 2", home.Phone.Run("tap {UserCircle}"));
         }
     }
 }

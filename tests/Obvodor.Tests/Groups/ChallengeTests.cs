@@ -12,7 +12,7 @@ namespace Obvodor.Tests.Groups
 {
     /// <summary>
     /// The challenges of the Obvodor group (its "Challenges" tab): browsing, viewing and commenting, and the admin's
-    /// two-language editor.
+    /// two-language editor; and St. Brendan's challenge post, counting who did it.
     /// </summary>
     [Collection("Phone")]
     public class ChallengeTests : IDisposable
@@ -38,6 +38,23 @@ namespace Obvodor.Tests.Groups
 
             Assert.True(screen.IndexOf("Done it today!") < screen.IndexOf("I shoveled my neighbor's walk."), screen);
             Assert.Contains(Store.List("groups/obvodor/challenges/advent-kindness/messages"), m => (string)m.Value["content"] == "Done it today!");
+        }
+
+        [Fact]
+        public void AChallengePostDoneCountsItsParticipantUntilUndone()
+        {
+            home.Phone.Run("tap {Comment}");
+            home.Phone.Run("tap St. Brendan Parish");
+            home.Phone.Run("tap Pray a decade a day");
+            home.Phone.Run("tap I Did It");
+            home.Phone.Run("tap AMEN");
+            home.Phone.Run("back");
+            Assert.Contains("[{CheckCircle}]\n  1 Participant\n", home.Phone.Run("tap Pray a decade a day"));
+
+            home.Phone.Run("tap {CheckCircle}");
+            home.Phone.Run("back");
+            Assert.DoesNotContain("Participant", home.Phone.Run("tap Pray a decade a day"));
+            Assert.Equal(0, (int)Store.Get("groups/st-brendan/posts/rosary-challenge")["participantCount"]);
         }
 
         [Fact]
