@@ -115,10 +115,9 @@ namespace Obvodor
 
             /// <summary>
             /// Any failed lookup (missing key, wrong type, no theme) falls back to PrimaryColor. If
-            /// "PrimaryColor" itself fails, that fallback calls GetColor again and recurses until
-            /// the stack overflows.
+            /// "PrimaryColor" itself fails, Color.Default is returned.
             /// </summary>
-            public static Color GetColor(string v) { try { return (Color)App.Instance.CurrentThemeResource[v]; } catch { return PrimaryColor; } }
+            public static Color GetColor(string v) { try { return (Color)App.Instance.CurrentThemeResource[v]; } catch { return v == "PrimaryColor" ? Color.Default : PrimaryColor; } }
         }
 
         public static class Values
