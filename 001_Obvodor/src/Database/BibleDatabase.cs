@@ -67,6 +67,7 @@ namespace Obvodor.Database
             string[] groups = citation.Split(';');
 
             var parts = Regex.Split(groups[0], @"\s*:\s*");
+            if (parts.Length < 2) return null;
             // The chapter is the trailing number before the colon.
             string chapter = Regex.Match(parts[0], @"\d+\s*$").Value.Trim();
 
@@ -107,7 +108,7 @@ namespace Obvodor.Database
                 {
                     // The group after ';' is resolved by recursing with the book name prefixed, so
                     // "4:1" becomes a full citation.
-                    var newGrouping = await GetCitation($"{bookName} {groups[1]}");
+                    var newGrouping = await GetCitation($"{bookName} {string.Join(";", groups.Skip(1))}");
                     
                     return new ListGrouping<Book, Verse>(book[0], verses.Concat(newGrouping.ToList()));
                 }
