@@ -26,7 +26,7 @@ namespace Obvodor.Database
                 info = (await GetInfo()).version;
             } catch { }
 
-            return false;
+            return info > 0;
         }
 
         public Task<Info> GetInfo ()
