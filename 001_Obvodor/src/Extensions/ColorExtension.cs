@@ -34,14 +34,14 @@ namespace Obvodor.Extensions
         }
         
         /// <summary>
-        /// Percentage 0 gives c0 and 1 gives c1. Components are in the 0–1 range, so rounding snaps
-        /// each one to 0 or 1 added to c0.
+        /// Percentage 0 gives c0 and 1 gives c1. Components are in the 0–1 range, so each difference
+        /// is rounded on the 0–255 scale before being added to c0.
         /// </summary>
         public static Color Blend(this Color c0, Color c1, double percentage)
         {
-            return Color.FromRgb(Math.Round((c1.R - c0.R) * percentage) + c0.R,
-                Math.Round((c1.G - c0.G) * percentage) + c0.G,
-                Math.Round((c1.B - c0.B) * percentage) + c0.B);
+            return Color.FromRgb(Math.Round((c1.R - c0.R) * percentage * 255) / 255.0 + c0.R,
+                Math.Round((c1.G - c0.G) * percentage * 255) / 255.0 + c0.G,
+                Math.Round((c1.B - c0.B) * percentage * 255) / 255.0 + c0.B);
         }
 
     }
