@@ -52,8 +52,8 @@ namespace Obvodor.Framework
             var uri = new UriBuilder(url);
             var queryStr = HttpUtility.ParseQueryString(uri.Query);
 
-            // -1 drops the port from the rebuilt URI, so the scheme's default port applies.
-            uri.Port = -1;
+            // -1 drops a default port from the rebuilt URI; an explicit non-default port is kept.
+            if (uri.Uri.IsDefaultPort) { uri.Port = -1; }
             if (method == null) { method = HttpMethod.Get; }
             HttpRequestMessage requestMessage;
 
