@@ -333,9 +333,9 @@ namespace Obvodor.Framework
             // An in-app link that produced no page is opened in the browser instead, so the user
             // still lands somewhere. An IsLaunchable of false suppresses this when the target is
             // already showing.
-            if (!result.Success && result.IsLaunchable)
+            if (!result.Success && result.IsLaunchable && Uri.TryCreate(url, UriKind.Absolute, out var uri))
             {
-                Browser.OpenAsync(new Uri(url));
+                Browser.OpenAsync(uri);
             }
 
             return result;
