@@ -24,8 +24,8 @@ namespace Obvodor.Framework.Elasticsearch
         {
             var id = Firestore.GenerateUid();
             var handle = GetCollectionReference<BaseQuery, U>();
-            // The returned task completes only from the snapshot listener; if the listener never
-            // sees a response, the task never completes.
+            // The returned task completes from the snapshot listener, or faults when the write or
+            // the listener fails; if the listener never sees a response, the task never completes.
             var tsc = new TaskCompletionSource<Search<BaseQuery, U>>();
             Task.Run(async () =>
             {
@@ -64,7 +64,15 @@ namespace Obvodor.Framework.Elasticsearch
                         tsc.SetResult(result);
                         listener?.Invoke();
                     }
-                }, err => { });
+                }, err =>
+                {
+                    tsc.TrySetException(new System.Exception(err));
+                    listener?.Invoke();
+                });
+            }).ContinueWith(t =>
+            {
+                if (t.IsFaulted)
+                    tsc.TrySetException(t.Exception.InnerExceptions);
             });
             return tsc.Task;
         }
@@ -108,7 +116,15 @@ namespace Obvodor.Framework.Elasticsearch
                         tsc.SetResult(result);
                         listener?.Invoke();
                     } 
-                }, err => { });
+                }, err =>
+                {
+                    tsc.TrySetException(new System.Exception(err));
+                    listener?.Invoke();
+                });
+            }).ContinueWith(t =>
+            {
+                if (t.IsFaulted)
+                    tsc.TrySetException(t.Exception.InnerExceptions);
             });
     
             return tsc.Task;
