@@ -59,7 +59,7 @@ namespace Obvodor.Framework.Google
         {
             return await API.MakeRequest<GeocodeResponse>(BaseUrl + "geocode/json", null, new Dictionary<string, string>
             {
-                { "latlng", $"{geopoint.Latitude},{geopoint.Longitude}" },
+                { "latlng", FormattableString.Invariant($"{geopoint.Latitude},{geopoint.Longitude}") },
                 { "language", App.CurrentLanguage },
                 { "key", Constants.GoogleApiCredentials.BrowserKey }
             });
