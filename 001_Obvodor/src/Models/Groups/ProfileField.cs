@@ -91,12 +91,15 @@ namespace Obvodor.Models.Groups
 
         public ProfileField Clone()
         {
-            // The shallow copy shares Id and DeleteCommand, and that command's closure still
-            // removes from the original's options.
+            // The shallow copy shares Id; DeleteCommand is replaced below so it removes from the
+            // clone's options.
             var clone = (ProfileField)MemberwiseClone();
             // Options are copied so edits to the clone leave the original's list untouched.
             var opts = this.MultChoiceOptions.Select((s) => new MultChoiceOption { Option = s.Option }).ToList();
             clone.MultChoiceOptions = new ObservableCollection<MultChoiceOption>(opts);
+            clone.DeleteCommand = new Command<MultChoiceOption>((opt) => {
+                clone.MultChoiceOptions.Remove(opt);
+            });
             return clone;
         }
 
