@@ -32,8 +32,8 @@ namespace Obvodor.Models.Pathways
         public async Task<IQuerySnapshot<Season>> GetSeasonsAsync()
         {
             // Seasons are read from a subcollection under this pathway's document, resolved
-            // through a User-typed reference and Season's collection name.
-            return await GetDocumentRef<User>().GetCollection<Season>(GetCollectionName<Season>())
+            // through a Pathway-typed reference and Season's collection name.
+            return await GetDocumentRef<Pathway>().GetCollection<Season>(GetCollectionName<Season>())
                 .QueryAsync();
         }
 
