@@ -105,9 +105,10 @@ namespace Obvodor.Models
             [JsonIgnore]
             public string PreviewTitle => Title ?? Owner?.Name;
 
-            [JsonProperty("images")]
+            [JsonProperty("images", ObjectCreationHandling = ObjectCreationHandling.Replace)]
             public List<ImageInfo> Images
             {
+                private set => images = value;
                 get
                 {
                     // A stored list with fewer than 14 entries is thrown away whole and rebuilt
