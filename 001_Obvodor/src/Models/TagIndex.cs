@@ -115,7 +115,7 @@ namespace Obvodor.Models
                         var urls = MakeRegex(UriPattern).Matches(input);
                         foreach (Match m in urls)
                         {
-                            var t = m.Value.Trim();
+                            var t = m.Groups["tag"].Value.Trim();
                             if (m.Groups["url"].Value?.Length > 0)
                             {
                                 // The url group always begins with http, so this prefix is only
@@ -368,7 +368,7 @@ namespace Obvodor.Models
             // The tag must be bounded by a non-word character or by the start or end of a line.
             // The boundary character falls outside the tag group, so positions are taken from that
             // group and not from the whole match.
-            return new Regex(@"(?:\W|^)(?<tag>" + pattern + @")(?:\W|$)", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            return new Regex(@"(?<=\W|^)(?<tag>" + pattern + @")(?=\W|$)", RegexOptions.IgnoreCase | RegexOptions.Multiline);
         }
 
         /// <summary>

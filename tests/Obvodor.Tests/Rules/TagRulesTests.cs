@@ -48,6 +48,10 @@ namespace Obvodor.Tests.Rules
             Assert.Equal("tel://217-555-0100", links["217-555-0100"]);
             Assert.Equal(5, tags.Count);
 
+            // Brackets around a link stay out of it, and a link one space after another is found too.
+            Assert.Equal(Enumerable.Repeat("mailto://anna@example.org", 3),
+                Parse("(anna@example.org) anna@example.org anna@example.org", allowUrls: true).Select(t => t.DeepLinkUrl));
+
             var shown = TagIndex.StripMarkdown(text);
             Assert.Equal("Schedule and our site", shown.Substring(0, 21));
             Assert.True(DeepLink.Parse(links["Schedule"]).Success);
