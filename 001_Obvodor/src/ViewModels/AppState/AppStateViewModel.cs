@@ -228,12 +228,19 @@ namespace Obvodor.ViewModels.AppState
             }
         }
 
+        private int timerGeneration;
+
         private void StartTimer()
         {
             // Ticks every second while praying. Returning false stops the timer when praying ends
             // or the app goes to the background, and OnResume restarts it.
+            var generation = ++timerGeneration;
             Device.StartTimer(OneSecond, () =>
             {
+                if (generation != timerGeneration)
+                {
+                    return false;
+                }
                 PrayDuration = PrayDuration.Add(OneSecond);
                 CurrentIntentionDuration = CurrentIntentionDuration.Add(OneSecond);
                 if (IsPraying && IsAutoAdvancing)
