@@ -307,7 +307,7 @@ namespace Obvodor.ViewModels.Pathways
             Pathways = new List<Pathway>();
             TrackMembers = new Dictionary<string, Member>();
             var tracksResponse = await Obvodor.Framework.Google.Firebase.Firestore.GetCollection<Track>()
-                .Where("dioceseId", "==", App.State.AuthUser.Pathways.DioceseId)
+                .Where("dioceseId", "==", App.State.AuthUser.Pathways?.DioceseId)
                 .Where("isActive", "==", true).QueryAsync();
             Tracks = tracksResponse.ModelsFromData();
 
