@@ -219,7 +219,7 @@ namespace Obvodor.Views.Catechism.Database
             titleLabel = new Label();
 
             grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
-            grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
+            grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
             navigationLayout.Children.Add(prevButton);
@@ -395,11 +395,11 @@ namespace Obvodor.Views.Catechism.Database
             }
             if (chapter != null)
             {
-                heading += $"<h3 class='chapter'>{part.part_id}.{section.section_id}.{chapter.chapter_id}. {chapter.title}</h3>";
+                heading += $"<h3 class='chapter'>{part.part_id}.{section?.section_id}.{chapter.chapter_id}. {chapter.title}</h3>";
             }
             if (article != null)
             {
-                heading += $"<h4 class='article'>{part.part_id}.{section.section_id}.{chapter.chapter_id}.{article.article_id}. {article.title}</h4>";
+                heading += $"<h4 class='article'>{part.part_id}.{section?.section_id}.{chapter?.chapter_id}.{article.article_id}. {article.title}</h4>";
             }
 
             return heading;
