@@ -105,7 +105,10 @@ namespace Obvodor.Views.Catechism
             {
                 var item = (SearchResult)e.Item;
                 ResultsList.SelectedItem = null;
-                await Navigation.PushAsync(new EsWebContentPage(item.Path));
+                if (item.Path == null && int.TryParse(item.Paragraph, out var paragraph))
+                    await Navigation.PushAsync(new EsWebContentPage(paragraph));
+                else
+                    await Navigation.PushAsync(new EsWebContentPage(item.Path));
             };
         }
 
