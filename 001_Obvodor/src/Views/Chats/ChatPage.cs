@@ -43,9 +43,15 @@ namespace Obvodor.Views.Chats
         Prepare(chatId);
       }
 
-      // ThisChat must be set before the first send; with a null chatId it is dereferenced here.
+      // ThisChat must be set before the first send; a send before then is ignored.
       SendClicked += async (sender, e) =>
       {
+        if (ThisChat == null)
+        {
+          return;
+        }
+
+        Message msg = null;
         try
         {
           IsLoading = true;
@@ -58,7 +64,7 @@ namespace Obvodor.Views.Chats
             Prepare(ThisChat.Id);
           }
 
-          var msg = new Message(App.State.AuthUser)
+          msg = new Message(App.State.AuthUser)
           {
             Content = e.Message,
             Type = "Text",
@@ -73,15 +79,21 @@ namespace Obvodor.Views.Chats
           Device.BeginInvokeOnMainThread(() => ScrollToBottom());
           Analytics.TrackEvent("chat_message_sent");
           await msg.UpsertAsync();
-          // Left true if the save throws, because the catch does not reset it.
+          // Reset in the catch if the save throws.
           IsLoading = false;
 
           MessageSent?.Invoke(this, new MessageSentArgs { Chat = ThisChat, Message = msg });
         }
         catch (Exception ex)
         {
-          // Only permission failures leave the page; any other error is swallowed and the
-          // optimistic message stays in the list.
+          // Only permission failures leave the page; any other error is logged and the
+          // optimistic message is taken out of the list.
+          IsLoading = false;
+          Console.WriteLine(ex);
+          if (msg != null)
+          {
+            ViewModel.Items.Remove(msg);
+          }
           if (ex.Message.Contains("permission"))
           {
             await Navigation.PopAsync();
