@@ -140,7 +140,7 @@ namespace Obvodor.Views.Chats
             };
 
             // Subclasses set AllowUrls in their own constructors, which run after this one, so the
-            // value read here is always true.
+            // value read here is always true; SetBindings passes on the subclass's value.
             this.MessageLabel = new LinkableLabel()
             {
                 AllowUrls = this.AllowUrls,
@@ -237,6 +237,7 @@ namespace Obvodor.Views.Chats
         /// </summary>
         private void SetBindings()
         {
+            this.MessageLabel.AllowUrls = this.AllowUrls;
             this.TitleLabel.SetBinding(Label.TextProperty, "UserName");
             // The name is hidden only for the user's own messages in chat mode; comments always
             // show it.
@@ -298,27 +299,45 @@ namespace Obvodor.Views.Chats
                     {
                         Type = "Heart",
                     };
+                    var previousType = hasReacted ? this.ThisMessage.ReactionsIndex[App.State.AuthUser.Id] : reaction.Type;
 
-                    if (hasReacted)
+                    try
                     {
-                        this.ThisMessage.ReactionsIndex.Remove(App.State.AuthUser.Id);
-                        chatPage.ViewModel.UpdateItem(this.ThisMessage);
-                        Analytics.TrackEvent("message_unliked", null);
+                        if (hasReacted)
+                        {
+                            this.ThisMessage.ReactionsIndex.Remove(App.State.AuthUser.Id);
+                            chatPage.ViewModel.UpdateItem(this.ThisMessage);
+                            Analytics.TrackEvent("message_unliked", null);
 
-                        await reaction.DeleteAsync();
+                            await reaction.DeleteAsync();
+                        }
+                        else
+                        {
+                            this.ThisMessage.ReactionsIndex[App.State.AuthUser.Id] = reaction.Type;
+                            chatPage.ViewModel.UpdateItem(this.ThisMessage);
+                            Analytics.TrackEvent("message_liked", null);
+
+                            await reaction.UpsertAsync(false);
+                        }
                     }
-                    else
+                    catch (System.Exception)
                     {
-                        this.ThisMessage.ReactionsIndex[App.State.AuthUser.Id] = reaction.Type;
+                        if (hasReacted)
+                        {
+                            this.ThisMessage.ReactionsIndex[App.State.AuthUser.Id] = previousType;
+                        }
+                        else
+                        {
+                            this.ThisMessage.ReactionsIndex.Remove(App.State.AuthUser.Id);
+                        }
+
                         chatPage.ViewModel.UpdateItem(this.ThisMessage);
-                        Analytics.TrackEvent("message_liked", null);
-
-                        await reaction.UpsertAsync(false);
                     }
-
-                    // If the write throws, this line is never reached and the page stays in its
-                    // loading state.
-                    chatPage.IsLoading = false;
+                    finally
+                    {
+                        // The loading state is cleared whether or not the write succeeds.
+                        chatPage.IsLoading = false;
+                    }
                 }
 
                 // This check runs separately because ChatPage and PostViewer are different page
@@ -338,24 +357,44 @@ namespace Obvodor.Views.Chats
                         Type = "Heart",
                     };
 
-                    if (hasReacted)
+                    var previousType = hasReacted ? this.ThisMessage.ReactionsIndex[App.State.AuthUser.Id] : reaction.Type;
+
+                    try
                     {
-                        this.ThisMessage.ReactionsIndex.Remove(App.State.AuthUser.Id);
-                        postViewer.MessagesViewModel.UpdateItem(this.ThisMessage);
-                        Analytics.TrackEvent("message_unliked", null);
+                        if (hasReacted)
+                        {
+                            this.ThisMessage.ReactionsIndex.Remove(App.State.AuthUser.Id);
+                            postViewer.MessagesViewModel.UpdateItem(this.ThisMessage);
+                            Analytics.TrackEvent("message_unliked", null);
 
-                        await reaction.DeleteAsync();
+                            await reaction.DeleteAsync();
+                        }
+                        else
+                        {
+                            this.ThisMessage.ReactionsIndex[App.State.AuthUser.Id] = reaction.Type;
+                            postViewer.MessagesViewModel.UpdateItem(this.ThisMessage);
+                            Analytics.TrackEvent("message_liked", null);
+
+                            await reaction.UpsertAsync(false);
+                        }
                     }
-                    else
+                    catch (System.Exception)
                     {
-                        this.ThisMessage.ReactionsIndex[App.State.AuthUser.Id] = reaction.Type;
+                        if (hasReacted)
+                        {
+                            this.ThisMessage.ReactionsIndex[App.State.AuthUser.Id] = previousType;
+                        }
+                        else
+                        {
+                            this.ThisMessage.ReactionsIndex.Remove(App.State.AuthUser.Id);
+                        }
+
                         postViewer.MessagesViewModel.UpdateItem(this.ThisMessage);
-                        Analytics.TrackEvent("message_liked", null);
-
-                        await reaction.UpsertAsync(false);
                     }
-
-                    postViewer.IsLoading = false;
+                    finally
+                    {
+                        postViewer.IsLoading = false;
+                    }
                 }
             }
         }
