@@ -12,6 +12,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -115,8 +116,8 @@ namespace Obvodor.Views.Components {
                 // The server is asked for groups within 25 miles of the chosen point.
                 var radiusMi = 25;
                 var qParams = new Dictionary<string, string>() {
-                    { "latitude", point.Latitude.ToString() },
-                    { "longitude", point.Longitude.ToString() },
+                    { "latitude", point.Latitude.ToString(CultureInfo.InvariantCulture) },
+                    { "longitude", point.Longitude.ToString(CultureInfo.InvariantCulture) },
                     { "radiusMi", radiusMi.ToString() },
                 };
 
@@ -130,7 +131,7 @@ namespace Obvodor.Views.Components {
                     if (r.Type == "Parish") {
                         if (r.Location?.GeoPoint != null) {
                             // The distance is computed only when the group has a GeoPoint; sorting
-                            // afterwards reads it without a null check.
+                            // afterwards puts groups without one last.
                             r.Location.GeoPoint.CalcDistance = point.DistanceTo(r.Location.GeoPoint, UnitOfLength.Miles);
                         }
                         results.Add(r);
@@ -138,7 +139,7 @@ namespace Obvodor.Views.Components {
                 }
 
                 // sort results by distance
-                results = results.OrderBy(g => g.Location.GeoPoint.CalcDistance).ToList();
+                results = results.OrderBy(g => g.Location?.GeoPoint?.CalcDistance ?? double.MaxValue).ToList();
 
                 // add one that is empty so we can show a cell to create a new parish
                 if (results.Count > 0)
