@@ -158,9 +158,17 @@ namespace Obvodor.Views.Components
             // list.
             if (e.NewTextValue?.Length > 2)
             {
-                var places = await Places.Autocomplete(e.NewTextValue);
-                Predictions = places.Predictions;
-                SetItems(Predictions);
+                try
+                {
+                    var places = await Places.Autocomplete(e.NewTextValue);
+                    Predictions = places.Predictions;
+                    SetItems(Predictions);
+                }
+                catch (Exception)
+                {
+                    Predictions = null;
+                    SetItems<object>(null);
+                }
             }
             else
             {
