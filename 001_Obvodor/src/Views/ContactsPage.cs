@@ -1,3 +1,4 @@
+using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Obvodor.Framework;
@@ -45,17 +46,27 @@ namespace Obvodor.Views
             Content = ContactsListView;
 
             // This runs async void from the constructor, so the list stays empty until loading
-            // finishes. An exception there is not caught here.
+            // finishes, or for good if loading fails.
             Init();
         }
 
         private async void Init()
         {
             IsLoading = true;
-            var contacts = await DependencyService.Get<IContacts>().GetContactListAsync();
-            Contacts = new ObservableCollection<Contact>(contacts);
-            ContactsListView.ItemsSource = Contacts;
-            IsLoading = false;
+            try
+            {
+                var contacts = await DependencyService.Get<IContacts>().GetContactListAsync();
+                Contacts = new ObservableCollection<Contact>(contacts);
+                ContactsListView.ItemsSource = Contacts;
+            }
+            catch (Exception)
+            {
+                // Loading failed; the list stays empty.
+            }
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         #endregion
