@@ -87,10 +87,24 @@ namespace Obvodor.Views.Controls
                 // text closes the drawer, which also drops the cached predictions.
                 if (e.NewTextValue?.Length > 2)
                 {
-                    var suggestions = await Places.Autocomplete(e.NewTextValue);
-                    Predictions = suggestions.Predictions;
-                    AutocompleteList.ItemsSource = Predictions;
-                    SetDrawerOpen(true);
+                    try
+                    {
+                        var suggestions = await Places.Autocomplete(e.NewTextValue);
+                        if (SearchEntry.Text != e.NewTextValue)
+                        {
+                            return;
+                        }
+                        Predictions = suggestions.Predictions;
+                        AutocompleteList.ItemsSource = Predictions;
+                        SetDrawerOpen(true);
+                    }
+                    catch (Exception ex)
+                    {
+                        FetchFinished?.Invoke(this, new PlacesFetchFinishedArgs
+                        {
+                            Error = ex,
+                        });
+                    }
                 }
                 else
                 {
