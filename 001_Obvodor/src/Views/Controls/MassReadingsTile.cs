@@ -48,9 +48,9 @@ namespace Obvodor.Views.Controls
                 await Navigation.PushAsync(new ReadingsPage(DateTimeExtension.Next(DateTime.Now, DayOfWeek.Sunday)));
             else if (answer == i18n.ChooseADay)
             {
-                // Adds the picker on each choice, so a repeated choice adds it to the layout
-                // again.
-                MainLayout.Children.Add(Picker);
+                // Adds the picker on the first choice; a repeated choice reuses it.
+                if (!MainLayout.Children.Contains(Picker))
+                    MainLayout.Children.Add(Picker);
                 Picker.Focus();
             }
         }
