@@ -40,12 +40,22 @@ namespace Obvodor.Views.Goals
 
 		private async Task FetchGoal(string goalId)
 		{
-			var goalSnap = await App.State.AuthUser.GetSubcollectionRef<Goal>().GetDocument(goalId).GetAsync();
-			// Init builds and assigns views, so it is marshalled back onto the main thread.
-			Device.BeginInvokeOnMainThread(() =>
+			try
 			{
-				Init(goalSnap.ModelFromData());
-			});
+				var goalSnap = await App.State.AuthUser.GetSubcollectionRef<Goal>().GetDocument(goalId).GetAsync();
+				// Init builds and assigns views, so it is marshalled back onto the main thread.
+				Device.BeginInvokeOnMainThread(() =>
+				{
+					Init(goalSnap.ModelFromData());
+				});
+			}
+			catch (Exception ex)
+			{
+				Device.BeginInvokeOnMainThread(async () =>
+				{
+					await DisplayAlert(i18n.Error, ex.Message, i18n.Ok);
+				});
+			}
 		}
 
 		private void Init(Goal goal)
