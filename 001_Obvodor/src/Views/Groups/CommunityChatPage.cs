@@ -43,8 +43,15 @@ namespace Obvodor.Views.Groups
 
 		async void FetchAndInit(string groupId)
 		{
-			var fetchedGroup = await Group.GetAsync(groupId);
-			Init(fetchedGroup);
+			try
+			{
+				var fetchedGroup = await Group.GetAsync(groupId);
+				Init(fetchedGroup);
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine(e);
+			}
 		}
 
 		void Init(Group group)
@@ -102,9 +109,15 @@ namespace Obvodor.Views.Groups
 					{
 						await Navigation.PopAsync();
 					}
+					else
+					{
+						ViewModel.Items.Remove(msg);
+						Console.WriteLine(err);
+						return;
+					}
 				}
 
-				// Raised even when the write failed and the page was popped.
+				// Raised even when the write failed for want of permission and the page was popped.
 				MessageSent?.Invoke(this, new MessageSentArgs
 				{
 					Group = ThisGroup,
