@@ -146,9 +146,8 @@ namespace Obvodor.Views.Groups
                 ToolbarItems.Clear();
                 return;
             }
-            // The answer controls are built only after the follower loads, so a save pressed
-            // before then finds no controls to copy and no required fields to fail, and
-            // OurFollower is still null.
+            // The answer controls are built only after the follower loads; a save pressed before
+            // then finds OurFollower still null and does nothing.
             foreach (var f in OurGroup.ProfileFields)
             {
                 // A field with no stored answer leaves answer null, so the control starts empty
@@ -161,6 +160,10 @@ namespace Obvodor.Views.Groups
 
         async void HandleSave()
         {
+            if (OurFollower == null)
+            {
+                return;
+            }
             if (CheckValid())
             {
                 // Every child of FieldsLayout must be a ProfileFieldAnswer; Init adds only those,
