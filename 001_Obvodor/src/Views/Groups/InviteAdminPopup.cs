@@ -203,20 +203,29 @@ namespace Obvodor.Views.Groups
             // fails.
             Analytics.TrackEvent("invite_admin_app_code_generated");
 
-            // If this request or the link creation throws, the loader stays on and background
-            // closing stays disabled.
-            await API.MakeRequest(Environment.CloudFunctionDomain + "handleGroupAdminInvite", System.Net.Http.HttpMethod.Post, new Dictionary<string, string>
+            // If this request or the link creation throws, the loader is turned off and background
+            // closing is turned back on.
+            try
             {
-                { "groupId", Group.Id },
-                { "groupName", Group.Name },
-                { "groupType", Group.Type },
-                { "email", this.emailInput.Text },
-                { "requestorId", App.State.AuthUser.Id },
-                { "requestorName", App.State.AuthUser.FullName },
-                { "requestorEmail", App.State.AuthUser.Email }
-            });
+                await API.MakeRequest(Environment.CloudFunctionDomain + "handleGroupAdminInvite", System.Net.Http.HttpMethod.Post, new Dictionary<string, string>
+                {
+                    { "groupId", Group.Id },
+                    { "groupName", Group.Name },
+                    { "groupType", Group.Type },
+                    { "email", this.emailInput.Text },
+                    { "requestorId", App.State.AuthUser.Id },
+                    { "requestorName", App.State.AuthUser.FullName },
+                    { "requestorEmail", App.State.AuthUser.Email }
+                });
 
-            await this.InitInviteLayout();
+                await this.InitInviteLayout();
+            }
+            catch (Exception)
+            {
+                this.loader.IsLoading = false;
+                this.CloseWhenBackgroundIsClicked = true;
+                return;
+            }
 
             // Content is swapped only after ShareUrl is set, so the copy and share buttons never
             // see a null link from this path.
