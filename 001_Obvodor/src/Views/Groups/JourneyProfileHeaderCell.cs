@@ -118,11 +118,11 @@ namespace Obvodor.Views.Groups
             {
                 INavigation navigation = App.CurrentPage.Navigation;
                 // This is the page under the current one; with only one page on the stack the
-                // index is -1 and the lookup throws.
+                // index is -1 and the chat is pushed.
                 int lastPage = navigation.NavigationStack.Count - 2;
                 // If the page underneath is already this chat, it pops back to it rather than
                 // pushing a second copy.
-                if (navigation.NavigationStack[lastPage] is ChatPage chatPage && chatPage.ChatId == App.State.CurrentChat.Id)
+                if (lastPage >= 0 && navigation.NavigationStack[lastPage] is ChatPage chatPage && chatPage.ChatId == App.State.CurrentChat.Id)
                 {
                     navigation.PopAsync();
                 }
