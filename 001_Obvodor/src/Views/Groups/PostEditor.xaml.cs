@@ -245,11 +245,15 @@ namespace Obvodor.Views.Groups
                 }
             }
 
-            // Returns to a tab viewer when one is on the stack, otherwise to the group profile
-            // page.
+            // Returns to a tab viewer when one is on the stack, otherwise to the journey or group
+            // profile page.
             if (this.Navigation.NavigationStack.Any(p => p is TabViewer))
             {
                 await this.Navigation.PopToAsync(typeof(TabViewer));
+            }
+            else if (this.Navigation.NavigationStack.Any(p => p is GroupProfilePage<Journey>))
+            {
+                await this.Navigation.PopToAsync(typeof(GroupProfilePage<Journey>));
             }
             else
             {
