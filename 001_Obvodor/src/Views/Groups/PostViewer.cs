@@ -361,10 +361,11 @@ namespace Obvodor.Views.Groups
             if (string.IsNullOrWhiteSpace(CommentEditor.Editor.Text))
                 return;
 
+            Message message = null;
             try
             {
                 IsLoading = true;
-                var message = new Message(App.State.AuthUser)
+                message = new Message(App.State.AuthUser)
                 {
                     Content = CommentEditor.Editor.Text.Trim(),
                     Type = "Text",
@@ -389,11 +390,20 @@ namespace Obvodor.Views.Groups
             }
             catch(Exception ex)
             {
-                // A permission failure on send leaves the page; other failures are swallowed and
-                // the loading state stays on.
+                // A permission failure on send leaves the page; other failures remove the unsent
+                // comment from the list and end the loading state, keeping the text in the editor.
                 if (ex.Message.Contains("permission"))
                 {
                     await Navigation.PopAsync();
+                }
+                else
+                {
+                    if (message != null)
+                    {
+                        MessagesViewModel.Items.Remove(message);
+                    }
+                    DidJustComment = false;
+                    IsLoading = false;
                 }
             }
         }
