@@ -76,6 +76,7 @@ namespace Obvodor.Tests.Groups
             Assert.Contains("-- alert: Remove Member --", home.Phone.Run("tap Remove Member"));
             Assert.Contains("(GroupProfilePage)", home.Phone.Run("answer Yes"));
             Assert.Null(Store.Get("groups/st-brendan/followers/maria-lopez"));
+            Assert.Null(Store.Get("groups/st-brendan/admins/maria-lopez"));
         }
 
         [Fact]

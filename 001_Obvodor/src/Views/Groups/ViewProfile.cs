@@ -196,6 +196,7 @@ namespace Obvodor.Views.Groups
             await DisplayAlert(i18n.Warning, i18n.FindAdminsMessage, i18n.Ok);
             return;
           }
+          await Admin.SetAdminAsync(OurFollower, ThisGroup, false);
         }
         // Leaving one's own group does the whole leave, as the group's menu does.
         if (OurFollower.Id == App.State.AuthUser.Id)
