@@ -174,8 +174,18 @@ namespace Obvodor.Views
             // The entry is disabled while saving. The text is cleared only after the upsert
             // completes, so a failed await leaves the typed text in place.
             SetIntentionSending(true);
-            await intention.UpsertAsync(false);
-            SetIntentionSending(false);
+            try
+            {
+                await intention.UpsertAsync(false);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            finally
+            {
+                SetIntentionSending(false);
+            }
 
             IntentionEntry.Text = null;
         }
