@@ -36,8 +36,12 @@ namespace Obvodor.Views.Invites
 				ItemTemplate = new DataTemplate(typeof(ContactCell))
 			};
 
-			// SyncContactsInfoLayout is never assigned, and SyncContactsButton is created but not
-			// placed in this layout.
+			// SyncContactsInfoLayout holds SyncContactsButton and is placed in this layout.
+			SyncContactsInfoLayout = new StackLayout
+			{
+				Children = { SyncContactsButton }
+			};
+
 			Content = new StackLayout
 			{
 				Children =
@@ -50,7 +54,7 @@ namespace Obvodor.Views.Invites
 
 			ContactEntry.TextChanged += ContactEntry_TextChanged;
 
-			// LoadContacts runs on a pool thread and sets ItemsSource from there.
+			// LoadContacts starts on a pool thread and sets ItemsSource on the main thread.
 			Task.Run(LoadContacts);
 		}
 
@@ -63,7 +67,8 @@ namespace Obvodor.Views.Invites
 		/// </summary>
 		private async void LoadContacts()
 		{
-			ContactsList.ItemsSource = await CrossContactService.Current.GetContactListAsync();
+			var contacts = await CrossContactService.Current.GetContactListAsync();
+			Device.BeginInvokeOnMainThread(() => ContactsList.ItemsSource = contacts);
 		}
 
 		private async void GetLink()
