@@ -17,6 +17,7 @@ namespace Obvodor.Views.Journeys
         int Countdown { get; set; }
         int EasterEggCount { get; set; }
         bool ConsideringDonation { get; set; }
+        bool ListeningForUser;
         double ProgressBarWidth;
         readonly TimeSpan OneSecond = TimeSpan.FromSeconds(1);
 
@@ -88,8 +89,10 @@ namespace Obvodor.Views.Journeys
                 App.State.AuthUser.Donation.Nonce = Guid.NewGuid().ToString();
                 await App.State.AuthUser.UpsertAsync(false);
             }
-            // Subscribes on every launch, so opening the give page twice adds the handler twice.
+            // Subscribes on launch; any earlier subscription is removed first so the handler is added once.
+            App.Instance.AuthManager.UserUpdated -= AuthManager_UserUpdated;
             App.Instance.AuthManager.UserUpdated += AuthManager_UserUpdated;
+            ListeningForUser = true;
             var os = Device.RuntimePlatform == Device.iOS ? "ios" : "android";
             var formCode = App.State.Globals.DonorAsk.Campaign.Code;
             var url = "https://app.example/give?form=" + formCode + "&userId=" + App.State.AuthUser.Id + "&nonce=" + App.State.AuthUser.Donation.Nonce + "&utm_source=app-" + os + "&language=" + App.CurrentLanguage;
@@ -136,6 +139,11 @@ namespace Obvodor.Views.Journeys
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            if (ListeningForUser)
+            {
+                App.Instance.AuthManager.UserUpdated -= AuthManager_UserUpdated;
+                App.Instance.AuthManager.UserUpdated += AuthManager_UserUpdated;
+            }
             if (ConsideringDonation)
             {
                 Analytics.TrackEvent(App.State.AuthUser.HasDonated ? "journey_ask_completed" : "journey_ask_abandoned");
@@ -147,13 +155,9 @@ namespace Obvodor.Views.Journeys
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            App.Instance.AuthManager.UserUpdated -= AuthManager_UserUpdated;
             // Reset to zero so the bar fills from empty again the next time the popup shows.
             ProgressBar.Progress = 0;
-        }
-
-        ~SupportPopup()
-        {
-            App.Instance.AuthManager.UserUpdated -= AuthManager_UserUpdated;
         }
     }
 }
