@@ -99,9 +99,9 @@ namespace Obvodor.Views.Pathways
 
                 } else
                 {
-                    // Non-resource steps open the editor with the plan and pathway this page was
-                    // built with, not the copy replaced by later updates.
-                    Navigation.PushAsync(new PlanStepEditorPage(setp.StepId, plan, pathway));
+                    // Non-resource steps open the editor with the current plan, including any
+                    // copy replaced by later updates.
+                    Navigation.PushAsync(new PlanStepEditorPage(setp.StepId, ThisPlan, pathway));
                 }
             };
 
