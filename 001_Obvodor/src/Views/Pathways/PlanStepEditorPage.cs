@@ -101,7 +101,7 @@ namespace Obvodor.Views.Pathways
                 })
                     .Select(s => new PlanOption {
                         Title = s.Value,
-                        IsSelected = ViewModel.PlanStep.Plan?.Contains(s.Value) ?? false
+                        IsSelected = ViewModel.PlanStep.Plan?.Split(new[] { ", " }, StringSplitOptions.None).Contains(s.Value) ?? false
                     })
                     .ToList();
                 
@@ -268,7 +268,7 @@ namespace Obvodor.Views.Pathways
             string planValue = null;
             if (OptionsSource != null) {
                 // Selected titles are joined with ", ", for example "Pray, Serve". That same text
-                // is what the substring preselection reads back later.
+                // is split on ", " to preselect matching options later.
                 planValue = string.Join(
                     ", ",
                     OptionsSource.Where(o => o.IsSelected).Select(o => o.Title)
