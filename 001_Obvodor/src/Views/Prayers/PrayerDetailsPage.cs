@@ -30,14 +30,19 @@ namespace Obvodor.Views.Prayers
 		async void FetchAndInit(string prayerId)
 		{
 			IsLoading = true;
-			// Runs as async void, so a failed fetch throws on the UI context and IsLoading is not
-			// reset.
-			var snapshot = await Firebase.Firestore.GetCollection<Models.Prayer>().GetDocument(prayerId).GetAsync();
-			// A missing document leaves the page empty, with no content set.
-			if (snapshot.Exists)
+			// Runs as async void, so a failed fetch is caught here and leaves the page empty.
+			try
 			{
-				ThisPrayer = snapshot.ModelFromData();
-				Init();
+				var snapshot = await Firebase.Firestore.GetCollection<Models.Prayer>().GetDocument(prayerId).GetAsync();
+				// A missing document leaves the page empty, with no content set.
+				if (snapshot.Exists)
+				{
+					ThisPrayer = snapshot.ModelFromData();
+					Init();
+				}
+			}
+			catch (Exception)
+			{
 			}
 			IsLoading = false;
 		}
