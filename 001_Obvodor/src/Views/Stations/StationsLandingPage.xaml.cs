@@ -141,6 +141,8 @@ namespace Obvodor.Views.Stations
 
         private void ReflectionPicker_Clicked(object sender, EventArgs e)
         {
+            if (Stations == null)
+                return;
             // Only sets in the current language are offered, matching the filter used when
             // restoring the saved choice.
             var menuItems = Stations.ReflectionSets
