@@ -180,6 +180,8 @@ namespace Obvodor.Views
 					catch (Exception e)
 					{
 						Console.WriteLine(e);
+						await DisplayAlert(i18n.GettingThingsReady, e.Message, i18n.Ok);
+						i--;
 					}
 				}
 				await Navigation.PopModalAsync();
