@@ -335,47 +335,54 @@ namespace Obvodor.Views.Users
                 return;
             }
 
-            // Until IsLoading is reset at the end, any exception from the upload or update below
-            // leaves the page stuck loading.
+            // IsLoading is reset at the end even when the upload or update below throws.
             IsLoading = true;
-
-            // With no new photo the current reference is kept, so saving never clears an existing
-            // image.
-            var imageReference = App.State.AuthUser.ImageReference;
-            if (NewImagePath != null)
+            try
             {
-                // Upload goes under users/{Id}; it happens before the profile update, so a later
-                // failed update can leave a stored image that nothing references.
-                imageReference = await Framework.Google.StorageHelper.StoreImageAsync(NewImagePath, $"users/{App.State.AuthUser.Id}");
+                // With no new photo the current reference is kept, so saving never clears an existing
+                // image.
+                var imageReference = App.State.AuthUser.ImageReference;
+                if (NewImagePath != null)
+                {
+                    // Upload goes under users/{Id}; it happens before the profile update, so a later
+                    // failed update can leave a stored image that nothing references.
+                    imageReference = await Framework.Google.StorageHelper.StoreImageAsync(NewImagePath, $"users/{App.State.AuthUser.Id}");
+                }
+
+                var updated = await ThisUser.UpdateFullProfile(
+                    firstName: FirstNameEntry.Text,
+                    lastName: LastNameEntry.Text,
+                    imageRef: imageReference,
+                    email: EmailEntry?.Text,
+                    homeParish: Survey.SelectedParish,
+                    homeLocation: Survey.SelectedLocation,
+                    age: Survey.Age,
+                    gender: Survey.Gender,
+                    vocation: Survey.Vocation,
+                    vocationDetails: Survey.VocationDetails,
+                    profession: Survey.Profession,
+                    preferredLanguage: Survey.PreferredLanguage,
+                    bibleVersion: Survey.SelectedBible
+                );
+
+                // On failure the page stays open with the edits in place and no message is shown.
+                if (updated)
+                {
+                    // The local copy is stored only after the profile update succeeded, and the root
+                    // tabs are rebuilt before leaving so they show the new name and settings.
+                    await App.State.AuthUser.UpsertAsync(false);
+                    App.Instance.RootTabPage.Init();
+                    await Navigation.PopAsync();
+                }
             }
-
-            var updated = await ThisUser.UpdateFullProfile(
-                firstName: FirstNameEntry.Text,
-                lastName: LastNameEntry.Text,
-                imageRef: imageReference,
-                email: EmailEntry?.Text,
-                homeParish: Survey.SelectedParish,
-                homeLocation: Survey.SelectedLocation,
-                age: Survey.Age,
-                gender: Survey.Gender,
-                vocation: Survey.Vocation,
-                vocationDetails: Survey.VocationDetails,
-                profession: Survey.Profession,
-                preferredLanguage: Survey.PreferredLanguage,
-                bibleVersion: Survey.SelectedBible
-            );
-
-            // On failure the page stays open with the edits in place and no message is shown.
-            if (updated)
+            catch (Exception)
             {
-                // The local copy is stored only after the profile update succeeded, and the root
-                // tabs are rebuilt before leaving so they show the new name and settings.
-                await App.State.AuthUser.UpsertAsync(false);
-                App.Instance.RootTabPage.Init();
-                await Navigation.PopAsync();
+                // The page stays open with the edits in place.
             }
-
-            IsLoading = false;
+            finally
+            {
+                IsLoading = false;
+            }
         }
     }
 }
