@@ -17,13 +17,13 @@ namespace Obvodor.Views.ValueConverters
             var capLetter = formcat[0].ToString();
             var rmdStr = formcat.Substring(1);
             var fs = new FormattedString();
-            var sp1 = new Span { Text = rmdStr, FontSize = Device.GetNamedSize(NamedSize.Title, typeof(Label)) };
-            var sp2 = new Span { Text = capLetter, FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)) };
+            var sp1 = new Span { Text = capLetter, FontSize = Device.GetNamedSize(NamedSize.Title, typeof(Label)) };
+            var sp2 = new Span { Text = rmdStr, FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)) };
             fs.Spans.Add(sp1);
             fs.Spans.Add(sp2);
 
-            // The bound value is returned unchanged as a string.
-            return (string)value;
+            // The bound value is returned as formatted text.
+            return fs;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
