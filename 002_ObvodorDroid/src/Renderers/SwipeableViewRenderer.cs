@@ -30,7 +30,7 @@ namespace Obvodor.Droid.Renderers
                 // Returning true on Down is needed to receive the Move and Up events that follow.
                 return true;
             }
-            else
+            else if (e.ActionMasked == MotionEventActions.Up)
             {
                 X2 = e.GetX();
                 Y2 = e.GetY();
