@@ -95,8 +95,8 @@ namespace Obvodor.Droid.Services
             if (!string.IsNullOrWhiteSpace(lastToken))
                 user.FcmTokens[lastToken] = false;
             var success = false;
-            // Retries with no delay or limit until the write succeeds; the token is saved locally
-            // only after success.
+            // Retries with a pause between attempts and no limit until the write succeeds; the
+            // token is saved locally only after success.
             while (!success)
             {
                 try
@@ -112,6 +112,7 @@ namespace Obvodor.Droid.Services
                 {
                     Console.WriteLine("Failed to update new FcmToken: " + ex);
                     success = false;
+                    await Task.Delay(TimeSpan.FromSeconds(5));
                 }
             }
         }
