@@ -29,7 +29,10 @@ namespace Obvodor.Droid
             }
             else
             {
-                TaskCompletion.SetException(task.Exception);
+                if (task.IsCanceled)
+                    TaskCompletion.SetCanceled();
+                else
+                    TaskCompletion.SetException(task.Exception);
             }
         }
 
