@@ -163,14 +163,22 @@ namespace Obvodor.Droid.Utils
                 {
                     var uid = Firebase.Auth.FirebaseAuth.Instance.CurrentUser?.Uid;
                     if (string.IsNullOrWhiteSpace(uid)) return;
-                    var query = new Mivitor.Xampfire.Android.Injections.Firebase.Firestore.FirestoreImpl()
-                        .GetCollection<User>()
-                        .GetDocument(uid)
-                        .GetCollection<Goal>();
-                    var goals = (await query.QueryAsync()).ModelsFromData();
-                    foreach (var goal in goals)
+                    var pendingResult = GoAsync();
+                    try
                     {
-                        GoalScheduler.SetReminder(context, goal);
+                        var query = new Mivitor.Xampfire.Android.Injections.Firebase.Firestore.FirestoreImpl()
+                            .GetCollection<User>()
+                            .GetDocument(uid)
+                            .GetCollection<Goal>();
+                        var goals = (await query.QueryAsync()).ModelsFromData();
+                        foreach (var goal in goals)
+                        {
+                            GoalScheduler.SetReminder(context, goal);
+                        }
+                    }
+                    finally
+                    {
+                        pendingResult.Finish();
                     }
                 }
                 else
