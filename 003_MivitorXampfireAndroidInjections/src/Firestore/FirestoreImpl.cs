@@ -31,13 +31,15 @@ namespace Mivitor.Xampfire.Android.Injections.Firebase.Firestore
         }
 
         /// <summary>
-        /// explicitPath must point to a document, that is an even number of path segments; the
-        /// collection-name fallback is a single segment.
+        /// explicitPath must point to a document, that is an even number of path segments; without
+        /// it, a new document with a generated id in the model's collection is referenced.
         /// </summary>
         public IDocumentReference<T> GetDocument<T>(string explicitPath = null) where T : BaseModel
         {
-            var path = explicitPath ?? BaseModel.GetCollectionName<T>();
-            return new DocumentReferenceImpl<T>(FirebaseFirestore.Instance.Document(path));
+            var reference = explicitPath != null
+                ? FirebaseFirestore.Instance.Document(explicitPath)
+                : FirebaseFirestore.Instance.Collection(BaseModel.GetCollectionName<T>()).Document();
+            return new DocumentReferenceImpl<T>(reference);
         }
     }
 }
