@@ -28,6 +28,10 @@ namespace Mivitor.Xampfire.Android.Utils
                 // The untyped Java result is cast to T; a null result completes with null.
                 TaskCompletion.SetResult(result == null ? null : result.JavaCast<T>());
             }
+            else if (task.IsCanceled || task.Exception == null)
+            {
+                TaskCompletion.SetCanceled();
+            }
             else
             {
                 TaskCompletion.SetException(task.Exception);
