@@ -8,6 +8,7 @@ using Mivitor.Xampfire.Firestore.Models;
 using Mivitor.Xampfire.Injections.Firebase.Storage;
 using Mivitor.Xampfire.Injections.Firebase.Firestore;
 using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 
 namespace Mivitor.Xampfire.Firestore.Models
@@ -192,9 +193,10 @@ namespace Mivitor.Xampfire.Firestore.Models
                 }
 
                 var joined = string.Join(".", levels);
-                // The value is passed through ToDictionary, so a nested object is sent as a map of
-                // its JSON fields.
-                wallDict[joined] = ToDictionary(Convert.ChangeType(instance, prop.PropertyType));
+                // A nested object is passed through ToDictionary, so it is sent as a map of
+                // its JSON fields; other values are sent as they are.
+                var value = instance == null ? null : Convert.ChangeType(instance, prop.PropertyType);
+                wallDict[joined] = value == null || JToken.FromObject(value).Type != JTokenType.Object ? value : ToDictionary(value);
             }
 
             // Reflection calls GetDocumentRef and UpdateAsync with the runtime type, since the
