@@ -131,14 +131,14 @@ namespace Mivitor.Xampfire.Firestore.ViewModels
 		/// </summary>
 		public void RemovePinnedItem(BaseModel item)
 		{
-			// Pinned items always sit at the front of Items in the same order as PinnedItems, so
-			// the pinned index is also the Items index.
+			// Pinned items sit at the front of Items, but a rebuild may have dropped some of them,
+			// so the entry is removed from Items by reference.
 			var found = PinnedItems.FirstOrDefault(i => i.Id == item.Id);
 			if (found != null)
 			{
 				var idx = PinnedItems.IndexOf(found);
 				PinnedItems.RemoveAt(idx);
-				Items.RemoveAt(idx);
+				Items.Remove(found);
 			}
 		}
 
