@@ -77,7 +77,7 @@ namespace Obvodor.Views.Groups
                                             {
                                                 var lat = ThisGroup.Location.GeoPoint.Latitude;
                                                 var lon = ThisGroup.Location.GeoPoint.Longitude;
-                                                _ = Xamarin.Essentials.Browser.OpenAsync(new Uri($"https://maps.{provider}.com/?daddr={lat},{lon}"));
+                                                _ = Xamarin.Essentials.Browser.OpenAsync(new Uri(FormattableString.Invariant($"https://maps.{provider}.com/?daddr={lat},{lon}")));
                                             }
                                             catch (Exception e)
                                             {
