@@ -391,6 +391,7 @@ namespace Obvodor.Views.Groups
                     var unfollow = await App.Instance.MainPage.DisplayAlert(i18n.Warning, i18n.LeaveGroupWarning, i18n.Leave, i18n.Cancel);
                     if (unfollow)
                     {
+                        await Admin.SetAdminAsync(App.State.AuthUser, ThisGroup, false);
                         await App.State.AuthUser.UnfollowAsync(ThisGroup.Id);
                         await App.CurrentPage.Navigation.PopAsync();
                     }

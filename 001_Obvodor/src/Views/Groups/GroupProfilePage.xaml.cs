@@ -432,6 +432,8 @@ namespace Obvodor.Views.Groups
 
                 // Admins see the warning on the main page, other users on the current page.
                 confirmed = await App.Instance.MainPage.DisplayAlert(i18n.Warning, i18n.LeaveGroupWarning, i18n.Leave, i18n.Cancel);
+                if (confirmed)
+                    await Models.Chats.Admin.SetAdminAsync(App.State.AuthUser, ThisGroup, false);
             }
             else
             {
