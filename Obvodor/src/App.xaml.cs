@@ -443,10 +443,10 @@ namespace Obvodor
             if (!CheckLocationSet()) return;
 
             var currentPage = CurrentPage;
-            if(currentPage is LoadingPage localPage)
+            if(currentPage is LoadingPage loadingPage)
             {
                 // Lets the loading animation finish before the home page replaces it.
-                while(!localPage.AnimationFinished)
+                while(!loadingPage.AnimationFinished)
                 {
                     await Task.Delay(TimeSpan.FromMilliseconds(25));
                 }

@@ -107,8 +107,8 @@ namespace Mivitor.Xampfire.Android.Injections.Firebase.Firestore
 
         public async Task<IQuerySnapshot<T>> QueryAsync()
         {
-            var trial = await new TaskListener<QuerySnapshot>(FSQuery.Get()).ListenAsync();
-            return new QuerySnapshotImpl<T>(trial);
+            var querySnapshot = await new TaskListener<QuerySnapshot>(FSQuery.Get()).ListenAsync();
+            return new QuerySnapshotImpl<T>(querySnapshot);
         }
 
         /// <summary>

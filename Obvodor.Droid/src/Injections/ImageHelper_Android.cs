@@ -40,10 +40,10 @@ namespace Obvodor.Droid.Injections
             // Divisor that maps the longer side onto largestSide; the shorter side keeps the
             // aspect ratio. Example: 1920x1080 with largestSide 480 gives 4, so 480x270. Smaller
             // sources get a divisor below 1 and are enlarged.
-            var scaleHeight = Math.Max(imageHeight, imageWidth) / largestSide;
+            var scale = Math.Max(imageHeight, imageWidth) / largestSide;
 
-            var newImageWidth = imageWidth / scaleHeight;
-            var newImageHeight = imageHeight / scaleHeight;
+            var newImageWidth = imageWidth / scale;
+            var newImageHeight = imageHeight / scale;
 
             // The float sizes are truncated by the int casts, so a side can come out one pixel
             // short; false turns off filtering when scaling.

@@ -62,18 +62,18 @@ namespace Obvodor.Droid.Utils
             // UpdateCurrent lets a later notification with the same request code replace the
             // earlier extras.
             var pendingIntent = PendingIntent.GetActivity(context, requestCode, intent, PendingIntentFlags.UpdateCurrent);
-            var chanelString = Resource.String.NotificationChannel_General;
+            var channelNameResId = Resource.String.NotificationChannel_General;
             // A chatId selects the chat channel before goalId is checked; otherwise the general
             // channel is used.
             if (extras.ContainsKey("chatId"))
             {
-                chanelString = Resource.String.NotificationChannel_Chats;
+                channelNameResId = Resource.String.NotificationChannel_Chats;
             }
             else if (extras.ContainsKey("goalId"))
             {
-                chanelString = Resource.String.NotificationChannels_Reminders;
+                channelNameResId = Resource.String.NotificationChannels_Reminders;
             }
-            var notification = new NotificationCompat.Builder(context, context.GetString(chanelString))
+            var notification = new NotificationCompat.Builder(context, context.GetString(channelNameResId))
                 .SetContentTitle(title)
                 .SetContentText(content)
                 .SetSmallIcon(Resource.Drawable.ic_note_add)

@@ -23,13 +23,13 @@ namespace Obvodor.Database
         {
             if (Database == null) return false;
 
-            var info = 0;
+            var version = 0;
 
             try {
-                info = (await GetInfo()).version;
+                version = (await GetInfo()).version;
             } catch { }
 
-            return info >= App.State.Globals.Versions?.Bible;
+            return version >= App.State.Globals.Versions?.Bible;
         }
 
         public Task<Info> GetInfo ()

@@ -20,13 +20,13 @@ namespace Obvodor.Database
         {
             if (Database == null) return false;
 
-            var info = 0;
+            var version = 0;
 
             try {
-                info = (await GetInfo()).version;
+                version = (await GetInfo()).version;
             } catch { }
 
-            return info > 0;
+            return version > 0;
         }
 
         public Task<Info> GetInfo ()

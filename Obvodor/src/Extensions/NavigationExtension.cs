@@ -31,10 +31,10 @@ namespace Obvodor.Extensions
             if (pageCount >= navigation.NavigationStack.Count - 1)
                 return navigation.PopToRootAsync();
 
-            var pageToRemove = pageCount - 1;
+            var pagesToRemove = pageCount - 1;
             // Removes the page just below the top each time, then pops the top page, so only one
             // transition animates.
-            for (var i = 0; i < pageToRemove; i++)
+            for (var i = 0; i < pagesToRemove; i++)
                 navigation.RemovePage(navigation.NavigationStack[navigation.NavigationStack.Count - 2]);
             return navigation.PopAsync();
         }

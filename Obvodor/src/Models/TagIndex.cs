@@ -67,13 +67,13 @@ namespace Obvodor.Models
 
             if (exclusions != null)
             {
-                // Upper-cased once so the filter in dex compares case-insensitively.
+                // Upper-cased once so the filter in addTag compares case-insensitively.
                 exclusions = exclusions.Select(e => e.ToUpper()).ToList();
             }
 
             var tags = new List<TagIndex>();
             // Every tag is added through here so exclusions apply to all sources.
-            void dex(TagIndex tag)
+            void addTag(TagIndex tag)
             {
                 if (exclusions != null && exclusions.Contains(tag.Tag.ToUpper())) { return; }
                 tags.Add(tag);
@@ -99,7 +99,7 @@ namespace Obvodor.Models
                         // End is measured against the collapsed text, so the span covers only the
                         // visible link text. A path of the app ("/...") is made absolute on the app's
                         // web host, as the section tags below are.
-                        dex(new TagIndex { Tag = linkText, Start = mdconvert.Index, End = mdconvert.Index + linkText.Length, DeepLinkUrl = linkUrl.StartsWith("/") ? $"https://obvodor.example{linkUrl}" : linkUrl });
+                        addTag(new TagIndex { Tag = linkText, Start = mdconvert.Index, End = mdconvert.Index + linkText.Length, DeepLinkUrl = linkUrl.StartsWith("/") ? $"https://obvodor.example{linkUrl}" : linkUrl });
 
                         input = input
                             .Remove(mdconvert.Index, mdconvert.Length)
@@ -128,7 +128,7 @@ namespace Obvodor.Models
                                 // Substitutes the signed-in user's id into any "{userId}"
                                 // placeholder in the address (braces are part of the url group).
                                 t = t.Replace("{userId}", App.State.AuthUser.Id);
-                                dex(TagForMatch(m, t, false));
+                                addTag(TagForMatch(m, t, false));
                             }
                             else if (m.Groups["email"].Value?.Length > 0)
                             {
@@ -137,7 +137,7 @@ namespace Obvodor.Models
                                     t = $"mailto://{t}";
                                 }
 
-                                dex(TagForMatch(m, t, false));
+                                addTag(TagForMatch(m, t, false));
                             }
                             else if (m.Groups["tel"].Value?.Length > 0)
                             {
@@ -146,7 +146,7 @@ namespace Obvodor.Models
                                     t = $"tel://{t}";
                                 }
 
-                                dex(TagForMatch(m, t, false));
+                                addTag(TagForMatch(m, t, false));
                             }
                         }
                     }
@@ -165,7 +165,7 @@ namespace Obvodor.Models
                             var matches = MakeRegex(deeplink.Tag).Matches(input);
                             foreach (Match match in matches)
                             {
-                                dex(TagForMatch(match, url, false));
+                                addTag(TagForMatch(match, url, false));
                             }
                     }
                 }
@@ -174,7 +174,7 @@ namespace Obvodor.Models
                 var bibleMatches = MakeRegex(i18n.Translate("Bible", lang)).Matches(input);
                 foreach (Match match in bibleMatches)
                 {
-                    dex(TagForMatch(match, "/bible"));
+                    addTag(TagForMatch(match, "/bible"));
                 }
 
                 // Bible verses
@@ -198,7 +198,7 @@ namespace Obvodor.Models
                         verseTag += $"/{v.Groups["verse_end"].Value}";
                     }
 
-                    dex(TagForMatch(v, verseTag));
+                    addTag(TagForMatch(v, verseTag));
                 }
 
                 // Catechism
@@ -212,7 +212,7 @@ namespace Obvodor.Models
                         path = $"{path}/{p}";
                     }
 
-                    dex(TagForMatch(match, path));
+                    addTag(TagForMatch(match, path));
                 }
 
                 // Rosary
@@ -253,70 +253,70 @@ namespace Obvodor.Models
                         path += $"/{"joyful"}/{BeadIndexForMystery(joy, lang)}";
                     }
 
-                    dex(TagForMatch(match, path));
+                    addTag(TagForMatch(match, path));
                 }
 
                 // Readings 
                 var massReadingsMatches = MakeRegex(i18n.Translate("MassReadings", lang)).Matches(input);
                 foreach (Match match in massReadingsMatches)
                 {
-                    dex(TagForMatch(match, "/readings"));
+                    addTag(TagForMatch(match, "/readings"));
                 }
 
                 // Adoration
                 var adorationMatches = MakeRegex(i18n.Translate("Adoration", lang)).Matches(input);
                 foreach (Match match in adorationMatches)
                 {
-                    dex(TagForMatch(match, "/adoration"));
+                    addTag(TagForMatch(match, "/adoration"));
                 }
 
                 // DMC
                 var dmcMatches = MakeRegex(i18n.Translate("DivineMercyChaplet", lang)).Matches(input);
                 foreach (Match match in dmcMatches)
                 {
-                    dex(TagForMatch(match, "/chaplet/dmc"));
+                    addTag(TagForMatch(match, "/chaplet/dmc"));
                 }
 
                 // Donate
                 var donateMatches = MakeRegex(i18n.Translate("SupportObvodor", lang)).Matches(input);
                 foreach (Match match in donateMatches)
                 {
-                    dex(TagForMatch(match, "/give"));
+                    addTag(TagForMatch(match, "/give"));
                 }
 
                 // Pope
                 var popeMatches = MakeRegex(i18n.Translate("PopeTweets", lang)).Matches(input);
                 foreach (Match match in popeMatches)
                 {
-                    dex(TagForMatch(match, "/pope"));
+                    addTag(TagForMatch(match, "/pope"));
                 }
 
                 // Mass times
                 var massTimesMatches = MakeRegex(i18n.Translate("MassTimes", lang)).Matches(input);
                 foreach (Match match in massTimesMatches)
                 {
-                    dex(TagForMatch(match, "/masstimes"));
+                    addTag(TagForMatch(match, "/masstimes"));
                 }
 
                 // Confession
                 var confessionMatches = MakeRegex(i18n.Translate("Confession", lang)).Matches(input);
                 foreach (Match match in confessionMatches)
                 {
-                    dex(TagForMatch(match, "/confession"));
+                    addTag(TagForMatch(match, "/confession"));
                 }
 
                 // Stations
                 var stationsMatches = MakeRegex($"{i18n.Translate("StationsOfTheCross", lang)}|{i18n.Translate("WayOfTheCross", lang)}").Matches(input);
                 foreach (Match match in stationsMatches)
                 {
-                    dex(TagForMatch(match, "/stations"));
+                    addTag(TagForMatch(match, "/stations"));
                 }
 
                 // Invite a friend
                 var inviteMatches = MakeRegex(i18n.Translate("InviteAFriend", lang)).Matches(input);
                 foreach (Match match in inviteMatches)
                 {
-                    dex(TagForMatch(match, "/invite/new"));
+                    addTag(TagForMatch(match, "/invite/new"));
                 }
 
                 // Prayers
@@ -333,7 +333,7 @@ namespace Obvodor.Models
                     {
                         foreach (Match match in MakeRegex(prayer).Matches(input))
                         {
-                            dex(TagForMatch(match, $"/prayers/{prayers.FirstOrDefault(k => k.Value == prayer).Key}"));
+                            addTag(TagForMatch(match, $"/prayers/{prayers.FirstOrDefault(k => k.Value == prayer).Key}"));
                         }
                     }
                 }
@@ -342,14 +342,14 @@ namespace Obvodor.Models
                 {
                     // Each value is used as a regex fragment and its key becomes the path, so
                     // "faq" gives /faq made absolute.
-                    foreach (var tanslation in customLinks?.Where(p => input.ToLower().Contains(p.Value.ToLower())))
+                    foreach (var customLink in customLinks?.Where(p => input.ToLower().Contains(p.Value.ToLower())))
                     {
-                        var t = tanslation.Value;
+                        var t = customLink.Value;
                         if (!string.IsNullOrWhiteSpace(t))
                         {
                             foreach (Match match in MakeRegex(t).Matches(input))
                             {
-                                dex(TagForMatch(match, $"/{tanslation.Key}"));
+                                addTag(TagForMatch(match, $"/{customLink.Key}"));
                             }
                         }
                     }

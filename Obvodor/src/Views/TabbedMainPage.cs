@@ -69,9 +69,9 @@ namespace Obvodor.Views
 			base.OnAppearing();
 
 			// A pending deep link is followed only when BibleNeeded returns false.
-			var verifiedCache = await App.Instance.BibleNeeded();
+			var bibleNeeded = await App.Instance.BibleNeeded();
 
-			if (!verifiedCache)
+			if (!bibleNeeded)
 			{
 				if (!string.IsNullOrWhiteSpace(UserPrefs.StickyDeepLink))
 				{

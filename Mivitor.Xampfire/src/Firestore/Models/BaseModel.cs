@@ -168,7 +168,7 @@ namespace Mivitor.Xampfire.Firestore.Models
         /// </summary>
         public Task UpdateFields(params string[] fields)
         {
-            var wallDict = new Dictionary<string, object>();
+            var fieldUpdates = new Dictionary<string, object>();
 
             foreach (var field in fields)
             {
@@ -196,13 +196,13 @@ namespace Mivitor.Xampfire.Firestore.Models
                 // A nested object is passed through ToDictionary, so it is sent as a map of
                 // its JSON fields; other values are sent as they are.
                 var value = instance == null ? null : Convert.ChangeType(instance, prop.PropertyType);
-                wallDict[joined] = value == null || JToken.FromObject(value).Type != JTokenType.Object ? value : ToDictionary(value);
+                fieldUpdates[joined] = value == null || JToken.FromObject(value).Type != JTokenType.Object ? value : ToDictionary(value);
             }
 
             // Reflection calls GetDocumentRef and UpdateAsync with the runtime type, since the
             // generic type is not known statically.
             var docRef = GetType().GetMethod(nameof(GetDocumentRef)).MakeGenericMethod(GetType()).Invoke(this, null);
-            var updateTask = (Task)docRef.GetType().GetMethod(nameof(IDocumentReference<BaseModel>.UpdateAsync), new Type[] { wallDict.GetType() }).Invoke(docRef, new object[] { wallDict });
+            var updateTask = (Task)docRef.GetType().GetMethod(nameof(IDocumentReference<BaseModel>.UpdateAsync), new Type[] { fieldUpdates.GetType() }).Invoke(docRef, new object[] { fieldUpdates });
 
             return updateTask;
         }

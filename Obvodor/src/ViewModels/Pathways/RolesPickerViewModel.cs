@@ -243,12 +243,12 @@ namespace Obvodor.ViewModels.Pathways
                 Pathways.AddRange(response.ModelsFromData());
             }
 
-            var trackIndex = Roles.FirstOrDefault(p => p.Id == trackId);
+            var trackItem = Roles.FirstOrDefault(p => p.Id == trackId);
             // Each child is inserted directly after the parent row, so the children end up in
             // reverse order. With roles A, B, C the list reads track, C, B, A.
             foreach (var role in TrackRoles[trackId])
             {
-                Roles.Insert(Roles.IndexOf(trackIndex) + 1, role);
+                Roles.Insert(Roles.IndexOf(trackItem) + 1, role);
             }
         }
 
@@ -266,8 +266,8 @@ namespace Obvodor.ViewModels.Pathways
                 {
                     roleIds[trackId] = GetTrack(trackId)?.Title;
                 }
-                var selectedRoles = TrackRoles[trackId];
-                foreach (var role in selectedRoles)
+                var trackRoles = TrackRoles[trackId];
+                foreach (var role in trackRoles)
                 {
                     if (role.IsSelected)
                     {

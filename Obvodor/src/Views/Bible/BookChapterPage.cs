@@ -239,14 +239,14 @@ namespace Obvodor.Views.Bible
             foreach (Verse verse in verses)
             {
                 // Start and End are both inclusive. Start 3 and End 5 highlight verses 3, 4 and 5.
-                var isHighlighted = VerseSelection != null && (VerseSelection.Start <= verse.verse_num && verse.verse_num <= VerseSelection.End) ? "highlight" : "";
+                var highlightClass = VerseSelection != null && (VerseSelection.Start <= verse.verse_num && verse.verse_num <= VerseSelection.End) ? "highlight" : "";
                 // The escaped term is matched literally and without regard to case. $1 keeps the
                 // verse's own casing: "lord" in "The Lord is" becomes "The <span
                 // class='highlight'>Lord</span> is".
                 var body = SearchTerm != null ? Regex.Replace(verse.verse, $"({Regex.Escape(SearchTerm)})", "<span class='highlight'>$1</span>", RegexOptions.IgnoreCase) : verse.verse;
 
                 // The citation-N ids are the targets used for scrolling.
-                verseString += $"<sup id='citation-{verse.verse_num}' class='citation'>{verse.verse_num}</sup><span id='verse-{verse.verse_num}' class='verse {isHighlighted}'>{body}</span>";
+                verseString += $"<sup id='citation-{verse.verse_num}' class='citation'>{verse.verse_num}</sup><span id='verse-{verse.verse_num}' class='verse {highlightClass}'>{body}</span>";
             }
 
             // Relative links such as default.css and default.js resolve against this base.

@@ -157,10 +157,10 @@ namespace Obvodor.Views.Bible
             }
             catch
             {
-                var handled = App.CurrentLanguage == "es" ? "es/" : "";
+                var languagePrefix = App.CurrentLanguage == "es" ? "es/" : "";
                 var folder = App.CurrentLanguage == "es" ? "lecturas" : "readings";
                 // Date in MMddyy form; 5 March 2024 becomes 030524.
-                ReadingsWebView.Source = $"http://bible.usccb.org/{handled}bible/{folder}/{MassReadingDate.ToString("MMddyy")}.cfm";
+                ReadingsWebView.Source = $"http://bible.usccb.org/{languagePrefix}bible/{folder}/{MassReadingDate.ToString("MMddyy")}.cfm";
                 // These handlers add to the deep-link handler rather than replacing it, and keep
                 // the spinner in step with page loads.
                 ReadingsWebView.Navigating += (sender, e) => { IsLoading = true; };

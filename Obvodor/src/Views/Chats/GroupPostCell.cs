@@ -276,14 +276,14 @@ namespace Obvodor.Views.Chats
             {
                 if (ThisGroup != null)
                 {
-                    var docRefId = post.DocRefPath;
+                    var docRefPath = post.DocRefPath;
 
                     // If the post is also a custom link of the group, that entry is dropped. The
                     // whole customLinks map is then written back before the post itself is
                     // deleted.
-                    if (ThisGroup.CustomLinks.ContainsKey(docRefId))
+                    if (ThisGroup.CustomLinks.ContainsKey(docRefPath))
                     {
-                        ThisGroup.CustomLinks.Remove(docRefId);
+                        ThisGroup.CustomLinks.Remove(docRefPath);
 
                         var dic = new Dictionary<string, object>
                         {

@@ -100,8 +100,8 @@ namespace Obvodor.Views.Chats
                 list.SelectedItem = null;
             };
 
-            var rootStack = new RelativeLayout();
-            rootStack.Children.Add(list,
+            var rootLayout = new RelativeLayout();
+            rootLayout.Children.Add(list,
                 widthConstraint: Constraint.RelativeToParent((p) => p.Width),
                 heightConstraint: Constraint.RelativeToParent((p) => p.Height),
                 xConstraint: Constraint.RelativeToParent((p) => p.X),
@@ -117,13 +117,13 @@ namespace Obvodor.Views.Chats
 
             // The button sits 80 from the right and bottom edges at 50×50, which leaves a 30
             // margin.
-            rootStack.Children.Add(createButton,
+            rootLayout.Children.Add(createButton,
                 xConstraint: Constraint.RelativeToParent(p => p.Width - 80),
                 yConstraint: Constraint.RelativeToParent(p => p.Height - 80),
                 widthConstraint: Constraint.Constant(50),
                 heightConstraint: Constraint.Constant(50));
 
-            Content = rootStack;
+            Content = rootLayout;
         }
 
         void ChatPage_MessageSent(object sender, ChatPage.MessageSentArgs e)

@@ -182,21 +182,21 @@ namespace Obvodor.Views.Chats
 			if (thisPost == null) return;
 
 			string RemoveButton = null;
-			string passSubgroupGroupId = null;
+			string groupId = null;
 			// The group Id comes from whichever page type is current; on any other page it stays
 			// null before the admin check.
 			if(App.CurrentPage is GroupProfilePage<Group> groupProfilePage)
 			{
-				passSubgroupGroupId = groupProfilePage.ThisGroup.Id;
+				groupId = groupProfilePage.ThisGroup.Id;
 			}
 			else if (App.CurrentPage is TabViewer part)
 			{
-				passSubgroupGroupId = part.ThisGroup.Id;
+				groupId = part.ThisGroup.Id;
 			}
 
 			// The delete option appears only for admins; passing null as the destruction button
 			// leaves just Cancel and Copy.
-			if (User.HasAccess(passSubgroupGroupId, "Admin"))
+			if (User.HasAccess(groupId, "Admin"))
 			{
 				RemoveButton = Framework.i18n.Delete;
 			}

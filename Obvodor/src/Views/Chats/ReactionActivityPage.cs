@@ -61,8 +61,8 @@ namespace Obvodor.Views.Chats
         /// </summary>
         async void Refresh()
         {
-            var view = await Framework.Google.Firebase.Firestore.GetDocument<Message>(ThisMessage.DocRefPath).GetAsync();
-            ThisMessage = view.ModelFromData();
+            var snapshot = await Framework.Google.Firebase.Firestore.GetDocument<Message>(ThisMessage.DocRefPath).GetAsync();
+            ThisMessage = snapshot.ModelFromData();
             PinMessage();
         }
 

@@ -18,7 +18,7 @@ namespace Obvodor.Views.Components
 
         public LoadingPage()
         {
-            var mainGrid = new AbsoluteLayout();
+            var mainLayout = new AbsoluteLayout();
 
             var logoSection = new ContentView
             {
@@ -72,9 +72,9 @@ namespace Obvodor.Views.Components
 
             // Both children fill the whole layout. The animation container is added second so it
             // draws above the logo background.
-            mainGrid.Children.Add(logoSection, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
-            mainGrid.Children.Add(img, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
-            Content = mainGrid;
+            mainLayout.Children.Add(logoSection, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
+            mainLayout.Children.Add(img, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
+            Content = mainLayout;
         }
     }
 }

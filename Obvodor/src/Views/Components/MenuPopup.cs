@@ -245,17 +245,17 @@ namespace Obvodor.Views.Components
                 Children.Add(mainStackLayout);
                 Children.Add(new LineSeparator());
 
-                var tapGestureRecognized = new TapGestureRecognizer();
+                var tapGestureRecognizer = new TapGestureRecognizer();
                 // Closes every open popup, not just this one, and waits for that before running
                 // the action and then raising Clicked. Any selection change therefore happens
                 // after the sheet is gone.
-                tapGestureRecognized.Tapped += async (sender, e) =>
+                tapGestureRecognizer.Tapped += async (sender, e) =>
                 {
                     await PopupNavigation.Instance.PopAllAsync(true);
                     action?.Invoke();
                     Clicked?.Invoke(this, null);
                 };
-                GestureRecognizers.Add(tapGestureRecognized);
+                GestureRecognizers.Add(tapGestureRecognizer);
             }
         }
     }

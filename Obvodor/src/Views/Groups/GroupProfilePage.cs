@@ -381,8 +381,8 @@ namespace Obvodor.Views.Groups
             {
                 // With at most one admin document, the leaving admin is taken to be the last one,
                 // so they are asked to appoint other admins first.
-                var firstAdmin = (await ThisGroup.GetSubcollectionRef<Admin>().QueryAsync()).Documents.Length <= 1;
-                if (firstAdmin)
+                var isLastAdmin = (await ThisGroup.GetSubcollectionRef<Admin>().QueryAsync()).Documents.Length <= 1;
+                if (isLastAdmin)
                 {
                     await App.Instance.MainPage.DisplayAlert(i18n.Warning, i18n.FindAdminsMessage, i18n.Ok);
                 }

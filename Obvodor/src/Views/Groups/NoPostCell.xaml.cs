@@ -33,7 +33,7 @@ namespace Obvodor.Views.Groups
 
 			label.SetBinding(Label.TextProperty, "Message");
 
-			var statusloadingButton = new Button()
+			var adminButton = new Button()
 			{
 				HeightRequest = 40,
 				Margin = 10,
@@ -41,13 +41,13 @@ namespace Obvodor.Views.Groups
 
 			// The button is visible only to non-admins, letting them claim or invite an admin for
 			// the group.
-			statusloadingButton.SetBinding(Button.IsVisibleProperty, new Binding("IsAdmin", converter: new MutateConverter<bool, bool>(v => !v)));
-			statusloadingButton.SetBinding(Button.TextProperty, "ButtonMessage");
-			statusloadingButton.Pressed += this.Button_Pressed;
+			adminButton.SetBinding(Button.IsVisibleProperty, new Binding("IsAdmin", converter: new MutateConverter<bool, bool>(v => !v)));
+			adminButton.SetBinding(Button.TextProperty, "ButtonMessage");
+			adminButton.Pressed += this.Button_Pressed;
 
 			var basestacklayout = new StackLayout
 			{
-				Children = { label, statusloadingButton },
+				Children = { label, adminButton },
 			};
 
 			View = basestacklayout;

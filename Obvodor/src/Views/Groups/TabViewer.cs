@@ -171,10 +171,10 @@ namespace Obvodor.Views.Groups
               {
                 // A link also listed in the group's customLinks is removed from that map and
                 // written back before the post itself is deleted.
-                var docId = post.DocRefPath;
-                if (ThisGroup.CustomLinks.ContainsKey(docId))
+                var docRefPath = post.DocRefPath;
+                if (ThisGroup.CustomLinks.ContainsKey(docRefPath))
                 {
-                  ThisGroup.CustomLinks.Remove(docId);
+                  ThisGroup.CustomLinks.Remove(docRefPath);
                   await ThisGroup.GetDocumentRef<Group>().UpdateAsync(new System.Collections.Generic.Dictionary<string, object> { { "customLinks", ThisGroup.CustomLinks } });
                 }
               }

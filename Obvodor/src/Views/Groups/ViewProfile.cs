@@ -182,9 +182,9 @@ namespace Obvodor.Views.Groups
     {
       var title = OurFollower.Id == App.State.AuthUser.Id ? i18n.LeaveGroup : i18n.RemoveMember;
       var message = OurFollower.Id == App.State.AuthUser.Id ? i18n.LeaveGroupWarning : i18n.RemoveMemberPrompt;
-      var action = await DisplayAlert(title, message, i18n.Yes, i18n.Cancel);
+      var confirmed = await DisplayAlert(title, message, i18n.Yes, i18n.Cancel);
 
-      if (action)
+      if (confirmed)
       {
         if (OurFollower.IsAdmin)
         {

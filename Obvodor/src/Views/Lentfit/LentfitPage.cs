@@ -217,14 +217,14 @@ namespace Obvodor.Views.Lentfit
 				// A day already shown is looked up again by Id after each query update, so the
 				// user stays on the day they navigated to; only on first load does it pick the
 				// item dated today.
-				var parsedItem = (lentfitDay != null ? 
+				var dayToShow = (lentfitDay != null ? 
 					ViewModel.Items.FirstOrDefault(i => i.Id == lentfitDay.Id) : 
 					ViewModel.Items.FirstOrDefault(i => i is LentfitDay l && l.Date.Date == now)) as LentfitDay;
 
-				if (parsedItem != null)
+				if (dayToShow != null)
 				{
 					TitleLabel.SetBinding(Label.TextProperty, nameof(LentfitDay.Title));
-					NavToDay(parsedItem);
+					NavToDay(dayToShow);
 				}
 				else
 				{

@@ -168,7 +168,7 @@ namespace Obvodor.Views.OnBoarding
                 var imageReference = App.State.AuthUser.ImageReference;
                 var firstName = App.State.AuthUser.FirstName;
                 var lastName = App.State.AuthUser.LastName;
-                var isNameAndImageUpdated = false;
+                var isNameOrImageUpdated = false;
 
                 // The upload happens before the change check, so a new image alone is enough to
                 // count as an update.
@@ -177,19 +177,19 @@ namespace Obvodor.Views.OnBoarding
                     IsLoading = true;
                     imageReference = await StorageHelper.StoreImageAsync(NewImagePath, "users/" + App.State.AuthUser.Id);
                     IsLoading = false;
-                    isNameAndImageUpdated = true;
+                    isNameOrImageUpdated = true;
                 }
                 // A null entry text compared with an empty stored name counts as a change.
                 if (firstName != FirstNameEntry.Text || lastName != LastNameEntry.Text)
                 {
                     firstName = FirstNameEntry.Text;
                     lastName = LastNameEntry.Text;
-                    isNameAndImageUpdated = true;
+                    isNameOrImageUpdated = true;
                 }
 
                 // Completed fires before the profile write finishes; listeners can't assume the
                 // new name and image are saved yet.
-                if (isNameAndImageUpdated)
+                if (isNameOrImageUpdated)
                 {
                     IsLoading = true;
                     Completed?.Invoke(this, new CompletedEventArgs

@@ -77,10 +77,10 @@ namespace Obvodor.Views.Pathways
             PathwayItems.SetBinding(ListView.ItemsSourceProperty, "Steps");
             PathwayItems.ItemTapped += (sender, e) =>
             {
-                var setp = (PathwayPlanStep)e.Item;
-                if (setp.PathwayStep.InputType == "Resource")
+                var step = (PathwayPlanStep)e.Item;
+                if (step.PathwayStep.InputType == "Resource")
                 {
-                    var url = setp.PathwayStep.ResourceUrl;
+                    var url = step.PathwayStep.ResourceUrl;
                     if (!url.Contains("http"))
                     {
                         url = "http://" + url;
@@ -101,7 +101,7 @@ namespace Obvodor.Views.Pathways
                 {
                     // Non-resource steps open the editor with the current plan, including any
                     // copy replaced by later updates.
-                    Navigation.PushAsync(new PlanStepEditorPage(setp.StepId, ThisPlan, pathway));
+                    Navigation.PushAsync(new PlanStepEditorPage(step.StepId, ThisPlan, pathway));
                 }
             };
 
@@ -138,16 +138,16 @@ namespace Obvodor.Views.Pathways
         {
             var steps = new List<PathwayPlanStep>();
 
-            foreach (var setp in ThisPathway.Steps)
+            foreach (var step in ThisPathway.Steps)
             {
                 // Plans with no steps stored yet leave every PlanStep null instead of failing.
-                var planStep = (ThisPlan.Steps != null && ThisPlan.Steps.ContainsKey(setp.Key)) ? ThisPlan.Steps[setp.Key] : null;
+                var planStep = (ThisPlan.Steps != null && ThisPlan.Steps.ContainsKey(step.Key)) ? ThisPlan.Steps[step.Key] : null;
 
                 steps.Add(new PathwayPlanStep
                 {
-                    PathwayStep = setp.Value,
+                    PathwayStep = step.Value,
                     PlanStep = planStep,
-                    StepId = setp.Key
+                    StepId = step.Key
                 });
             }
 

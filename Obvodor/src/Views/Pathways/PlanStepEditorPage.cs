@@ -179,13 +179,13 @@ namespace Obvodor.Views.Pathways
                 stack.Children.Add(goalButton);
 
                 // So can save without popping page with Xamarin hamburger menu item
-                var trackableItem = new ToolbarItem {
+                var saveItem = new ToolbarItem {
                     Command = new Command(SavePlan)
                 };
-                trackableItem.Text = plan.Status == "Submitted"
+                saveItem.Text = plan.Status == "Submitted"
                     ? i18n.Submitted
                     : i18n.Save;
-                ToolbarItems.Add(trackableItem);
+                ToolbarItems.Add(saveItem);
             }
 
             Content = stack;

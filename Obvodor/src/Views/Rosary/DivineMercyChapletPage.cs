@@ -303,8 +303,8 @@ namespace Obvodor.Views.Rosary
                     PrayerLayout.FadeTo(1 - Math.Abs(scrollFactor / PrayerAnimTravel), 1);
 
                     var offsetDistance = 0.0;
-                    var label1 = (Label)BeadStack.Children[CurrentPrayer.PrevBeadIndex];
-                    var label2 = (Label)BeadStack.Children[CurrentPrayer.NextBeadIndex];
+                    var prevBead = (Label)BeadStack.Children[CurrentPrayer.PrevBeadIndex];
+                    var nextBead = (Label)BeadStack.Children[CurrentPrayer.NextBeadIndex];
                     var labelCurr = (Label)BeadStack.Children[CurrentPrayer.BeadIndex];
 
                     // The beads only follow the drag toward a neighbour that is a different bead.
@@ -312,10 +312,10 @@ namespace Obvodor.Views.Rosary
                     // move.
                     if (e.TotalY > 0 && CurrentPrayer.NextBeadIndex != CurrentPrayer.BeadIndex)
                     {
-                        offsetDistance = label2.Height + BeadSpacing;
+                        offsetDistance = nextBead.Height + BeadSpacing;
                     } else if(e.TotalY < 0 && CurrentPrayer.PrevBeadIndex != CurrentPrayer.BeadIndex)
                     {
-                        offsetDistance = label1.Height + BeadSpacing;
+                        offsetDistance = prevBead.Height + BeadSpacing;
                     }
                     
                     if (offsetDistance > 0)

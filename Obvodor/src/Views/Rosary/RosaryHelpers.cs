@@ -59,24 +59,24 @@ namespace Obvodor.Views.Rosary
         /// </summary>
         public static string ImageFromSet(MysterySet mysterySet, bool thumbnailVersion = false)
         {
-            var thumbnailImage = thumbnailVersion ? "_thumb" : "";
+            var thumbnailSuffix = thumbnailVersion ? "_thumb" : "";
 
             switch (mysterySet)
             {
                 case MysterySet.Joyful:
-                    return $"{ImageRootPath}ros_joy{thumbnailImage}.png";
+                    return $"{ImageRootPath}ros_joy{thumbnailSuffix}.png";
 
                 case MysterySet.Sorrowful:
-                    return $"{ImageRootPath}ros_sorrow{thumbnailImage}.png";
+                    return $"{ImageRootPath}ros_sorrow{thumbnailSuffix}.png";
 
                 case MysterySet.Glorious:
-                    return $"{ImageRootPath}ros_glory{thumbnailImage}.png";
+                    return $"{ImageRootPath}ros_glory{thumbnailSuffix}.png";
 
                 case MysterySet.Luminous:
-                    return $"{ImageRootPath}ros_light{thumbnailImage}.png";
+                    return $"{ImageRootPath}ros_light{thumbnailSuffix}.png";
 
                 case MysterySet.DivineMercy:
-                    return $"{ImageRootPath}dmc{thumbnailImage}.png";
+                    return $"{ImageRootPath}dmc{thumbnailSuffix}.png";
 
                 default:
                     return null;

@@ -274,21 +274,21 @@ namespace Obvodor.Views.Rosary
                 if (prayer.Title == i18n.OurFatherTitle)
                 {
                     // Calculate bead index for hitting the ellipse
-                    var nextInset = beadCount - 1;
-                    var prevInset = beadCount;
+                    var nextBeadIndex = beadCount - 1;
+                    var prevBeadIndex = beadCount;
 
                     // The opening Our Father at 60 has the cross at 61 as its previous bead. The
                     // one at 56 reaches back past the connector to 54 as its next bead.
                     if (beadCount == 60)
                     {
-                        prevInset = beadCount + 1;
+                        prevBeadIndex = beadCount + 1;
                     }
                     else if (beadCount == 56)
                     {
-                        nextInset = beadCount - 2;
+                        nextBeadIndex = beadCount - 2;
                     }
 
-                    prayer.SetBeads(beadCount, nextInset, prevInset);
+                    prayer.SetBeads(beadCount, nextBeadIndex, prevBeadIndex);
                     continue;
                 }
             }

@@ -226,21 +226,21 @@ namespace Obvodor.Views.Users
             // Providers are checked in a fixed order, so an account linked to several shows only
             // the first match. Only password accounts get an editable email; OAuth accounts show
             // it read-only.
-            var auth = Framework.Google.Firebase.Auth.AuthProviderIds;
-            if (auth.Contains("apple.com"))
+            var authProviders = Framework.Google.Firebase.Auth.AuthProviderIds;
+            if (authProviders.Contains("apple.com"))
             {
                 stackLayout.Children.Add(OauthLayout(FontAwesome.Apple));
             }
-            else if (auth.Contains("google.com"))
+            else if (authProviders.Contains("google.com"))
             {
                 stackLayout.Children.Add(OauthLayout(FontAwesome.Google));
             }
-            else if (auth.Contains("facebook.com"))
+            else if (authProviders.Contains("facebook.com"))
             {
                 stackLayout.Children.Add(OauthLayout(FontAwesome.Facebook));
             }
             // password
-            else if (auth.Contains("password"))
+            else if (authProviders.Contains("password"))
             {
                 // EmailEntry stays null for every other provider, which is why saving reads it
                 // with ?. and sends a null email.

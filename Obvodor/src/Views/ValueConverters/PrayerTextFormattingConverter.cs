@@ -12,13 +12,13 @@ namespace Obvodor.Views.ValueConverters
         {
             // The value must be a non-empty string. Null throws, and an empty string fails on
             // index 0.
-            var formcat = value.ToString();
+            var text = value.ToString();
 
-            var capLetter = formcat[0].ToString();
-            var rmdStr = formcat.Substring(1);
+            var capLetter = text[0].ToString();
+            var rest = text.Substring(1);
             var fs = new FormattedString();
             var sp1 = new Span { Text = capLetter, FontSize = Device.GetNamedSize(NamedSize.Title, typeof(Label)) };
-            var sp2 = new Span { Text = rmdStr, FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)) };
+            var sp2 = new Span { Text = rest, FontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label)) };
             fs.Spans.Add(sp1);
             fs.Spans.Add(sp2);
 

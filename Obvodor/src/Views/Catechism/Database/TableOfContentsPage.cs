@@ -32,7 +32,7 @@ namespace Obvodor.Views.Catechism.Database
         public async void Init()
         {
             StackLayout layout = new StackLayout();
-            ListView catachismListView = new ListView(ListViewCachingStrategy.RecycleElement);
+            ListView catechismListView = new ListView(ListViewCachingStrategy.RecycleElement);
             Label title = new Label
             {
                 Text = Framework.i18n.CatechismTitle,
@@ -85,8 +85,8 @@ namespace Obvodor.Views.Catechism.Database
                 }
             }
 
-            catachismListView.ItemsSource = items;
-            catachismListView.ItemTemplate = new DataTemplate(typeof(TextCell))
+            catechismListView.ItemsSource = items;
+            catechismListView.ItemTemplate = new DataTemplate(typeof(TextCell))
             {
                 Bindings =
                 {
@@ -94,9 +94,9 @@ namespace Obvodor.Views.Catechism.Database
                 }
             };
 
-            catachismListView.ItemTapped += (sender, e) =>
+            catechismListView.ItemTapped += (sender, e) =>
             {
-                catachismListView.SelectedItem = null;
+                catechismListView.SelectedItem = null;
                 // Parts other than 0 are headings only, so tapping them does nothing.
                 if (e.Item is Part) {
                     var part = (Part)e.Item;
@@ -114,7 +114,7 @@ namespace Obvodor.Views.Catechism.Database
             };
 
             layout.Children.Add(title);
-            layout.Children.Add(catachismListView);
+            layout.Children.Add(catechismListView);
 
             Content = layout;
         }
