@@ -104,13 +104,13 @@ namespace Obvodor.Views.Catechism
             PrevNextLayout.Children.Add(PrevButton, 0, 0);
             PrevNextLayout.Children.Add(NextButton, 2, 0);
 
-            var grid = new StackLayout
+            var layout = new StackLayout
             {
                 Children = { PrevNextLayout, WebView },
                 Spacing = 0
             };
 
-            Content = grid;
+            Content = layout;
 
             WebView.Navigating += WebView_Navigating;
             WebView.Navigated += WebView_Navigated;

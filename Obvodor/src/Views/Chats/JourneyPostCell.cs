@@ -189,9 +189,9 @@ namespace Obvodor.Views.Chats
 			{
 				groupId = groupProfilePage.ThisGroup.Id;
 			}
-			else if (App.CurrentPage is TabViewer part)
+			else if (App.CurrentPage is TabViewer tabViewer)
 			{
-				groupId = part.ThisGroup.Id;
+				groupId = tabViewer.ThisGroup.Id;
 			}
 
 			// The delete option appears only for admins; passing null as the destruction button

@@ -89,7 +89,7 @@ namespace Obvodor.Views.Confession
             IntroLayoutBackground.Source = "https://media.example/resources/confession.jpg";
 
             // Set help button in intro layout
-            var introButtonLayout = new CustomButton(
+            var introButton = new CustomButton(
                 () => Help_Clicked(),
                 i18n.LearnMoreAboutConfession)
             {
@@ -97,10 +97,10 @@ namespace Obvodor.Views.Confession
                 Margin = new Thickness(70, 0),
             };
 
-            introButtonLayout.SetDynamicResource(BackgroundColorProperty, nameof(Constants.Colors.SecondaryButtonColor));
-            introButtonLayout.TextLabel.SetDynamicResource(Label.TextColorProperty, nameof(Constants.Colors.SecondaryTextColor));
+            introButton.SetDynamicResource(BackgroundColorProperty, nameof(Constants.Colors.SecondaryButtonColor));
+            introButton.TextLabel.SetDynamicResource(Label.TextColorProperty, nameof(Constants.Colors.SecondaryTextColor));
 
-            InnerIntroLayout.Children.Add(introButtonLayout);
+            InnerIntroLayout.Children.Add(introButton);
 
             // Set my notes button
             var notesButton = new CustomButton(

@@ -63,7 +63,7 @@ namespace Obvodor.Views.Groups
                                     }.Bind(Label.TextProperty, nameof(Group.Location) + "." + nameof(GroupLocation.Address))
                                     .Bind(VisualElement.IsVisibleProperty, $"{nameof(Group.Location)}.{nameof(GroupLocation.Address)}", 
                                         converter:new StringToBoolean())
-                                    .Invoke(ith => ith.GestureRecognizers.Add(new TapGestureRecognizer
+                                    .Invoke(label => label.GestureRecognizers.Add(new TapGestureRecognizer
                                     {
                                         Command = new Command(() =>
                                         {
@@ -94,7 +94,7 @@ namespace Obvodor.Views.Groups
                                     .Bind(Label.TextProperty, $"{nameof(Group.Profile)}.{nameof(GroupProfile.Phone)}")
                                     .Bind(VisualElement.IsVisibleProperty, $"{nameof(Group.Profile)}.{nameof(GroupProfile.Phone)}", 
                                         converter:new StringToBoolean())
-                                    .Invoke(ith => ith.GestureRecognizers.Add(new TapGestureRecognizer
+                                    .Invoke(label => label.GestureRecognizers.Add(new TapGestureRecognizer
                                     {
                                         Command = new Command(() =>
                                         {
@@ -116,7 +116,7 @@ namespace Obvodor.Views.Groups
                                     }.Bind(Label.TextProperty, $"{nameof(Group.Profile)}.{nameof(GroupProfile.Email)}")
                                     .Bind(VisualElement.IsVisibleProperty, $"{nameof(Group.Profile)}.{nameof(GroupProfile.Email)}", 
                                         converter:new StringToBoolean())
-                                    .Invoke(ith => ith.GestureRecognizers.Add(new TapGestureRecognizer
+                                    .Invoke(label => label.GestureRecognizers.Add(new TapGestureRecognizer
                                     {
                                         Command = new Command(() =>
                                         {
@@ -140,7 +140,7 @@ namespace Obvodor.Views.Groups
                                     }.Bind(Label.TextProperty, $"{nameof(Group.Profile)}.{nameof(GroupProfile.Website)}")
                                     .Bind(VisualElement.IsVisibleProperty, $"{nameof(Group.Profile)}.{nameof(GroupProfile.Website)}", 
                                         converter:new StringToBoolean())
-                                    .Invoke(ith => ith.GestureRecognizers.Add(new TapGestureRecognizer
+                                    .Invoke(label => label.GestureRecognizers.Add(new TapGestureRecognizer
                                     {
                                         Command = new Command(() =>
                                         {
@@ -178,7 +178,7 @@ namespace Obvodor.Views.Groups
                                                 .DynamicResource(VisualElement.BackgroundColorProperty, "SecondaryBackgroundColor")
                                                 .Bind(Button.TextProperty, nameof(GroupFollowViewModel.FollowGroup), 
                                                     converter:new MutateConverter<PreferencesObject.FollowGroupObject,string>(f => f != null ? i18n.Following : i18n.Follow))
-                                                .Invoke(ith => FollowButton = button),
+                                                .Invoke(_ => FollowButton = button),
                                                 new Rectangle(0, 0, 1, 1),
                                                 AbsoluteLayoutFlags.All
                                             },

@@ -177,15 +177,15 @@ namespace Obvodor.Views.Groups
                     break;
                 }
 
-                if (page is GroupProfilePage<Group> community)
+                if (page is GroupProfilePage<Group> groupPage)
                 {
-                    community.PostsViewModel.RemoveItem(ThisPost);
+                    groupPage.PostsViewModel.RemoveItem(ThisPost);
                     break;
                 }
 
-                if (page is GroupProfilePage<Journey> journey)
+                if (page is GroupProfilePage<Journey> journeyPage)
                 {
-                    journey.PostsViewModel.RemoveItem(ThisPost);
+                    journeyPage.PostsViewModel.RemoveItem(ThisPost);
                     break;
                 }
             }

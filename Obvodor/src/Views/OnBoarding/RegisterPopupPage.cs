@@ -21,7 +21,7 @@ namespace Obvodor.Views.OnBoarding
         Entry LastName { get; set; }
         Entry EmailEntry { get; set; }
         Entry PasswordEntry { get; set; }
-        PrimaryButton LoginButton { get; set; }
+        PrimaryButton SignUpButton { get; set; }
 
         public RegisterPopupPage() : base(true)
         {
@@ -66,12 +66,12 @@ namespace Obvodor.Views.OnBoarding
                 Placeholder = i18n.Password
             };
             PasswordEntry.SetDynamicResource(Entry.PlaceholderColorProperty, "SecondaryTextColor");
-            PasswordEntry.Completed += (sender, e) => OnLoginClicked();
+            PasswordEntry.Completed += (sender, e) => OnSignUpClicked();
 
-            LoginButton = new PrimaryButton
+            SignUpButton = new PrimaryButton
             {
                 Text = i18n.SignUp,
-                Command = new Command(() => OnLoginClicked())
+                Command = new Command(() => OnSignUpClicked())
             };
             var cancelButton = new PrimaryButton(true)
             {
@@ -104,7 +104,7 @@ namespace Obvodor.Views.OnBoarding
                     nameGroup,
                     EmailEntry,
                     PasswordEntry,
-                    LoginButton,
+                    SignUpButton,
                     cancelButton
                 }
             };
@@ -115,7 +115,7 @@ namespace Obvodor.Views.OnBoarding
             };
         }
 
-        async void OnLoginClicked()
+        async void OnSignUpClicked()
         {
             // Only the first name and the password length are checked here; last name and e-mail
             // are left for the sign-up call to accept or reject.

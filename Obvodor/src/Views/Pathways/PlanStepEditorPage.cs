@@ -68,11 +68,11 @@ namespace Obvodor.Views.Pathways
 
             if (PathwayStep.Options?.Count > 0) {
                 var template = new DataTemplate(() => {
-                    var numberLabel = new Label {
+                    var optionTitleLabel = new Label {
                         HorizontalOptions = LayoutOptions.FillAndExpand,
                         VerticalOptions = LayoutOptions.Center
                     };
-                    numberLabel.SetBinding(Label.TextProperty, "Title");
+                    optionTitleLabel.SetBinding(Label.TextProperty, "Title");
                     var CheckLabel = new Label {
                         WidthRequest = 50,
                         FontFamily = FontAwesome.Font,
@@ -86,7 +86,7 @@ namespace Obvodor.Views.Pathways
                     // return an assembled ViewCell
                     return new ViewCell {
                         View = new StackLayout {
-                            Children = { numberLabel, CheckLabel },
+                            Children = { optionTitleLabel, CheckLabel },
                             Orientation = StackOrientation.Horizontal,
                             Margin = 10
                         }
