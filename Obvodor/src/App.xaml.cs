@@ -60,7 +60,7 @@ namespace Obvodor
         /// Deep-link and notification handlers wait on this, so a page pushed before it turns true
         /// would land on a loading or onboarding page.
         /// </summary>
-        public static bool IsAuthedAndReady { get { return (Instance.MainPage as NavigationPage) is NavigationPage navPage && navPage.RootPage == Instance.RootTabPage && Instance.RootTabPage != null; } }
+        public static bool IsAuthedAndReady { get { return Instance.MainPage is NavigationPage navPage && navPage.RootPage == Instance.RootTabPage && Instance.RootTabPage != null; } }
         public bool IsBackgrounded { get; set; }
         public bool UpdateNoticeSeen { get; set; } = false;
         public void ResetState()

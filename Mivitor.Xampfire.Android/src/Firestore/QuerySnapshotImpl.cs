@@ -28,8 +28,7 @@ namespace Mivitor.Xampfire.Android.Injections.Firebase.Firestore
         {
             get
             {
-                IDocumentSnapshot<T>[] l = FSQuerySnapshot.Documents.Select<DocumentSnapshot, DocumentSnapshotImpl<T>>((DocumentSnapshot snap) => new DocumentSnapshotImpl<T>(snap)).ToArray();
-                return l;
+                return FSQuerySnapshot.Documents.Select<DocumentSnapshot, DocumentSnapshotImpl<T>>((DocumentSnapshot snap) => new DocumentSnapshotImpl<T>(snap)).ToArray();
             }                        
         }
         public List<T> ModelsFromData()

@@ -49,8 +49,7 @@ namespace Obvodor.Models
             {
                 return null;
             }
-            var newString = HyperlinkRegex.Replace(input, "$1");
-            return newString;
+            return HyperlinkRegex.Replace(input, "$1");
         }
 
         /// <summary>

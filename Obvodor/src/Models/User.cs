@@ -737,10 +737,8 @@ namespace Obvodor.Models
 
         public async Task<IQuerySnapshot<Pathways.Plan>> GetPlansAsync()
         {
-            var snaps = await Firebase.Firestore.GetCollection<Plan>()
+            return await Firebase.Firestore.GetCollection<Plan>()
                 .Where("userId", "==", Id).QueryAsync();
-
-            return snaps;
         }
 
         public async Task SetPathwayRolesAsync(Dictionary<string, object> roles)

@@ -202,9 +202,7 @@ namespace Mivitor.Xampfire.Firestore.Models
             // Reflection calls GetDocumentRef and UpdateAsync with the runtime type, since the
             // generic type is not known statically.
             var docRef = GetType().GetMethod(nameof(GetDocumentRef)).MakeGenericMethod(GetType()).Invoke(this, null);
-            var updateTask = (Task)docRef.GetType().GetMethod(nameof(IDocumentReference<BaseModel>.UpdateAsync), new Type[] { fieldUpdates.GetType() }).Invoke(docRef, new object[] { fieldUpdates });
-
-            return updateTask;
+            return (Task)docRef.GetType().GetMethod(nameof(IDocumentReference<BaseModel>.UpdateAsync), new Type[] { fieldUpdates.GetType() }).Invoke(docRef, new object[] { fieldUpdates });
         }
 
         /// <summary>

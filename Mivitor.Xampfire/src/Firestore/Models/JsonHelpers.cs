@@ -64,8 +64,7 @@ namespace Mivitor.Xampfire.Firestore.Models
             // else gives false.
             if (value is bool)
             {
-                var boolVal = (bool)value;
-                return boolVal;
+                return (bool)value;
             } else
             {
                 // A null token has no value and gives false.
@@ -116,7 +115,7 @@ namespace Mivitor.Xampfire.Firestore.Models
     {
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            ((JObject)JObject.FromObject(value)).WriteTo(writer);
+            JObject.FromObject(value).WriteTo(writer);
         }
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)

@@ -89,8 +89,7 @@ namespace Obvodor.Views.Bible
                 SelectedChapter = chapter;
                 VerseSelection = verseSelect;
 
-                Book book = await App.BibleDatabase.GetBook(bookId);
-                CurrentBook = book;
+                CurrentBook = await App.BibleDatabase.GetBook(bookId);
 
                 Init();
             });

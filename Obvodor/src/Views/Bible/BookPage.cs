@@ -70,8 +70,7 @@ namespace Obvodor.Views.Bible
             var listView = new Xamarin.Forms.ListView(ListViewCachingStrategy.RecycleElement);
             // Chapters are numbered from 1, so the list holds 1 through ChapterCount; for a count
             // of 3 it shows 1, 2, 3.
-            var source = Enumerable.Range(1, CurrentBook.ChapterCount);
-            listView.ItemsSource = source;
+            listView.ItemsSource = Enumerable.Range(1, CurrentBook.ChapterCount);
 
             listView.ItemTemplate = new DataTemplate(typeof(TextCell))
             {

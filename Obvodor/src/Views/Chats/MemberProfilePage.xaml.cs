@@ -42,7 +42,6 @@ namespace Obvodor.Views.Chats
 		/// </summary>
 		public MemberProfilePage(Chat chat, Member member, bool fromMembersList) : this()
 		{
-			var chatId = chat.Id;
 			NameLabel.Text = member.DisplayName;
 			ThumbnailImage.Source = member.Thumbnail;
 			ParentModel = chat;

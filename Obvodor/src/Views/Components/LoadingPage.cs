@@ -36,12 +36,6 @@ namespace Obvodor.Views.Components
                 }.DynamicResource(Label.TextColorProperty, "PrimaryColor"),
             }.DynamicResource(BackgroundColorProperty, "TertiaryColor");
 
-            var image = new Image()
-            {
-                Aspect = Aspect.AspectFit,
-                WidthRequest = 200
-            }.DynamicResource(Image.SourceProperty, "LogoLoadingAnim");
-
             var lottie = new Lottie.Forms.AnimationView
             {
                 Animation = "lot_logo_reveal_white.json",

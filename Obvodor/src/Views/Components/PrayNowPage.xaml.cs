@@ -301,7 +301,7 @@ namespace Obvodor.Views.Components
         private void OnPopupPopped(object sender, PopupNavigationEventArgs e)
         {
             // Refreshes only after the editor closes, since it may have changed the request text.
-            if (e.Page is IntentionEditorPopup editor)
+            if (e.Page is IntentionEditorPopup)
             {
                 Prayer.Text = IntentionState?.Current?.Request;
             }

@@ -74,7 +74,7 @@ namespace Obvodor.Views.Confession
                 IconImageSource = new FontImageSource()
                 {
                     FontFamily = FontAwesome.FontSolid,
-                    Size = (double)Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                    Size = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
                     Glyph = FontAwesome.QuestionCircle
                 }
             };

@@ -399,8 +399,7 @@ namespace Obvodor.Views.CustomRenderers
 		{
 			// Inclusive at both ends and uses only the selection start: for a tag spanning 4..9,
 			// carets 4 through 9 all count as inside.
-			bool beforeEnd = start <= Selection.Start && !(Selection.Start > end);
-			return beforeEnd;
+			return start <= Selection.Start && !(Selection.Start > end);
 		}
 
 		private void AutocompleteListItemTapped(object sender, ItemTappedEventArgs e)

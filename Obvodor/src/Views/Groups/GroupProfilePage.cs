@@ -425,7 +425,6 @@ namespace Obvodor.Views.Groups
 
         private async void DataList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var item = e.Item;
             // The check on the current page prevents opening a second post viewer when taps arrive
             // twice.
             if (e.Item is Post post && !(App.CurrentPage is Views.Groups.PostViewer))

@@ -149,8 +149,7 @@ namespace Obvodor.Views.Groups
 
     private async void DataList_ItemTapped(object sender, ItemTappedEventArgs e)
     {
-      var item = e.Item;
-      var post = item as Post;
+      var post = e.Item as Post;
       // This guard stops a second PostViewer from being pushed when a tap repeats while one is
       // already showing.
       if (post != null && !(App.CurrentPage is PostViewer))

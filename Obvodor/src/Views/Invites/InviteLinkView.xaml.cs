@@ -129,12 +129,11 @@ namespace Obvodor.Views.Invites
 
 			Analytics.TrackEvent("invite_link_" + collection + "_generated");
 
-			var url = await Firebase.DynamicLinkCreate("https://app.example/invite/" + collection + "/" + invite.Id + "/" + App.State.AuthUser.Id, true, false,
+			ShareUrl = await Firebase.DynamicLinkCreate("https://app.example/invite/" + collection + "/" + invite.Id + "/" + App.State.AuthUser.Id, true, false,
 				socialMeta: new SocialMetaTagParameters
 				{
 					Title = invite.DocumentName
 				});
-			ShareUrl = url;
 
 			// Subscribers attached after the constructor may miss this event if generation
 			// finishes first.

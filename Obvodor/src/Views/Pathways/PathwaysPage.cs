@@ -82,8 +82,7 @@ namespace Obvodor.Views.Pathways
                 return;
             }
 
-            var page = new RolesPicker();
-            var navPage = new NavigationPage(page);
+            var navPage = new NavigationPage(new RolesPicker());
             navPage.ToolbarItems.Add(new ToolbarItem
             {
                 Text = Framework.i18n.Done,

@@ -70,8 +70,7 @@ namespace Obvodor.Views.Catechism.Database
             ) return;
             // The trimmed text is both the database query and the converter parameter, so the
             // searched text and the reduced text always match.
-            var results = await App.CatechismDatabase.Search(searchBar.Text.Trim());
-            listView.ItemsSource = results;
+            listView.ItemsSource = await App.CatechismDatabase.Search(searchBar.Text.Trim());
             // The template is rebuilt on every search because its converter parameter carries the
             // current query.
             listView.ItemTemplate = new DataTemplate(typeof(TextCell))
