@@ -52,7 +52,7 @@ namespace Obvodor.Droid.Injections
             using (var ms = new MemoryStream())
             {
                 // JPEG at quality 80; no alpha channel is written.
-                newImage.Compress(Bitmap.CompressFormat.Jpeg, 80, ms);
+                newImage.Compress(Bitmap.CompressFormat.Jpeg, Constants.Values.ImageCompressionQuality, ms);
 
                 tcs.SetResult(ms.ToArray());
             }

@@ -237,7 +237,7 @@ namespace Obvodor.Framework
                                 var id = int.Parse(comps[2]);
                                 // Ids outside 1 to 2865 fall back to the catechism contents
                                 // instead of opening an entry that doesn't exist.
-                                if (id > 0 && id <= 2865)
+                                if (id > 0 && id <= Constants.Values.CatechismParagraphCount)
                                     result.Page = App.CurrentLanguage is "es" ? new EsWebContentPage(id) : new WebContentPage(id);
                                 else
                                     result.Page = new Views.Catechism.TableOfContentsPage();

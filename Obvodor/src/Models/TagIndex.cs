@@ -386,13 +386,13 @@ namespace Obvodor.Models
         /// </summary>
         static int BeadIndexForMystery(string mystery, string lang)
         {
-            if (mystery.Contains(i18n.Translate("First",lang))) return 71;
-            if (mystery.Contains(i18n.Translate("Second",lang))) return 57;
-            if (mystery.Contains(i18n.Translate("Third",lang))) return 43;
-            if (mystery.Contains(i18n.Translate("Fourth",lang))) return 29;
-            if (mystery.Contains(i18n.Translate("Fifth",lang))) return 15;
+            if (mystery.Contains(i18n.Translate("First",lang))) return Views.Rosary.RosaryPage.Mystery1Index;
+            if (mystery.Contains(i18n.Translate("Second",lang))) return Views.Rosary.RosaryPage.Mystery2Index;
+            if (mystery.Contains(i18n.Translate("Third",lang))) return Views.Rosary.RosaryPage.Mystery3Index;
+            if (mystery.Contains(i18n.Translate("Fourth",lang))) return Views.Rosary.RosaryPage.Mystery4Index;
+            if (mystery.Contains(i18n.Translate("Fifth",lang))) return Views.Rosary.RosaryPage.Mystery5Index;
 
-            return 77;
+            return Views.Rosary.RosaryPage.StartingPrayerIndex;
         }
 
         static TagIndex TagForMatch(Match match, string path, bool isRelative = true)

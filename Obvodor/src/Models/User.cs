@@ -470,7 +470,7 @@ namespace Obvodor.Models
 
                 // Vocation, vocation details and profession are kept only for adults; under 18
                 // they are cleared.
-                if (age >= 18)
+                if (age >= Constants.Values.AdultAge)
                 {
                     Profile.Vocation = vocation;
                     Profile.VocationDetails = vocationDetails;

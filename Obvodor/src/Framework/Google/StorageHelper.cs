@@ -38,8 +38,8 @@ namespace Obvodor.Framework.Google
             var imageRef = storageRef.GetChild("image");
             var thumbRef = storageRef.GetChild("thumb");
             // Resizing happens outside the try, so failures there propagate to the caller.
-            var imageData = await DependencyService.Get<Injections.IImageHelper>().ResizedImageFromFileAsync(imagePath, largestSide: 1024);
-            var thumbData = await DependencyService.Get<Injections.IImageHelper>().ResizedImageFromFileAsync(imagePath, largestSide: 256);
+            var imageData = await DependencyService.Get<Injections.IImageHelper>().ResizedImageFromFileAsync(imagePath, largestSide: Constants.Values.ImageSize);
+            var thumbData = await DependencyService.Get<Injections.IImageHelper>().ResizedImageFromFileAsync(imagePath, largestSide: Constants.Values.ThumbnailSize);
             try
             {
                 // Both uploads run in parallel; WhenAll keeps input order, so urls[0] is the image

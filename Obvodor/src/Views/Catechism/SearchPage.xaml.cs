@@ -172,7 +172,7 @@ namespace Obvodor.Views.Catechism
 
             if (int.TryParse(e.NewTextValue, out EnteredParagraph))
             {
-                if (EnteredParagraph > 0 && EnteredParagraph <= 2865)
+                if (EnteredParagraph > 0 && EnteredParagraph <= Constants.Values.CatechismParagraphCount)
                 {
                     var query = $"{ Framework.i18n.Paragraph } { EnteredParagraph}";
                     Results.Add(new SearchResult

@@ -121,7 +121,7 @@ namespace Obvodor.Views.Catechism
             // alert, and any other text runs a full-text search.
             if (int.TryParse(text, out int paragraph))
             {
-                if (paragraph > 0 && paragraph <= 2865)
+                if (paragraph > 0 && paragraph <= Constants.Values.CatechismParagraphCount)
                 {
                     var p = await Paragraph.GetAsync(paragraph);
                     OpenPage(p.Path, text);

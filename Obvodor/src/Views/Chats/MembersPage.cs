@@ -46,7 +46,7 @@ namespace Obvodor.Views.Chats
             {
                 ItemsSource = this.ViewModel.Items,
                 ItemTemplate = new DataTemplate(typeof(MemberCell)),
-                RowHeight = 70,
+                RowHeight = Constants.Values.FixedRowHeight,
             };
 
             // The profile is a popup, so this page stays underneath; edits come back through

@@ -48,7 +48,7 @@ namespace Obvodor.Views.Controls
         /// Offers only the sources the device supports. Returns null on cancel, on an unknown
         /// answer or when permission is refused.
         /// </summary>
-        public static async Task<MediaFileSelection> Pick(int imageSize = 1024)
+        public static async Task<MediaFileSelection> Pick(int imageSize = Constants.Values.ImageSize)
         {
             await CrossMedia.Current.Initialize();
 

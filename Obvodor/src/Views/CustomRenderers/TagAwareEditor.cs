@@ -249,7 +249,7 @@ namespace Obvodor.Views.CustomRenderers
             if (catechismMatch.Success)
             {
                 // Offers paragraph numbers 1 through 2865.
-                var chapters = Enumerable.Range(1, 2865).Select(i => new Chapter { Number = i });
+                var chapters = Enumerable.Range(1, Constants.Values.CatechismParagraphCount).Select(i => new Chapter { Number = i });
                 SetAutocompleteResults(chapters, i18n.Paragraph);
                 return;
             }

@@ -60,7 +60,7 @@ namespace Obvodor.Views.Groups
             {
                 ItemsSource = ViewModel.Items,
                 ItemTemplate = new DataTemplate(typeof(GroupFollowerCell)),
-                RowHeight = 70,
+                RowHeight = Constants.Values.FixedRowHeight,
             };
 
             // Tapping a follower opens their profile. Edits made there come back through

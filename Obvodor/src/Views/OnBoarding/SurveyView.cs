@@ -169,7 +169,7 @@ namespace Obvodor.Views.OnBoarding
 
             // Range(13, 87) gives the ages 13 to 99. The placeholder inserted at index 0 shifts
             // every age up one index.
-            var ages = Enumerable.Range(13, 87).Select(i => i.ToString()).ToList();
+            var ages = Enumerable.Range(Constants.Values.MinimumAge, 87).Select(i => i.ToString()).ToList();
             ages.Insert(0, i18n.Select);
 
             AgePicker = new Picker()
@@ -183,7 +183,7 @@ namespace Obvodor.Views.OnBoarding
             {
                 // The placeholder fails to parse, which makes IsAdult false and hides the vocation
                 // section.
-                ViewModel.IsAdult = int.TryParse(AgePicker.SelectedItem.ToString(), out var age) && age >= 18;
+                ViewModel.IsAdult = int.TryParse(AgePicker.SelectedItem.ToString(), out var age) && age >= Constants.Values.AdultAge;
             };
 
             // The items are untranslated keys, and ItemDisplayBinding translates them only for

@@ -38,7 +38,7 @@ namespace Obvodor.Views.Prayers
 			{
 				ItemTemplate = new DataTemplate(typeof(SearchResultCell)),
 				ItemsSource = ViewModel.Items,
-				RowHeight = 70
+				RowHeight = Constants.Values.FixedRowHeight
 			};
 			PrayersList.ItemTapped += async (object sender, ItemTappedEventArgs e) =>
 			{

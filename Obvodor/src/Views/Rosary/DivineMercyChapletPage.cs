@@ -171,7 +171,7 @@ namespace Obvodor.Views.Rosary
             };
 
             PrayerLayout = new RosaryHelpers.PrayerStackLayout();
-            BeadStack = new StackLayout { Spacing = 20, HorizontalOptions = LayoutOptions.Center }; ;
+            BeadStack = new StackLayout { Spacing = BeadSpacing, HorizontalOptions = LayoutOptions.Center }; ;
             // Index 0 is a connector bead. The loop adds 55 beads and the tail adds 6 more, for 62
             // in total.
             BeadStack.Children.Add(RosaryHelpers.NewConnectorBead);

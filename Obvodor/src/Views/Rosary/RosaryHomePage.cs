@@ -103,7 +103,7 @@ namespace Obvodor.Views.Rosary
             {
                 // 77 is the default starting index, and ContinueLastRosary treats 77 or more as
                 // not resumable, so a fresh option starts at the end of that range.
-                StartingPrayerIndex = 77;
+                StartingPrayerIndex = RosaryPage.StartingPrayerIndex;
             }
 
             public RosaryOption(string id, RosaryHelpers.MysterySet mysterySet) : this()
@@ -131,7 +131,7 @@ namespace Obvodor.Views.Rosary
                     // the MysterySet order (Joyful = 0 … DivineMercy = 4).
                     var mysterySet = (RosaryHelpers.MysterySet)rosaryObject.LastMystery;
 
-                    if (lastPrayer <= 0 || lastPrayer >= 77)
+                    if (lastPrayer <= 0 || lastPrayer >= RosaryPage.StartingPrayerIndex)
                         return null;
 
                     return new RosaryOption(ContinueLastRosaryId, mysterySet)
@@ -229,7 +229,7 @@ namespace Obvodor.Views.Rosary
             /// when nothing matches. For example, FromId("joyful", 12) gives the Joyful set
             /// starting at index 12.
             /// </summary>
-            public static RosaryOption FromId(string rosaryOptionId, int beadIndex = 77)
+            public static RosaryOption FromId(string rosaryOptionId, int beadIndex = RosaryPage.StartingPrayerIndex)
             {
                 RosaryOption option = null;
                 
