@@ -57,7 +57,7 @@ namespace Obvodor.Views.Components
                 lottie.PlayMinAndMaxFrame(180, 209);
             };
 
-            var img = new ContentView()
+            var animationContainer = new ContentView()
             {
                 Content = lottie,
                 VerticalOptions = LayoutOptions.Center,
@@ -67,7 +67,7 @@ namespace Obvodor.Views.Components
             // Both children fill the whole layout. The animation container is added second so it
             // draws above the logo background.
             mainLayout.Children.Add(logoSection, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
-            mainLayout.Children.Add(img, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
+            mainLayout.Children.Add(animationContainer, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
             Content = mainLayout;
         }
     }

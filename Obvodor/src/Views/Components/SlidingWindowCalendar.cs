@@ -53,7 +53,7 @@ namespace Obvodor.Views.Components
                 // Copied per iteration so each button's command selects its own day; capturing
                 // dayCursor itself would give every button the value left after the loop.
                 var dayCursorInstance = dayCursor;
-                var label = new Button
+                var dayButton = new Button
                 {
                     Text = $"{dayCursor.ToString("MMM")} {dayCursor.Day.ToString()}",
                     HorizontalOptions = LayoutOptions.CenterAndExpand,
@@ -73,13 +73,13 @@ namespace Obvodor.Views.Components
                     VerticalOptions = LayoutOptions.Center,
                     Margin = 0,
                     Padding = 0,
-                    Content = label,
+                    Content = dayButton,
                 };
                 circle.SetDynamicResource(Frame.BorderColorProperty, nameof(Constants.Colors.TertiaryColor));
 
                 if (i == middleIndex)
                 {
-                    label.FontAttributes = FontAttributes.Bold;
+                    dayButton.FontAttributes = FontAttributes.Bold;
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                 }
                 else

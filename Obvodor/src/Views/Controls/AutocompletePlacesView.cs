@@ -161,14 +161,14 @@ namespace Obvodor.Views.Controls
                 IsVisible = false,
                 BackgroundColor = Color.Transparent
             };
-            var clearButtonTap = new TapGestureRecognizer();
-            clearButtonTap.Tapped += (sender, e) =>
+            var clearBoxTap = new TapGestureRecognizer();
+            clearBoxTap.Tapped += (sender, e) =>
             {
                 SearchEntry.Text = "";
                 SearchEntry.Focus();
                 ClearBox.IsVisible = false;
             };
-            ClearBox.GestureRecognizers.Add(clearButtonTap);
+            ClearBox.GestureRecognizers.Add(clearBoxTap);
 
             SearchGrid.Children.Add(SearchEntry, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
             SearchGrid.Children.Add(clearButton, new Rectangle(1, 0.5, 35, 30), AbsoluteLayoutFlags.XProportional | AbsoluteLayoutFlags.YProportional);

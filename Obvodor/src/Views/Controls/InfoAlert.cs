@@ -12,7 +12,7 @@ namespace Obvodor.Views.Controls
     {
         public InfoAlert(string title, string bodyText, string buttonText) : base(true)
         {
-            var Title = new Label()
+            var titleLabel = new Label()
             {
                 Text = title,
                 FontSize = Device.GetNamedSize(NamedSize.Title, typeof(Label)),
@@ -20,7 +20,7 @@ namespace Obvodor.Views.Controls
                 VerticalOptions = LayoutOptions.Start
             };
 
-            var Body = new LinkableLabel()
+            var bodyLabel = new LinkableLabel()
             {
                 Text = bodyText,
                 FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
@@ -31,7 +31,7 @@ namespace Obvodor.Views.Controls
 
             // The button pops every popup on the stack, not just this one. buttonText must not be
             // null because ToUpper is called on it.
-            var Button = new PrimaryButton
+            var button = new PrimaryButton
             {
                 HeightRequest = 60,
                 CornerRadius = 30,
@@ -46,9 +46,9 @@ namespace Obvodor.Views.Controls
                 {
                     Children =
                     {
-                        Title,
-                        Body,
-                        Button
+                        titleLabel,
+                        bodyLabel,
+                        button
                     },
                     Padding = 30
                 }

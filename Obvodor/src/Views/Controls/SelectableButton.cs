@@ -5,7 +5,7 @@ namespace Obvodor.Views.Controls
     public class SelectableButton : BaseButton
     {
         public static readonly BindableProperty SelectedProperty = 
-			BindableProperty.Create("Selected", typeof(bool), typeof(SelectableButton), false, propertyChanged: HandleBindingPropertyChangingDelegate);
+			BindableProperty.Create("Selected", typeof(bool), typeof(SelectableButton), false, propertyChanged: OnSelectedChanged);
 
 		public bool Selected
 		{
@@ -24,7 +24,7 @@ namespace Obvodor.Views.Controls
             UpdateSelection(this, false);
         }
 
-        private static void HandleBindingPropertyChangingDelegate(BindableObject bindable,
+        private static void OnSelectedChanged(BindableObject bindable,
             object oldValue, object newValue)
         {
             var thisSelectableButton = (SelectableButton)bindable;

@@ -175,7 +175,7 @@ namespace Obvodor.Views.Groups
 
                 // The current name and image stay the defaults, so UpdateNameAndImage is called
                 // only when the photo or a name actually differs.
-                var currentImageUrl = App.State.AuthUser.ImageReference;
+                var imageRef = App.State.AuthUser.ImageReference;
                 string firstName = App.State.AuthUser.FirstName;
                 string lastName = App.State.AuthUser.LastName;
                 bool changedDisplay = false;
@@ -184,7 +184,7 @@ namespace Obvodor.Views.Groups
                     IsLoading = true;
                     // The upload key is the user id, so a new photo goes to the same "users/{id}"
                     // path each time.
-                    currentImageUrl = await StorageHelper.StoreImageAsync(NewImagePath, "users/" + App.State.AuthUser.Id);
+                    imageRef = await StorageHelper.StoreImageAsync(NewImagePath, "users/" + App.State.AuthUser.Id);
                     IsLoading = false;
                     changedDisplay = true;
                 }
@@ -199,7 +199,7 @@ namespace Obvodor.Views.Groups
                 if (changedDisplay)
                 {
                     IsLoading = true;
-                    await App.State.AuthUser.UpdateNameAndImage(firstName, lastName, currentImageUrl);
+                    await App.State.AuthUser.UpdateNameAndImage(firstName, lastName, imageRef);
                     IsLoading = false;
 
                     // The follower copies FullName and Thumbnail back from the auth user after the

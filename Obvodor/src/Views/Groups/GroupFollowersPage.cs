@@ -36,7 +36,7 @@ namespace Obvodor.Views.Groups
         private CollectionViewModel<Follower> ViewModel { get; set; }
         private Frame OuterFrame { get; set; }
         private SearchProfileFieldAnswer NameAnswer { get; set; }
-        private ListView List { get; set; }
+        private ListView FollowersList { get; set; }
         private Label SearchLabel { get; set; }
         private IconButton ClearButton { get; set; }
 
@@ -56,7 +56,7 @@ namespace Obvodor.Views.Groups
 
             ViewModel = new CollectionViewModel<Follower>(Firebase.Firestore) { ExplicitPath = path };
             BindingContext = ViewModel;
-            List = new ListView()
+            FollowersList = new ListView()
             {
                 ItemsSource = ViewModel.Items,
                 ItemTemplate = new DataTemplate(typeof(GroupFollowerCell)),
@@ -65,7 +65,7 @@ namespace Obvodor.Views.Groups
 
             // Tapping a follower opens their profile. Edits made there come back through
             // FollowerChanged, so the row can be updated without a refetch.
-            List.ItemTapped += (sender, e) =>
+            FollowersList.ItemTapped += (sender, e) =>
             {
                 var follower = e.Item as Follower;
                 var page = new ViewProfile(ThisGroup, follower.Id);
@@ -76,7 +76,7 @@ namespace Obvodor.Views.Groups
 
             // Fetches the next page once the last loaded row scrolls into view. HasFetchedAll
             // stops further requests after the final page.
-            List.ItemAppearing += (sender, e) =>
+            FollowersList.ItemAppearing += (sender, e) =>
             {
                 if (e.Item == ViewModel.Items.LastOrDefault() && !ViewModel.HasFetchedAll)
                 {
@@ -239,7 +239,7 @@ namespace Obvodor.Views.Groups
 
             var mainLayout = new StackLayout()
             {
-                Children = { searchLabelContainer, List }
+                Children = { searchLabelContainer, FollowersList }
             };
 
             MainLayout = new AbsoluteLayout()
@@ -265,7 +265,7 @@ namespace Obvodor.Views.Groups
         void ClearButton_Clicked(object sender, EventArgs e)
         {
             // Restores the live view-model collection in place of the search result snapshot.
-            List.ItemsSource = ViewModel.Items;
+            FollowersList.ItemsSource = ViewModel.Items;
 
             // Every child of AnswersLayout is cast to SearchProfileFieldAnswer here and in
             // PerformSearch, so nothing else may be added to it.
@@ -342,7 +342,7 @@ namespace Obvodor.Views.Groups
             }
             // Showing a separate list leaves the view model's paged items untouched, so Clear can
             // switch back to them.
-            List.ItemsSource = list.ToList();
+            FollowersList.ItemsSource = list.ToList();
 
             AdvSearchView.IsVisible = false;
             SearchLabel.Text = "Showing Results: " + list.Count().ToString();

@@ -92,26 +92,26 @@ namespace Obvodor.Views.Stations
                 var image = imageset.Images[i];
                 var reflection = SelectedReflectionSet.Reflections[i];
 
-                string subtitle = "";
+                string credits = "";
                 // Credits are appended to the body as markdown links after three line breaks. A
                 // reflection's own owner wins over the set's owner, e.g. "TextBy [A](x), ImageBy
                 // [B](y)".
                 if (reflection.Owner != null || SelectedReflectionSet.Owner != null || image.Owner != null)
                 {
-                    subtitle += "\n\n\n";
+                    credits += "\n\n\n";
                     if (SelectedReflectionSet.Owner != null || reflection.Owner != null)
                     {
                         var text_owner_name = reflection.Owner?.Name ?? SelectedReflectionSet.Owner?.Name;
                         var text_owner_link = reflection.Owner?.Link ?? SelectedReflectionSet.Owner?.Link;
-                        subtitle += i18n.TextBy + " [" + text_owner_name + "](" + text_owner_link + ")";
+                        credits += i18n.TextBy + " [" + text_owner_name + "](" + text_owner_link + ")";
                     }
                     if (image.Owner != null)
                     {
                         // The comma appears only when a text credit was written before the image
                         // credit.
                         if (reflection.Owner != null || SelectedReflectionSet.Owner != null)
-                            subtitle += ", ";
-                        subtitle += i18n.ImageBy + " [" + image.Owner.Name + "](" + image.Owner.Link + ")";
+                            credits += ", ";
+                        credits += i18n.ImageBy + " [" + image.Owner.Name + "](" + image.Owner.Link + ")";
                     }
                 }
 
@@ -121,7 +121,7 @@ namespace Obvodor.Views.Stations
                     Subtitle = StationTitles[i],
                     TextOwner = reflection.Owner ?? SelectedReflectionSet.Owner,
                     ImageOwner = image.Owner,
-                    Body = reflection.Body + subtitle,
+                    Body = reflection.Body + credits,
                     ImageUrl = image.ImageUrl
                 });
             }
