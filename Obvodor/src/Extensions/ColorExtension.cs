@@ -34,8 +34,8 @@ namespace Obvodor.Extensions
         }
         
         /// <summary>
-        /// Percentage 0 gives c0 and 1 gives c1. Components are in the 0–1 range, so each difference
-        /// is rounded on the 0–255 scale before being added to c0.
+        /// Percentage 0 gives c0 and 1 gives c1. Components are in the 0–1 range, so each
+        /// difference is rounded on the 0–255 scale before being added to c0.
         /// </summary>
         public static Color Blend(this Color c0, Color c1, double percentage)
         {

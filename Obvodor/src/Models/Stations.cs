@@ -108,7 +108,6 @@ namespace Obvodor.Models
             [JsonProperty("images", ObjectCreationHandling = ObjectCreationHandling.Replace)]
             public List<ImageInfo> Images
             {
-                private set => images = value;
                 get
                 {
                     // A stored list with fewer than 14 entries is thrown away whole and rebuilt
@@ -127,6 +126,7 @@ namespace Obvodor.Models
                     }
                     return images;
                 }
+                private set => images = value;
             }
 
             [JsonIgnore]

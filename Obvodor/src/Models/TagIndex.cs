@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Obvodor.Framework;
 using Obvodor.Models.Bible;
+using Obvodor.Views.Rosary;
 
 namespace Obvodor.Models
 {
@@ -386,13 +387,13 @@ namespace Obvodor.Models
         /// </summary>
         static int BeadIndexForMystery(string mystery, string lang)
         {
-            if (mystery.Contains(i18n.Translate("First",lang))) return Views.Rosary.RosaryPage.Mystery1Index;
-            if (mystery.Contains(i18n.Translate("Second",lang))) return Views.Rosary.RosaryPage.Mystery2Index;
-            if (mystery.Contains(i18n.Translate("Third",lang))) return Views.Rosary.RosaryPage.Mystery3Index;
-            if (mystery.Contains(i18n.Translate("Fourth",lang))) return Views.Rosary.RosaryPage.Mystery4Index;
-            if (mystery.Contains(i18n.Translate("Fifth",lang))) return Views.Rosary.RosaryPage.Mystery5Index;
+            if (mystery.Contains(i18n.Translate("First",lang))) return RosaryPage.Mystery1Index;
+            if (mystery.Contains(i18n.Translate("Second",lang))) return RosaryPage.Mystery2Index;
+            if (mystery.Contains(i18n.Translate("Third",lang))) return RosaryPage.Mystery3Index;
+            if (mystery.Contains(i18n.Translate("Fourth",lang))) return RosaryPage.Mystery4Index;
+            if (mystery.Contains(i18n.Translate("Fifth",lang))) return RosaryPage.Mystery5Index;
 
-            return Views.Rosary.RosaryPage.StartingPrayerIndex;
+            return RosaryPage.StartingPrayerIndex;
         }
 
         static TagIndex TagForMatch(Match match, string path, bool isRelative = true)

@@ -94,16 +94,16 @@ namespace Obvodor.Views.Groups
             {
                 if (NewImagePath != null)
                 {
-                    // Uploads the image under this group's folder and replaces both the full-size and
-                    // thumbnail URLs.
+                    // Uploads the image under this group's folder and replaces both the full-size
+                    // and thumbnail URLs.
                     images = await StorageHelper.StoreImageAsync(NewImagePath, $"groups/{Group.Id}");
                 }
 
                 Group.Profile.PhotoUrl = images.ImageUrl;
                 Group.Profile.ThumbnailUrl = images.ThumbUrl;
 
-                // The profile is saved only after the upload has finished, so the stored URLs point to
-                // the uploaded image.
+                // The profile is saved only after the upload has finished, so the stored URLs
+                // point to the uploaded image.
                 await Group.UpsertAsync(false);
             }
             catch (Exception)

@@ -89,7 +89,8 @@ namespace Obvodor.Views.Journeys
                 App.State.AuthUser.Donation.Nonce = Guid.NewGuid().ToString();
                 await App.State.AuthUser.UpsertAsync(false);
             }
-            // Subscribes on launch; any earlier subscription is removed first so the handler is added once.
+            // Subscribes on launch; any earlier subscription is removed first so the handler is
+            // added once.
             App.Instance.AuthManager.UserUpdated -= AuthManager_UserUpdated;
             App.Instance.AuthManager.UserUpdated += AuthManager_UserUpdated;
             ListeningForUser = true;

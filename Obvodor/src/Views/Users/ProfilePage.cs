@@ -339,13 +339,13 @@ namespace Obvodor.Views.Users
             IsLoading = true;
             try
             {
-                // With no new photo the current reference is kept, so saving never clears an existing
-                // image.
+                // With no new photo the current reference is kept, so saving never clears an
+                // existing image.
                 var imageReference = App.State.AuthUser.ImageReference;
                 if (NewImagePath != null)
                 {
-                    // Upload goes under users/{Id}; it happens before the profile update, so a later
-                    // failed update can leave a stored image that nothing references.
+                    // Upload goes under users/{Id}; it happens before the profile update, so a
+                    // later failed update can leave a stored image that nothing references.
                     imageReference = await Framework.Google.StorageHelper.StoreImageAsync(NewImagePath, $"users/{App.State.AuthUser.Id}");
                 }
 
