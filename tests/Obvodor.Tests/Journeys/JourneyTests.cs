@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Obvodor.Tests.Goals;
 using Obvodor.Tests.Invites;
@@ -66,6 +67,8 @@ namespace Obvodor.Tests.Journeys
             using var home = new AtHome();
             var uid = home.Phone.Auth.CurrentUser.Uid;
             Join(home);
+            // Long enough that Dismiss is tapped within it on a slow machine too.
+            home.Phone.Do(() => Store.Update("globals/values", new Dictionary<string, object> { ["donorAsk.dismissWaitSecs"] = 60 }));
             var screen = home.Phone.Run("tap Watch and pray");
             Assert.Contains("(SupportPopup)", screen);
             Assert.Contains("Keep Obvodor free", screen);
