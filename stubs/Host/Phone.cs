@@ -229,12 +229,14 @@ namespace Obvodor.Host
                 var end = clock.ElapsedMilliseconds + (long)phone.MaxRun.TotalMilliseconds;
                 var repeated = new HashSet<Timer>();
                 // Work the app handed to the thread pool (Task.Run, the database's async calls) is waited for too:
-                // none queued, and no more worker threads busy than when the command began.
-                ThreadPool.GetAvailableThreads(out var idleAtStart, out _);
+                // none queued, and no more worker threads busy than the fewest seen since the command began (work
+                // left from before, such as an earlier test's, that ends meanwhile must not hide the app's own).
+                ThreadPool.GetAvailableThreads(out var mostIdle, out _);
                 bool PoolQuiet()
                 {
                     ThreadPool.GetAvailableThreads(out var idle, out _);
-                    return ThreadPool.PendingWorkItemCount == 0 && idle >= idleAtStart;
+                    mostIdle = Math.Max(mostIdle, idle);
+                    return ThreadPool.PendingWorkItemCount == 0 && idle >= mostIdle;
                 }
                 string lastScreen = null;
                 long looked = -100, stableSince = 0, fired = -1;
@@ -278,6 +280,7 @@ namespace Obvodor.Host
                             continue;
                         }
                         phone.SyncAppearing();
+                        PoolQuiet();
                         lock (queue)
                         {
                             if (queue.Count > 0)
