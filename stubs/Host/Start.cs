@@ -68,6 +68,10 @@ namespace Obvodor.Host
             DependencyService.RegisterSingleton<IHapticFeedback>(new HapticFeedbackService());
             DependencyService.RegisterSingleton<IBaseUrl>(new BaseUrlService());
 
+            // The app keeps its databases open in statics, and this process runs phone after phone: each phone starts
+            // with them closed, as a new app process does, so it reads its own files.
+            Obvodor.App.BibleDatabase.CloseAsync().Wait();
+            Obvodor.App.CatechismDatabase.CloseAsync().Wait();
             var phone = Start(() => new Obvodor.App(), darkTheme);
             phone.Auth = auth;
             return phone;
