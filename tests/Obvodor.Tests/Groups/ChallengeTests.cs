@@ -121,9 +121,12 @@ namespace Obvodor.Tests.Groups
             Assert.Contains("(ObvodorPostEditor)", home.Phone.Run("tap Editar publicación"));
             home.Phone.Run("tap Guardar");
 
-            var body = Store.Get("groups/obvodor/challenges/advent-kindness")["translatedBody"];
-            Assert.Equal("Do one hidden act of kindness today.", (string)body["en"]);
-            Assert.Equal("Haz hoy un acto de bondad escondido.", (string)body["es"]);
+            var challenge = Store.Get("groups/obvodor/challenges/advent-kindness");
+            Assert.Equal("Do one hidden act of kindness today.", (string)challenge["translatedBody"]["en"]);
+            Assert.Equal("Haz hoy un acto de bondad escondido.", (string)challenge["translatedBody"]["es"]);
+            // Its dates, past in the seed, stay as they were.
+            Assert.Equal(new DateTime(2025, 12, 1), ((DateTime)challenge["startsAt"]).ToLocalTime().Date);
+            Assert.Equal(new DateTime(2025, 12, 24), ((DateTime)challenge["endsAt"]).ToLocalTime().Date);
         }
     }
 }

@@ -244,7 +244,7 @@ namespace Obvodor.Views.Groups
             };
 
 			// MinimumDate is taken when the page is built, so dates earlier than that cannot be
-			// picked.
+			// picked, other than an existing challenge's stored dates (below).
 			StartDatePicker = new DatePicker
 			{
                 MinimumDate = DateTime.Now
@@ -261,13 +261,18 @@ namespace Obvodor.Views.Groups
 			};
 
             // Only existing challenges load their stored dates. New ones keep the picker default.
+            // A stored date earlier than the minimum lowers it, so saving keeps the date.
             if (!ThisChallenge.IsNew)
             {
+                if (ThisChallenge.StartsAt < StartDatePicker.MinimumDate)
+                    StartDatePicker.MinimumDate = ThisChallenge.StartsAt;
                 StartDatePicker.Date = ThisChallenge.StartsAt;
             }
 
 			if (!ThisChallenge.IsNew)
 			{
+				if (ThisChallenge.EndsAt < EndDatePicker.MinimumDate)
+					EndDatePicker.MinimumDate = ThisChallenge.EndsAt;
 				EndDatePicker.Date = ThisChallenge.EndsAt;
 			}
 
