@@ -163,15 +163,24 @@ namespace Obvodor.Views.Groups
             }
 
             var docRefPath = ThisChallenge.DocRefPath;
-			// A custom link keyed by this challenge's path is dropped from the group before the
-			// challenge is deleted.
-			if (ThisGroup.CustomLinks.ContainsKey(docRefPath))
+			try
 			{
-				ThisGroup.CustomLinks.Remove(docRefPath);
-				await ThisGroup.GetDocumentRef<Group>().UpdateAsync(new Dictionary<string, object> { { "customLinks", ThisGroup.CustomLinks } });
-			}
+				// A custom link keyed by this challenge's path is dropped from the group before the
+				// challenge is deleted.
+				if (ThisGroup.CustomLinks.ContainsKey(docRefPath))
+				{
+					ThisGroup.CustomLinks.Remove(docRefPath);
+					await ThisGroup.GetDocumentRef<Group>().UpdateAsync(new Dictionary<string, object> { { "customLinks", ThisGroup.CustomLinks } });
+				}
 
-			await ThisGroup.GetSubcollectionRef<Challenge>().GetDocument(ThisChallenge.Id).DeleteAsync();
+				await ThisGroup.GetSubcollectionRef<Challenge>().GetDocument(ThisChallenge.Id).DeleteAsync();
+			}
+			catch (Exception ex)
+			{
+				// The challenge stays; the feed shows it again when it next loads.
+				await DisplayAlert(Framework.i18n.Error, ex.Message, Framework.i18n.Ok);
+				return;
+			}
 
 			IsLoading = false;
 			// Returns to the TabViewer when one is on the stack, otherwise to the group profile.
@@ -191,7 +200,7 @@ namespace Obvodor.Views.Groups
 			if (e.ChangeType != DocumentChangeType.Removed)
 			{
 				// make sure that when a message is created or modified, custom tags are included
-				e.Model.CustomLinks = ThisGroup.CustomLinks;
+				e.Model.CustomLinks = ThisGroup?.CustomLinks;
 			}
 		}
 
@@ -295,10 +304,11 @@ namespace Obvodor.Views.Groups
 
 		async void SendTap_Tapped(object sender, EventArgs e)
 		{
+			Message msg = null;
 			try
 			{
 				IsLoading = true;
-				var msg = new Message(App.State.AuthUser)
+				msg = new Message(App.State.AuthUser)
 				{
 					Content = CommentEditor.Editor.Text,
 					Type = "Text",
@@ -315,11 +325,16 @@ namespace Obvodor.Views.Groups
 				IsLoading = false;
 			} catch (Exception err)
 			{
-				// On a permission failure the user leaves the page; other errors are swallowed and
-				// the loading state stays set.
+				// On a permission failure the user leaves the page; other errors remove the unsent
+				// message from the list and end the loading state, keeping the text in the editor.
 				if (err.Message.Contains("permission"))
 				{
 					await Navigation.PopAsync();
+				}
+				else
+				{
+					MessagesViewModel.Items.Remove(msg);
+					IsLoading = false;
 				}
 			}
 		}
