@@ -20,7 +20,7 @@ namespace Obvodor.Models.Catechism.Database
 
         public Article()
         {
-            formattedTitle = $"{Framework.i18n.Article} {article_id}: {title}";
+            Format = () => $"{Framework.i18n.Article} {article_id}: {title}";
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Obvodor.Models.Catechism.Database
 
         public Chapter()
         {
-            formattedTitle = $"{Framework.i18n.Chapter} {chapter_id}: {title}";
+            Format = () => $"{Framework.i18n.Chapter} {chapter_id}: {title}";
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Obvodor.Models.Catechism.Database
         public Part()
         {
             // Parts have no number prefix; a null title becomes empty.
-            formattedTitle = title ?? "";
+            Format = () => title ?? "";
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Obvodor.Models.Catechism.Database
         public Section()
         {
             // Unlike Article and Chapter, the "Section" label here is not localized.
-            formattedTitle = $"Section {section_id}: {title}";
+            Format = () => $"Section {section_id}: {title}";
         }
     }
 }

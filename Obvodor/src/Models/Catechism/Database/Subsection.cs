@@ -21,7 +21,7 @@ namespace Obvodor.Models.Catechism.Database
         public Subsection()
         {
             // No label prefix; the title is used as it stands.
-            formattedTitle = title;
+            Format = () => title;
         }
     }
 }
