@@ -55,7 +55,7 @@ namespace Obvodor.Models
         [JsonIgnore]
         public string FullName => $"{FirstName} {LastName}";
         [JsonIgnore]
-        public string ShortName => $"{FirstName} {LastName[0]}.";
+        public string ShortName => string.IsNullOrEmpty(LastName) ? FirstName : $"{FirstName} {LastName[0]}.";
 
 
         [JsonProperty("interests")]
