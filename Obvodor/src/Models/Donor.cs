@@ -62,7 +62,7 @@ namespace Obvodor.Models
                 { "assignedAt", DateTime.Now }
             });
 
-            // The local copy shows today so NeedsRefresh is false, unlike the stored value.
+            // The local copy shows today too, so NeedsRefresh is false.
             AssignedAt = DateTime.Now;
         }
 

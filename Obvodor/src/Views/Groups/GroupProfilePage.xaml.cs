@@ -375,8 +375,8 @@ namespace Obvodor.Views.Groups
         }
 
         /// <summary>
-        /// async void is needed because it runs as a menu callback; an exception from FollowAsync
-        /// escapes the awaited call and IsLoading is never reset.
+        /// async void is needed because it runs as a menu callback; FollowAsync logs its own
+        /// failures, so IsLoading is always reset.
         /// </summary>
         async void FollowLevelChange(bool notifyPosts, bool notifyMessages)
         {
